@@ -1,0 +1,12 @@
+using System;
+
+[Serializable]
+public class AutoSaveData
+{
+	
+	/// <summary>
+	/// When the next automatic save is due.
+	/// </summary>
+	public DateTime NextAutoSaveTime;
+	
+}

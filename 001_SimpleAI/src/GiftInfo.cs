@@ -1,0 +1,5 @@
+public class GiftInfo
+{
+	public GiftType giftType;
+	public int valueOfGift;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Path manager nodes.
+/// </summary>
+public class PathMangerNodes
+{
+
+}

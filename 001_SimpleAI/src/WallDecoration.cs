@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker type only.
+/// </summary>
+public class WallDecoration : NormalFacility
+{
+}
