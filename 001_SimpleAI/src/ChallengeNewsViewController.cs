@@ -258,7 +258,7 @@ public class ChallengeNewsViewController : MonoBehaviour {
 		ChallengeNewsBtnType _cnbt = cnbt;
 
 		switch(_cnbt){
-		case ChallengeNewsBtnType.CloseBtn:
+		case ChallengeNewsBtnType.Close:
 			AudioController.PlayOneShot(0);
 
 			// The flag decides which close path runs, because both kinds of news use the same

@@ -815,7 +815,7 @@ public class ChallengeSystemViewController : MonoBehaviour {
 					int level = 0;
 					float percentage = 0;
 					ProductGenericData productGenericData = ProductSystem.GetProductGenericData(ig_playerGenericData.categoryIndex, ig_playerGenericData.itemIndex);
-					ProductSystem.checkProductCurrentExpPercentage_host(productGenericData, out percentage, out level);
+					ProductSystem.checkProductCurrentExpPercentage_host(productGenericData, ref percentage, ref level);
 					
 					int currentEnemyStateTmp = 0;
 					

@@ -627,16 +627,16 @@ public class Customer : MonoBehaviour {
 	private void setEmotion(EmotionType et) {
 		switch (et) {
 		case EmotionType.None:
-			emoticonSwitcher.setEmoticon(Emoticon.EmotionType.None);
+			emoticonSwitcher.setEmoticon(EmotionType.None);
 			break;
 		case EmotionType.Angry:
-			emoticonSwitcher.setEmoticon(Emoticon.EmotionType.Angry);
+			emoticonSwitcher.setEmoticon(EmotionType.Angry);
 			break;
 		case EmotionType.Happy:
-			emoticonSwitcher.setEmoticon(Emoticon.EmotionType.Happy);
+			emoticonSwitcher.setEmoticon(EmotionType.Happy);
 			break;
 		case EmotionType.Wait:
-			emoticonSwitcher.setEmoticon(Emoticon.EmotionType.Wait);
+			emoticonSwitcher.setEmoticon(EmotionType.Wait);
 			break;
 		}
 

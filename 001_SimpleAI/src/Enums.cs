@@ -42,6 +42,10 @@ public enum GameDialogPanelType{
 
 
 
+/// <summary>
+/// The order matters: values cast to and from int index inventoryCategoryPage, and ToString names
+/// key the category data. Table, at 0, is the home page.
+/// </summary>
 public enum InventoryPage{
 	Table,
 	Chair,
@@ -60,25 +64,14 @@ public enum FurnishState{
 	DraggingObject,
 	ReleasedObject
 }
-public enum InventoryBtnType{
-	Close,
-	NextPage,
-	PreviousPage
-}
 
 
 public enum GiftType{
 	Exp,
 	Coins,
-	PremiumCoins
+	PremiumCoins,
+	DirectScore
 	
-}
-
-public enum InventoryItemType{
-	Normal,
-	ExpandArea,
-	ExchangeCurrency,
-	HostTable
 }
 
 public enum InventoryDisplayMode{
@@ -236,7 +229,8 @@ public enum ChallengeTutorialType{
 	AfterSecondGameBackCafe,
 	TryToOpenKitchelinInfo,
 	FinishOpenKitchelinInfo,
-	BackToCafeAfterOpenKitchelin
+	BackToCafeAfterOpenKitchelin,
+	LevelIdx
 }
 
 public enum ChallengeCategory{
@@ -253,22 +247,6 @@ public enum CurrencyType{
 	PremiumCoin,
 
 	Length
-}
-
-public enum ChallengeGameBtnType{
-	BuyConsumableItem,
-	StartVs,
-	ResultFinish,
-	StaffPageNext,
-	CloseNotEnoughCoinsDialog,
-	CloseNotEnoughPPDialog,
-	ClosePurchaseIAPDialog,
-	BuyPremiumCoins,
-	ConvertCoins,
-	CloseMsgBox,
-	CloseConvert,
-	OpenPurchaseIAP,
-	OpenConvertCoins
 }
 
 public enum ChallengeViewState{

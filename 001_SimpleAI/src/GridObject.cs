@@ -6,6 +6,9 @@ using GridSystemSpace;
 /// in 90 degree steps around localPivotPoint.
 /// </summary>
 public class GridObject : MonoBehaviour {
+	// Category keys of grid objects added by code (StaffManager)
+	public enum Type { Staff }
+	
 	public bool isPermeable; // grids cannot be share by permeable grid objects
 	
 	// Editor-assigned values

@@ -352,7 +352,7 @@ public class LongTermChallengeViewController : MonoBehaviour {
 		}
 		// Status is checked after the grant, so the coins just added count toward affording the
 		// fee.
-		if(ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Long) == ChallengeSystemController.ChallengeStartStatus.Ok)
+		if(ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Long) == ChallengeSystemController.ChallengeStartStatus.Ready)
 		{
 			// Closes the page before starting the session, which also cancels the countdown
 			// repeat.

@@ -123,10 +123,10 @@ public class PhotoTakingAndUploadSystem : MonoBehaviour {
 		Dictionary<string,object> postParams = new Dictionary<string, object>();
 		postParams["message"] = Language.Get("FB_DINER_CITY_POST_3", "Social");
 		
-		if(CurrentPlatformSetting.currentPlatform == Platform.amazo){
+		if(CurrentPlatformSetting.currentPlatform == Platform.Amazon){
 			postParams["link"] = "http://www.amazon.com/gp/mas/dl/android?p=" + CurrentPlatformSetting.bundleID;
 			postParams["access_token"] = Prime31.FacebookAndroid.getAccessToken();
-		}else if(CurrentPlatformSetting.currentPlatform == Platform.android){
+		}else if(CurrentPlatformSetting.currentPlatform == Platform.Android){
 			postParams["link"] = "https://play.google.com/store/apps/details?id=" + CurrentPlatformSetting.bundleID;
 			postParams["access_token"] = Prime31.FacebookAndroid.getAccessToken();
 		}else{

@@ -325,7 +325,7 @@ public class RemindSystem : MonoBehaviour
 				
 				// The challenge page opens only while in the scene state, and otherwise the tap is
 				// ignored.
-				if(GameController.State != GameState.InScene)
+				if(GameController.State != GameState.InProgress)
 					return;
 				
 				GameView.OpenShortChallengePage();

@@ -150,7 +150,7 @@ public class ShortTermChallengeViewController : MonoBehaviour
 	{	
 		// NotEnoughCoin still counts as having energy. The play button stays lit, and pressing it
 		// reports the coin shortfall instead of starting.
-		bool isPlayerHaveEnergy = ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Short) == ChallengeSystemController.ChallengeStartStatus.CanStart || ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Short) == ChallengeSystemController.ChallengeStartStatus.NotEnoughCoin;
+		bool isPlayerHaveEnergy = ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Short) == ChallengeSystemController.ChallengeStartStatus.Ready || ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Short) == ChallengeSystemController.ChallengeStartStatus.NotEnoughCoin;
 		
 		bool isPlayerNoEnergy = ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Short) == ChallengeSystemController.ChallengeStartStatus.NoEnergy;
 		
@@ -200,7 +200,7 @@ public class ShortTermChallengeViewController : MonoBehaviour
 			}
 			else
 			{
-				if(ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Short) == ChallengeSystemController.ChallengeStartStatus.CanStart 
+				if(ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Short) == ChallengeSystemController.ChallengeStartStatus.Ready 
 				|| ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Short) == ChallengeSystemController.ChallengeStartStatus.NotEnoughCoin)
 				{
 					// Energy came back while the page was open, so the buttons are redrawn before
@@ -273,7 +273,7 @@ public class ShortTermChallengeViewController : MonoBehaviour
 	{
 		// Starting a challenge hides the page first, then records the Short session type before
 		// the challenge starts.
-		if(ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Short) == ChallengeSystemController.ChallengeStartStatus.CanStart)
+		if(ChallengeSystemController.sharedInstance.canStartChallenge(ChallengeSystemController.ChallengeSessionType.Short) == ChallengeSystemController.ChallengeStartStatus.Ready)
 		{
 			enableChallengePage(false);
 			ChallengeSystemViewController.currentChallengeSessionType = ChallengeSystemController.ChallengeSessionType.Short;

@@ -174,7 +174,7 @@ public class StaffServiceManager : MonoBehaviour {
 							// order as distances 3 and 4.
 							if(staffCloset)
 							{
-								h.setStaffOnDuty(staffCloset);	// Tell the host table it's on use now
+								h.setStaffOnDuty(staffCloset, false);	// Tell the host table it's on use now
 								removingSt.Add(st);
 								AssignTaskTo(staffCloset, st);
 							}
@@ -235,7 +235,7 @@ public class StaffServiceManager : MonoBehaviour {
 								}
 							}
 
-							t.setStaffOnDuty(staffCloset);	// Tell the table it's on use now
+							t.setStaffOnDuty(staffCloset, false);	// Tell the table it's on use now
 							removingSt.Add(st);
 							// The task target moves from the table to the chosen counter, so the
 							// staff member fetches the product first.

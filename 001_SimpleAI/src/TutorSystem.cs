@@ -8,6 +8,14 @@ using System.IO;
 /// </summary>
 public class TutorSystem : MonoBehaviour {
 
+	// Tutor steps named by their callers: the book opens (0), a product is picked (1), the first
+	// dish reaches the counter (6); the other steps are passed as plain numbers.
+	public class TutorIndex{
+		public const int ProductBook = 0;
+		public const int ProductCounter = 1;
+		public const int IngredientCounter = 6;
+	}
+
 	public static int currentTutorStep = 0;
 
 	public static bool isProductCreatorShowingTutorial = false;

@@ -160,7 +160,7 @@ public class VIPSystem : MonoBehaviour {
 	public bool canGenerateVIP() {
 
 		return (
-			GameController.State == GameState.InGame 
+			GameController.State == GameState.InProgress 
 			&& Store.CurrentStore.availableChairs.Count > 0 
 			&& TimeManager.GetRemainingTime(VIPSave.nextVIPTime) <= 0
 			&& Time.time > _additionalTimeToGenVIPFromStart
@@ -296,7 +296,7 @@ public class VIPSystem : MonoBehaviour {
 			// VIP; this must run before removeVIP removes it.
 			VIPData vip = VIPSystem.CurrentVIPDatasInEffect[0];
 			if(VIPSystem.DidVIPEverAppear(vip.assetPath) && VIPSystem.VIPSave.numAppearances[vip.assetPath] == 1) {
-				if(GameController.State == GameState.InGame) {
+				if(GameController.State == GameState.InProgress) {
 					GameController.EnableCamInteraction(true);
 				}
 				FreeCamController.SaveAfterEdit = true;

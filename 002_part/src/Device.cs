@@ -6,7 +6,15 @@ public enum Platform
 	IPad =1,
 	Android = 2,
 	Universal = 3,
-	Kindle = 4
+	Kindle = 4,
+	iOS = 5,
+	AppStore = 6,
+	Amazon = 7,
+	Android_Amazon = 8,
+	KindleFire = 9,
+	BlackBerry = 10,
+	NORDAMAZON = 11,
+	NORDGOOGLE = 12
 }
 
 public enum UIInterfaceOrientation
