@@ -299,3 +299,245 @@ public enum ChallengeNewsBtnType{
 public enum ChallengeTutorBtnType{
 	NextPage
 }
+
+public enum LevelUpDialogBtnType{
+	Ok
+}
+
+public enum LongTermChallengeBtnType{
+	EnterChallenge,
+	CloseLongTermPage,
+	CloseAvaliableDialog,
+	PurchaseCoins,
+	PurchasePP
+}
+
+public enum MainMenuBtnType{
+	Options,
+	Notification,
+	Facebook,
+	Support,
+	VIP,
+	RenameCafe
+}
+
+public enum MarketSellingItemBtnType{
+	Yes,
+	No
+}
+
+public enum NewsBtnType{
+	NextPage,
+	PrevPage,
+	GoTarget
+}
+
+public enum NewsType{
+	ProductNews,
+	StaffNews,
+	StoreNews,
+	QuestNews,
+	URLNews
+}
+
+public enum NotificationBtnType{
+	Food,
+	Staff
+}
+
+public enum OptionsBtnType{
+	BGM,
+	SFX,
+	HighResolution
+}
+
+public enum ProductBookBtnType{
+	Close,
+	Back,
+	NextPage,
+	PreviousPage,
+	AddCoins,
+	AddPoints
+}
+
+/// <summary>
+/// In cycle order (see ProductLifeCycle.updateStateFromCycleIndex); Voided is a negative index.
+/// </summary>
+public enum ProductLifeCycleState{
+	InProgress,
+	Waiting,
+	WaitCompleted,
+	Prepared,
+	Served,
+	Voided
+}
+
+public enum PurchaseBtnType{
+	Product0,
+	Product1,
+	Product2,
+	Product3,
+	Product4,
+	Product5,
+	Offer1,
+	Offer2,
+	Tapjoy
+}
+
+public enum QuestBtnType{
+	CloseQuestDialog,
+	CloseQuestCompleteDialog,
+	RefreshQuest
+}
+
+public enum RandomNewsType{
+	Food,
+	Shop,
+	VIP
+}
+
+public enum RemindIconType{
+	VIP,
+	InteractiveEvent,
+	ShortChallenge,
+	OpenAidan
+}
+
+public enum RewardType{
+	Reward,
+	Online,
+	Offline
+}
+
+public enum ServiceType{
+	Reception,
+	ProductServing
+}
+
+public enum SharedBuyCoinsBtnType{
+	BuyPremiumCoins,
+	ConvertCoins
+}
+
+public enum ShopInfoBtnType{
+	CloseInfoPage,
+	RewardPage,
+	CloseRewardPage,
+	NextRewardPage,
+	PreviousRewardPage,
+	VIPPage,
+	CloseVIPPage
+}
+
+public enum ShopOwnerType{
+	Player,
+	Neighbour,
+	NPC
+}
+
+public enum StaffAbilityType{
+	Speed,
+	RotationTime,
+	ProductPreparationTime,
+	TipsChance,
+	TipsQuantityRatio,
+	MakeCustomerHappyChance,
+	MakeCustomerHappyPower
+}
+
+public enum StaffBookBtnType{
+	Close,
+	NextPage,
+	PrevPage,
+	upgrade
+}
+
+public enum StaffCheckType{
+	HostTable,
+	ProductCounter,
+	Table
+}
+
+/// <summary>
+/// Saved by name in StaffSaveData.
+/// </summary>
+public enum StaffDutyState{
+	Resting,
+	Sleeping,
+	Working,
+	WaitWakeUp,
+	FullPowerAndOffDuty
+}
+
+public enum StaffSelectionBtnType{
+}
+
+public enum StaffState{
+	Init,
+	Idle,
+	GoToHostTable,
+	DoingReception,
+	GoToProductCounter,
+	ProductPreparation,
+	GoToCustomerTable,
+	StayAtCustomerTable,
+	Sleeping
+}
+
+public enum TakePhotoModeBtnType{
+	TakePhoto,
+	SavePhoto,
+	PostFaceBook,
+	CloseDialog,
+	Close
+}
+
+public enum TutorBtnType{
+	ToTarget,
+	CloseDialog
+}
+
+/// <summary>
+/// Tutor step numbers cast to int for TutorSystem: 10 is the interactive event step.
+/// </summary>
+public enum TutorStepData{
+	openFunctionForce = 10
+}
+
+public enum TweeningType{
+	Hide,
+	MoveFrom,
+	Scale
+}
+
+public enum VIPDialogBtnType{
+	NextPage,
+	PreviousPage,
+	InfoPageClose,
+	SelectionPageClose
+}
+
+public enum StoreState{
+	Closed,
+	Running
+}
+
+/// <summary>
+/// TweenController compares only the first five; the other names callers pass are the same values.
+/// </summary>
+public enum TweenType{
+	ActiveDisplay,
+	DeactiveDisplay,
+	MoveHide,
+	ScaleDisplay,
+	ScaleHide,
+	MoveDisplay = ActiveDisplay,
+	MoveFrom = ActiveDisplay,
+	DisplayTrue = ActiveDisplay,
+	Show = ActiveDisplay,
+	DisplayFalse = DeactiveDisplay,
+	Hide = DeactiveDisplay,
+	MoveTo = MoveHide,
+	ScaleFrom = ScaleDisplay,
+	ScaleTo = ScaleHide
+}
