@@ -64,6 +64,14 @@ public enum FurnishState{
 	DraggingObject,
 	ReleasedObject
 }
+/// <summary>
+/// Maps each book button to its action in clickedInventoryBtn.
+/// </summary>
+public enum InventoryBtnType{
+	Close,
+	NextPage,
+	PreviousPage
+}
 
 
 public enum GiftType{
