@@ -41,6 +41,6 @@ public class GenDefaultQuestFile : MonoBehaviour
 			File.Create(defaultResDataPath).Close();
 		}
 		
-		XMLSerializer.SerializeObject(defaultQuestDictionary, defaultResDataPath, false);
+		XMLSerializer_Backup.SerializeObject(defaultQuestDictionary, defaultResDataPath, false);
 	}
 }

@@ -36,6 +36,6 @@ public class GenDefaultQuestInfoFile : MonoBehaviour
 			File.Create(defaultResDataPath).Close();
 		}
 		
-		XMLSerializer.SerializeObject(DefaultQuestInfoDictionary, defaultResDataPath, false);
+		XMLSerializer_Backup.SerializeObject(DefaultQuestInfoDictionary, defaultResDataPath, false);
 	}
 }

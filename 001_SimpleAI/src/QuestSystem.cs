@@ -74,7 +74,7 @@ public class QuestSystem : MonoBehaviour
 
 		// Bundled quest definitions are always reloaded, so definitions come from the build and
 		// only progress comes from the save.
-		QuestInfos = XMLSerializer.DeserializeObject2<SerializableDictionary<string, QuestInfo>>(((TextAsset)(UnityEngine.Resources.Load(_Instance.defaultResDataPath))).text);
+		QuestInfos = XMLSerializer_Backup.DeserializeObject2<SerializableDictionary<string, QuestInfo>>(((TextAsset)(UnityEngine.Resources.Load(_Instance.defaultResDataPath))).text);
 
 		SerializableDictionary<string, Quest> questsToLoad = new SerializableDictionary<string, Quest>();
 		foreach (KeyValuePair<string, QuestInfo> questInfo in QuestInfos)
