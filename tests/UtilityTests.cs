@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -71,5 +73,33 @@ public class UtilityTests : GameTest
 
 		// Text without spaces is cut at the line length.
 		Assert.Equal("abcde\nfghij\nk", LocalizedTextUtils.WordWrap("abcdefghijk", 5));
+	}
+
+	[Fact]
+	public void Reminder_ReachesAndroidStatusBar()
+	{
+		Application.platform = RuntimePlatform.Android;
+		// UtilsAndroid finds its plug-in once per process; an earlier test may have touched it
+		// off Android.
+		FieldInfo plugin = typeof(UtilsAndroid).GetField("_plugin", BindingFlags.NonPublic | BindingFlags.Static);
+		if (plugin.GetValue(null) == null)
+		{
+			plugin.SetValue(null, new AndroidJavaClass("com.dratero.UtilsAndroid").CallStatic<AndroidJavaObject>("instance"));
+		}
+		TextWriter stdout = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			NotificationController.ScheduleLocalNotification(125, "Cafe", "Dish ready: Pie", "OK", "ProductNotification");
+			NotificationController.CancelAllLocalNotifications();
+		}
+		finally
+		{
+			Console.SetOut(stdout);
+		}
+
+		Assert.Contains("showStatusBarNotification(Cafe, Dish ready: Pie, 125, ProductNotification)", log.ToString());
+		Assert.Contains("stopAllStatusBarNotifications()", log.ToString());
 	}
 }
