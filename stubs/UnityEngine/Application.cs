@@ -124,7 +124,8 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static bool isWebPlayer { get { return false; } }
 
-		public static string loadedLevelName { get; private set; } = "";
+		/// <summary>The player starts in the first level of the build list.</summary>
+		public static string loadedLevelName { get; private set; } = levels[0];
 		public static int loadedLevel { get; private set; }
 
 		internal static void ResetState()
@@ -134,7 +135,7 @@ namespace UnityEngine
 			systemLanguage = SystemLanguage.English;
 			sceneBuilder = null;
 			_pendingLevel = null;
-			loadedLevelName = "";
+			loadedLevelName = levels[0];
 			loadedLevel = 0;
 		}
 
