@@ -42,6 +42,10 @@ public enum GameDialogPanelType{
 
 
 
+/// <summary>
+/// The order matters: values cast to and from int index inventoryCategoryPage, and ToString names
+/// key the category data. Table, at 0, is the home page.
+/// </summary>
 public enum InventoryPage{
 	Table,
 	Chair,
@@ -60,6 +64,9 @@ public enum FurnishState{
 	DraggingObject,
 	ReleasedObject
 }
+/// <summary>
+/// Maps each book button to its action in clickedInventoryBtn.
+/// </summary>
 public enum InventoryBtnType{
 	Close,
 	NextPage,
@@ -70,15 +77,9 @@ public enum InventoryBtnType{
 public enum GiftType{
 	Exp,
 	Coins,
-	PremiumCoins
+	PremiumCoins,
+	DirectScore
 	
-}
-
-public enum InventoryItemType{
-	Normal,
-	ExpandArea,
-	ExchangeCurrency,
-	HostTable
 }
 
 public enum InventoryDisplayMode{
@@ -236,7 +237,8 @@ public enum ChallengeTutorialType{
 	AfterSecondGameBackCafe,
 	TryToOpenKitchelinInfo,
 	FinishOpenKitchelinInfo,
-	BackToCafeAfterOpenKitchelin
+	BackToCafeAfterOpenKitchelin,
+	LevelIdx
 }
 
 public enum ChallengeCategory{
@@ -253,22 +255,6 @@ public enum CurrencyType{
 	PremiumCoin,
 
 	Length
-}
-
-public enum ChallengeGameBtnType{
-	BuyConsumableItem,
-	StartVs,
-	ResultFinish,
-	StaffPageNext,
-	CloseNotEnoughCoinsDialog,
-	CloseNotEnoughPPDialog,
-	ClosePurchaseIAPDialog,
-	BuyPremiumCoins,
-	ConvertCoins,
-	CloseMsgBox,
-	CloseConvert,
-	OpenPurchaseIAP,
-	OpenConvertCoins
 }
 
 public enum ChallengeViewState{
@@ -320,4 +306,246 @@ public enum ChallengeNewsBtnType{
 /// </summary>
 public enum ChallengeTutorBtnType{
 	NextPage
+}
+
+public enum LevelUpDialogBtnType{
+	Ok
+}
+
+public enum LongTermChallengeBtnType{
+	EnterChallenge,
+	CloseLongTermPage,
+	CloseAvaliableDialog,
+	PurchaseCoins,
+	PurchasePP
+}
+
+public enum MainMenuBtnType{
+	Options,
+	Notification,
+	Facebook,
+	Support,
+	VIP,
+	RenameCafe
+}
+
+public enum MarketSellingItemBtnType{
+	Yes,
+	No
+}
+
+public enum NewsBtnType{
+	NextPage,
+	PrevPage,
+	GoTarget
+}
+
+public enum NewsType{
+	ProductNews,
+	StaffNews,
+	StoreNews,
+	QuestNews,
+	URLNews
+}
+
+public enum NotificationBtnType{
+	Food,
+	Staff
+}
+
+public enum OptionsBtnType{
+	BGM,
+	SFX,
+	HighResolution
+}
+
+public enum ProductBookBtnType{
+	Close,
+	Back,
+	NextPage,
+	PreviousPage,
+	AddCoins,
+	AddPoints
+}
+
+/// <summary>
+/// In cycle order (see ProductLifeCycle.updateStateFromCycleIndex); Voided is a negative index.
+/// </summary>
+public enum ProductLifeCycleState{
+	InProgress,
+	Waiting,
+	WaitCompleted,
+	Prepared,
+	Served,
+	Voided
+}
+
+public enum PurchaseBtnType{
+	Product0,
+	Product1,
+	Product2,
+	Product3,
+	Product4,
+	Product5,
+	Offer1,
+	Offer2,
+	Tapjoy
+}
+
+public enum QuestBtnType{
+	CloseQuestDialog,
+	CloseQuestCompleteDialog,
+	RefreshQuest
+}
+
+public enum RandomNewsType{
+	Food,
+	Shop,
+	VIP
+}
+
+public enum RemindIconType{
+	VIP,
+	InteractiveEvent,
+	ShortChallenge,
+	OpenAidan
+}
+
+public enum RewardType{
+	Reward,
+	Online,
+	Offline
+}
+
+public enum ServiceType{
+	Reception,
+	ProductServing
+}
+
+public enum SharedBuyCoinsBtnType{
+	BuyPremiumCoins,
+	ConvertCoins
+}
+
+public enum ShopInfoBtnType{
+	CloseInfoPage,
+	RewardPage,
+	CloseRewardPage,
+	NextRewardPage,
+	PreviousRewardPage,
+	VIPPage,
+	CloseVIPPage
+}
+
+public enum ShopOwnerType{
+	Player,
+	Neighbour,
+	NPC
+}
+
+public enum StaffAbilityType{
+	Speed,
+	RotationTime,
+	ProductPreparationTime,
+	TipsChance,
+	TipsQuantityRatio,
+	MakeCustomerHappyChance,
+	MakeCustomerHappyPower
+}
+
+public enum StaffBookBtnType{
+	Close,
+	NextPage,
+	PrevPage,
+	upgrade
+}
+
+public enum StaffCheckType{
+	HostTable,
+	ProductCounter,
+	Table
+}
+
+/// <summary>
+/// Saved by name in StaffSaveData.
+/// </summary>
+public enum StaffDutyState{
+	Resting,
+	Sleeping,
+	Working,
+	WaitWakeUp,
+	FullPowerAndOffDuty
+}
+
+public enum StaffSelectionBtnType{
+}
+
+public enum StaffState{
+	Init,
+	Idle,
+	GoToHostTable,
+	DoingReception,
+	GoToProductCounter,
+	ProductPreparation,
+	GoToCustomerTable,
+	StayAtCustomerTable,
+	Sleeping
+}
+
+public enum TakePhotoModeBtnType{
+	TakePhoto,
+	SavePhoto,
+	PostFaceBook,
+	CloseDialog,
+	Close
+}
+
+public enum TutorBtnType{
+	ToTarget,
+	CloseDialog
+}
+
+/// <summary>
+/// Tutor step numbers cast to int for TutorSystem: 10 is the interactive event step.
+/// </summary>
+public enum TutorStepData{
+	openFunctionForce = 10
+}
+
+public enum TweeningType{
+	Hide,
+	MoveFrom,
+	Scale
+}
+
+public enum VIPDialogBtnType{
+	NextPage,
+	PreviousPage,
+	InfoPageClose,
+	SelectionPageClose
+}
+
+public enum StoreState{
+	Closed,
+	Running
+}
+
+/// <summary>
+/// TweenController compares only the first five; the other names callers pass are the same values.
+/// </summary>
+public enum TweenType{
+	ActiveDisplay,
+	DeactiveDisplay,
+	MoveHide,
+	ScaleDisplay,
+	ScaleHide,
+	MoveDisplay = ActiveDisplay,
+	MoveFrom = ActiveDisplay,
+	DisplayTrue = ActiveDisplay,
+	Show = ActiveDisplay,
+	DisplayFalse = DeactiveDisplay,
+	Hide = DeactiveDisplay,
+	MoveTo = MoveHide,
+	ScaleFrom = ScaleDisplay,
+	ScaleTo = ScaleHide
 }
