@@ -2,8 +2,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The jobs that rest on the plug-in replacements: the title screen's fade (iTween completion
-/// message) and the language switch at start (Language string tables).
+/// The jobs that rest on the plug-in replacements: the title screen's fade and the panel tweens
+/// (iTween completion messages), and the language switch at start (Language string tables).
 /// </summary>
 public class PluginTests : GameTest
 {
@@ -31,6 +31,40 @@ public class PluginTests : GameTest
 		Assert.True(PlayerLoop.RunUntil(() => !go.active, 100));
 		Assert.Equal(0f, go.renderer.material.color.a);
 		Assert.Equal(0.5f, go.renderer.material.color.r);
+	}
+
+	[Fact]
+	public void TweenController_PanelSlidesInAndOut_HiddenOnlyWhenTheMoveCompletes()
+	{
+		TweenElement te = new TweenElement();
+		te.mainObject = new GameObject("panel");
+		te.mainObject.SetActiveRecursively(false);
+		te.displayPosition = new Vector3(0, 0, 0);
+		te.hidePosition = new Vector3(0, 10, 0);
+		te.mainObject.transform.localPosition = te.hidePosition;
+		te.transitionTime = 0.5f;
+		te.backgroundBlocker = new GameObject("blocker");
+		te.backgroundBlocker.AddComponent<BoxCollider>();
+		te.backgroundBlocker.AddComponent<Renderer>();
+		te.backgroundBlocker.renderer.material.color = new Color(0, 0, 0, 0);
+
+		TweenController.TweenMovement(te, TweenType.ActiveDisplay);
+		Assert.True(te.mainObject.active);
+		PlayerLoop.RunFrames(40);
+		Assert.Equal(0f, te.mainObject.transform.localPosition.y);
+		Assert.Equal(0.65f, te.backgroundBlocker.renderer.material.color.a, 3);
+
+		TweenController.TweenMovement(te, TweenType.MoveHide);
+		PlayerLoop.RunFrames(10);
+		Assert.True(te.mainObject.active);
+		Assert.InRange(te.mainObject.transform.localPosition.y, 0.1f, 9.9f);
+
+		Assert.True(PlayerLoop.RunUntil(() => !te.mainObject.active, 100));
+		Assert.Equal(10f, te.mainObject.transform.localPosition.y);
+		Assert.Equal(0f, te.backgroundBlocker.renderer.material.color.a, 3);
+		// Each callback object destroys itself on its completion message.
+		PlayerLoop.RunFrame();
+		Assert.Empty(Object.FindObjectsOfType(typeof(TweenController)));
 	}
 
 	[Fact]
