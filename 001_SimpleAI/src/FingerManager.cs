@@ -54,7 +54,8 @@ public class FingerManager : MonoBehaviour
 	public bool beginTouch(Touch touch)
 	{
 		RaycastHit rch;
-		if(!Physics.Raycast(cam.ScreenPointToRay(touch.position), out rch, Mathf.Infinity, layers.value))
+		Ray ray = cam.ScreenPointToRay(touch.position);
+		if(!Physics.Raycast(ray, out rch, Mathf.Infinity, layers.value))
 		{
 			return false;
 		}
@@ -63,7 +64,7 @@ public class FingerManager : MonoBehaviour
 		ft.position = touch.position;
 		ft.hitPt = rch.point;
 		ft.hitObject = rch.collider.gameObject;
-		ft.hitDistance = rch.distance;
+		ft.hitDistance = Vector3.Distance(ray.origin, rch.point);
 		_fingerTouches[touch.fingerId] = ft;
 		send(ft, "FingerBegin");
 		return true;
@@ -111,7 +112,7 @@ public class FingerManager : MonoBehaviour
 			ft.hitPt = rch.point;
 			return true;
 		}
-		ft.hitPt = ray.GetPoint(ft.hitDistance);
+		ft.hitPt = ray.origin + ray.direction * ft.hitDistance;
 		return false;
 	}
 	

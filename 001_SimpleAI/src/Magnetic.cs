@@ -30,7 +30,10 @@ public class Magnetic : MonoBehaviour
 		}
 		foreach(Collider c in Physics.OverlapSphere(transform.position, range, layers.value))
 		{
-			c.transform.position = Vector3.MoveTowards(c.transform.position, transform.position, pullSpeed * Time.deltaTime);
+			// Moves at most step towards the magnet, without passing it.
+			float step = pullSpeed * Time.deltaTime;
+			float dist = Vector3.Distance(c.transform.position, transform.position);
+			c.transform.position = Vector3.Lerp(c.transform.position, transform.position, dist > step ? step / dist : 1f);
 		}
 	}
 }

@@ -63,7 +63,7 @@ public class TouchLocalMovement : MonoBehaviour
 		{
 			return false;
 		}
-		float rad = yaw * Mathf.Deg2Rad;
+		float rad = yaw * Mathf.PI / 180f;
 		Vector3 right = new Vector3(Mathf.Cos(rad), 0f, -Mathf.Sin(rad));
 		Vector3 forward = new Vector3(Mathf.Sin(rad), 0f, Mathf.Cos(rad));
 		_targetPosition -= (right * screenDelta.x + forward * screenDelta.y) * panSpeed;

@@ -50,9 +50,12 @@ public class TouchOrbit : MonoBehaviour
 	/// </summary>
 	public void updateAttributes()
 	{
-		Quaternion rotation = Quaternion.Euler(y, x, 0f);
-		transform.rotation = rotation;
-		transform.position = rotation * new Vector3(0f, 0f, -distance) + cameraPanAgent.transform.position;
+		// Back from the target by distance along the view turned by pitch y, then yaw x.
+		float radX = x * Mathf.PI / 180f;
+		float radY = y * Mathf.PI / 180f;
+		Vector3 offset = new Vector3(-Mathf.Cos(radY) * Mathf.Sin(radX), Mathf.Sin(radY), -Mathf.Cos(radY) * Mathf.Cos(radX));
+		transform.eulerAngles = new Vector3(y, x, 0f);
+		transform.position = cameraPanAgent.transform.position + offset * distance;
 	}
 	
 	public void setDistance(float d)

@@ -26,18 +26,20 @@ public class TouchOrbitControl : MonoBehaviour
 		}
 		
 		// The fingers' mean movement this frame.
-		Vector2 delta = Vector2.zero;
+		float dx = 0f, dy = 0f;
 		foreach(Touch touch in Input.touches)
 		{
 			if(touch.phase == TouchPhase.Moved)
 			{
-				delta += touch.deltaPosition / count;
+				dx += touch.deltaPosition.x / count;
+				dy += touch.deltaPosition.y / count;
 			}
 		}
-		if(delta == Vector2.zero)
+		if(dx == 0f && dy == 0f)
 		{
 			return;
 		}
+		Vector2 delta = new Vector2(dx, dy);
 		
 		if(modeWithTouchCount[count - 1] == ManiputeMode.ORBIT)
 		{
