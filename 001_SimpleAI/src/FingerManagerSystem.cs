@@ -13,6 +13,13 @@ public static class FingerManagerSystem
 	
 	public static void register(FingerManager fm)
 	{
+		// Managers of an unloaded scene may be gone without unregistering. When none is left the
+		// frame count may have started over, so the next frame must be processed.
+		_managers.RemoveAll(m => m == null);
+		if(_managers.Count == 0)
+		{
+			_processedFrame = -1;
+		}
 		if(!_managers.Contains(fm))
 		{
 			_managers.Add(fm);
