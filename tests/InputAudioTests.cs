@@ -1,29 +1,12 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // The touch layer (FingerManager and its system), the camera controls and the AudioController,
 // driven the way the store scene drives them: touches fed through Input.touches, frames run by
 // the player loop.
-public class InputAudioTests : IDisposable
+public class InputAudioTests : GameTest
 {
-	readonly string _dataPath;
-
-	public InputAudioTests()
-	{
-		PlayerLoop.Reset();
-		_dataPath = Path.Combine(Path.GetTempPath(), "inputaudio_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(_dataPath);
-		Application.persistentDataPath = _dataPath;
-	}
-
-	public void Dispose()
-	{
-		PlayerLoop.Reset();
-		Directory.Delete(_dataPath, true);
-	}
-
 	// A camera at z = -10 looking along +z: the screen centre looks at the origin.
 	static Camera makeCamera()
 	{
