@@ -17,13 +17,11 @@ public class InputAudioTests : GameTest
 
 	static FingerManager makeFingerManager(Camera cam, int passLayer, int layers)
 	{
-		GameObject go = new GameObject("fingerManager");
-		go.SetActive(false);
-		FingerManager fm = go.AddComponent<FingerManager>();
+		FingerManager fm = Make<FingerManager>("fingerManager");
 		fm.cam = cam;
 		fm.passLayer = passLayer;
 		fm.layers = layers;
-		go.SetActive(true);
+		fm.gameObject.SetActive(true);
 		return fm;
 	}
 
