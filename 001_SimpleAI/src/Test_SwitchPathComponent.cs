@@ -23,7 +23,7 @@ public class Test_SwitchPathComponent : MonoBehaviour {
 		pc.OnTargetCellBlocked += onTargetCellBlocked;
 	}
 
-	private void onPathRequestSucceeded(Navigation.IPathRequestQuery request, bool succeed)
+	private void onPathRequestSucceeded(SimpleAI.Navigation.IPathRequestQuery request, bool succeed)
 	{
 	}
 

@@ -1,0 +1,27 @@
+// Replaces the navigation library's PathGridComponent (missing from the first commit): builds the
+// PathGrid in Awake from its transform (the corner of cell 0) and the fields below; the grid is also
+// its PathTerrain.
+using UnityEngine;
+using SimpleAI.Navigation;
+
+public class PathGridComponent : PathTerrainComponent
+{
+    public int m_numberOfRows = 10;
+    public int m_numberOfColumns = 10;
+    public float m_cellSize = 1.0f;
+    public bool m_debugShow;
+
+    private PathGrid m_grid;
+
+    public PathGrid PathGrid
+    {
+        get { return m_grid; }
+    }
+
+    void Awake()
+    {
+        m_grid = new PathGrid();
+        m_grid.Awake(transform.position, m_numberOfRows, m_numberOfColumns, m_cellSize, m_debugShow);
+        m_pathTerrain = m_grid;
+    }
+}
