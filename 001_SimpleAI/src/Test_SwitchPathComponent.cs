@@ -44,7 +44,7 @@ public class Test_SwitchPathComponent : MonoBehaviour {
 		// Int Random.Range excludes Count, so any index is valid, but an empty list would throw.
 		GameObject targetEnterable = enterables[Random.Range(0,enterables.Count)];
 		
-		WorldPresetData.AddForcedOpenNode(new NodePathPair("1", terrainComponent.PathGrid.GetPathNodeIndex(targetEnterable.transform.position)));
+		WorldPresetData.AddForcedOpenNode(new NodePathPair("1", (terrainComponent as PathGridComponent).PathGrid.GetPathNodeIndex(targetEnterable.transform.position)));
 		
 		// Queued four times with the same key plus once with "3", testing repeated and differing
 		// keys.

@@ -23,7 +23,9 @@ public class FootprintComponent : MonoBehaviour
     void Update()
     {
         Bounds bounds = collider.bounds;
-        if (m_markedGrid != null && bounds.min == m_markedMin && bounds.max == m_markedMax)
+        Vector3 min = bounds.center - bounds.size * 0.5f;
+        Vector3 max = bounds.center + bounds.size * 0.5f;
+        if (m_markedGrid != null && min == m_markedMin && max == m_markedMax)
         {
             return;
         }
@@ -40,10 +42,10 @@ public class FootprintComponent : MonoBehaviour
         }
         PathGrid grid = m_pathGridComponent.PathGrid;
 
-        int minCol = Mathf.Max(0, Mathf.FloorToInt((bounds.min.x - grid.Origin.x) / grid.CellSize));
-        int maxCol = Mathf.Min(grid.NumberOfColumns - 1, Mathf.FloorToInt((bounds.max.x - grid.Origin.x) / grid.CellSize));
-        int minRow = Mathf.Max(0, Mathf.FloorToInt((bounds.min.z - grid.Origin.z) / grid.CellSize));
-        int maxRow = Mathf.Min(grid.NumberOfRows - 1, Mathf.FloorToInt((bounds.max.z - grid.Origin.z) / grid.CellSize));
+        int minCol = Mathf.Max(0, Mathf.FloorToInt((min.x - grid.Origin.x) / grid.CellSize));
+        int maxCol = Mathf.Min(grid.NumberOfColumns - 1, Mathf.FloorToInt((max.x - grid.Origin.x) / grid.CellSize));
+        int minRow = Mathf.Max(0, Mathf.FloorToInt((min.z - grid.Origin.z) / grid.CellSize));
+        int maxRow = Mathf.Min(grid.NumberOfRows - 1, Mathf.FloorToInt((max.z - grid.Origin.z) / grid.CellSize));
         List<int> cells = new List<int>();
         for (int col = minCol; col <= maxCol; col++)
         {
@@ -57,8 +59,8 @@ public class FootprintComponent : MonoBehaviour
         }
         m_obstructedCells = cells.ToArray();
         m_markedGrid = grid;
-        m_markedMin = bounds.min;
-        m_markedMax = bounds.max;
+        m_markedMin = min;
+        m_markedMax = max;
     }
 
     void OnDisable()
