@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using UnityEngine;
+using SimpleAI.Navigation;
+using Xunit;
+
+/// <summary>
+/// Walking and reachability on a grid built by PathGridComponent: a 10 x 10 grid of unit cells
+/// centred on whole x and z from 0 to 9, obstacles with FootprintComponent, and the path manager
+/// the game finds as "PathManager_quick".
+/// </summary>
+public class NavigationTests : GameTest
+{
+	public NavigationTests()
+	{
+		WorldPresetData.Reset();
+		PathGridComponent grid = Make<PathGridComponent>("PathGrid");
+		grid.transform.position = new Vector3(-0.5f, 0f, -0.5f);
+		grid.gameObject.SetActive(true);
+		new GameObject("PathManager_quick").AddComponent<PathManagerComponent>();
+	}
+
+	public override void Dispose()
+	{
+		WorldPresetData.Reset();
+		base.Dispose();
+	}
+
+	// An obstacle over the cells (x0, z0) to (x1, z1), its collider 0.1 short of the cell edges.
+	private static GameObject obstacle(int x0, int z0, int x1, int z1)
+	{
+		GameObject go = new GameObject("Obstacle");
+		go.transform.position = new Vector3((x0 + x1) * 0.5f, 0.5f, (z0 + z1) * 0.5f);
+		go.AddComponent<BoxCollider>().size = new Vector3(x1 - x0 + 0.9f, 1f, z1 - z0 + 0.9f);
+		go.AddComponent<FootprintComponent>();
+		return go;
+	}
+
+	private static GameObject node(float x, float z)
+	{
+		GameObject go = new GameObject("Node");
+		go.transform.position = new Vector3(x, 0f, z);
+		return go;
+	}
+
+	// The CheckPathHelper prefab that PathChecker and StaffPathChecker instantiate.
+	private static CheckPathHelper checkPathHelperPrefab()
+	{
+		GameObject go = new GameObject("CheckPathHelper");
+		Resources.Register("CheckPathHelper", go);
+		NavigationAgentComponent nav = go.AddComponent<NavigationAgentComponent>();
+		Interaction_RequestOnce once = go.AddComponent<Interaction_RequestOnce>();
+		// serialized arrays are empty, never null
+		once.m_patrolNodes = new GameObject[0];
+		once.m_plannerIDs = new string[0];
+		CheckPathHelper helper = go.AddComponent<CheckPathHelper>();
+		helper.navigationAgent = nav;
+		helper.pathAgent = nav;
+		helper.patrolAgent = once;
+		return helper;
+	}
+
+	[Fact]
+	public void PatrolAgentWalksAroundAWallToItsNodeAndArrives()
+	{
+		obstacle(3, 0, 3, 7);
+		GameObject target = node(6f, 1f);
+		GameObject agent = new GameObject("Customer");
+		agent.transform.position = new Vector3(1f, 0f, 1f);
+		agent.AddComponent<NavigationAgentComponent>();
+		SimpleWalkAgentComponent walker = agent.AddComponent<SimpleWalkAgentComponent>();
+		walker.m_maxSpeed = 4f;
+		Interaction_Patrol patrol = agent.AddComponent<Interaction_Patrol>();
+
+		SimpleWalkAgentComponent arrived = null;
+		SimpleWalkAgentComponent.SimpleWalkAgentDelegate onArrived = delegate(SimpleWalkAgentComponent swac) { arrived = swac; };
+		SimpleWalkAgentComponent.OnNodeArrived += onArrived;
+		try
+		{
+			patrol.setNode(target);
+			bool throughWall = false;
+			Assert.True(PlayerLoop.RunUntil(delegate
+			{
+				Vector3 p = agent.transform.position;
+				throughWall |= p.x > 2.55f && p.x < 3.45f && p.z < 7.45f;
+				return arrived != null;
+			}, 1000));
+			Assert.Same(walker, arrived);
+			Assert.False(throughWall);
+			Assert.True(Vector3.Distance(agent.transform.position, target.transform.position) <= walker.m_arrivalDistance);
+		}
+		finally
+		{
+			SimpleWalkAgentComponent.OnNodeArrived -= onArrived;
+		}
+	}
+
+	[Fact]
+	public void CheckPathHelperReportsWalledOffAndSolidTargetsUnreachable()
+	{
+		// a ring of obstacles round cell (6, 6)
+		obstacle(5, 5, 7, 5);
+		obstacle(5, 7, 7, 7);
+		obstacle(5, 6, 5, 6);
+		obstacle(7, 6, 7, 6);
+		GameObject inside = node(6f, 6f), onWall = node(6f, 5f), free = node(1f, 8f);
+		PlayerLoop.RunFrame();
+
+		CheckPathHelper helper = Object.Instantiate(checkPathHelperPrefab(), new Vector3(1f, 0f, 1f), Quaternion.identity) as CheckPathHelper;
+		List<KeyValuePair<Vector3, bool>> results = new List<KeyValuePair<Vector3, bool>>();
+		List<Vector3> blocked = new List<Vector3>();
+		helper.OnPathRequestComplete += delegate(IPathRequestQuery request, bool succeed) { results.Add(new KeyValuePair<Vector3, bool>(request.GetGoalPos(), succeed)); };
+		helper.OnTargetCellBlocked += delegate(Vector3 pos) { blocked.Add(pos); };
+		helper.checkIsPathClearTo(new GameObject[] { inside, onWall, free });
+		PlayerLoop.RunUntil(delegate { return results.Count == 3; }, 50);
+
+		Assert.Equal(new[] {
+			// the enclosed cell: no path
+			new KeyValuePair<Vector3, bool>(inside.transform.position, false),
+			// the solid cell's goal moved to the nearest open cell, which is reachable
+			new KeyValuePair<Vector3, bool>(new Vector3(6f, 0f, 4f), true),
+			new KeyValuePair<Vector3, bool>(free.transform.position, true) }, results);
+		Assert.Equal(new[] { onWall.transform.position }, blocked);
+	}
+
+	[Fact]
+	public void StaffReachesATablesSolidCellOnlyThroughItsForcedOpenNode()
+	{
+		GameObject table = obstacle(6, 6, 6, 6);
+		PlayerLoop.RunFrame();
+		PathGridComponent grid = Object.FindObjectOfType(typeof(PathGridComponent)) as PathGridComponent;
+		CheckPathHelper helper = Object.Instantiate(checkPathHelperPrefab(), Vector3.zero, Quaternion.identity) as CheckPathHelper;
+		List<KeyValuePair<Vector3, bool>> results = new List<KeyValuePair<Vector3, bool>>();
+		List<Vector3> blocked = new List<Vector3>();
+		helper.OnPathRequestComplete += delegate(IPathRequestQuery request, bool succeed) { results.Add(new KeyValuePair<Vector3, bool>(request.GetGoalPos(), succeed)); };
+		helper.OnTargetCellBlocked += delegate(Vector3 pos) { blocked.Add(pos); };
+
+		// as StaffPathChecker.runNextPathCheck does for staff "7"
+		WorldPresetData.AddForcedOpenNode(new NodePathPair("7", grid.PathGrid.GetPathNodeIndex(table.transform.position)));
+		helper.transform.position = new Vector3(1f, 0f, 1f);
+		helper.addPathToCheck(table, "7");
+		PlayerLoop.RunUntil(delegate { return results.Count == 1; }, 50);
+		Assert.Equal(new KeyValuePair<Vector3, bool>(table.transform.position, true), results[0]);
+		Assert.Empty(blocked);
+
+		// staff "8" has no forced-open node there
+		helper.addPathToCheck(table, "8");
+		PlayerLoop.RunUntil(delegate { return results.Count == 2; }, 50);
+		Assert.Equal(new[] { table.transform.position }, blocked);
+		Assert.NotEqual(table.transform.position, results[1].Key);
+	}
+}
