@@ -94,32 +94,45 @@ public class NavigationTests : GameTest
 		}
 	}
 
+	// Something with entrance points, as a table or counter is.
+	private class Facility : MonoBehaviour, Enterable
+	{
+		public List<EntrancePoint> points = new List<EntrancePoint>();
+		public List<EntrancePoint> getEntrancePoints() { return points; }
+		public List<EntrancePoint> getAvailableEntrancePoints() { return points; }
+	}
+
 	[Fact]
-	public void CheckPathHelperReportsWalledOffAndSolidTargetsUnreachable()
+	public void PathCheckerReportsWalledOffAndSolidEntrancesUnreachable()
 	{
 		// a ring of obstacles round cell (6, 6)
 		obstacle(5, 5, 7, 5);
 		obstacle(5, 7, 7, 7);
 		obstacle(5, 6, 5, 6);
 		obstacle(7, 6, 7, 6);
-		GameObject inside = node(6f, 6f), onWall = node(6f, 5f), free = node(1f, 8f);
+		Facility facility = new GameObject("Facility").AddComponent<Facility>();
+		EntrancePoint inside = node(6f, 6f).AddComponent<EntrancePoint>();
+		EntrancePoint onWall = node(6f, 5f).AddComponent<EntrancePoint>();
+		EntrancePoint free = node(1f, 8f).AddComponent<EntrancePoint>();
+		facility.points.AddRange(new[] { inside, onWall, free });
 		PlayerLoop.RunFrame();
 
-		CheckPathHelper helper = Object.Instantiate(checkPathHelperPrefab(), new Vector3(1f, 0f, 1f), Quaternion.identity) as CheckPathHelper;
-		List<KeyValuePair<Vector3, bool>> results = new List<KeyValuePair<Vector3, bool>>();
-		List<Vector3> blocked = new List<Vector3>();
-		helper.OnPathRequestComplete += delegate(IPathRequestQuery request, bool succeed) { results.Add(new KeyValuePair<Vector3, bool>(request.GetGoalPos(), succeed)); };
-		helper.OnTargetCellBlocked += delegate(Vector3 pos) { blocked.Add(pos); };
-		helper.checkIsPathClearTo(new GameObject[] { inside, onWall, free });
-		PlayerLoop.RunUntil(delegate { return results.Count == 3; }, 50);
+		PathChecker checker = new GameObject("PathChecker").AddComponent<PathChecker>();
+		checker.transform.position = new Vector3(1f, 0f, 1f);
+		checker.p_checkPathHelp = checkPathHelperPrefab();
+		checker.init(9f, 9f);
+		bool? checkedAll = null;
+		checker.onPathsChecked += delegate(bool anyPathIsChecked) { checkedAll = anyPathIsChecked; };
+		checker.checkIsPathClearTo(new List<Enterable> { facility });
+		Assert.True(PlayerLoop.RunUntil(delegate { return checkedAll != null; }, 50));
 
-		Assert.Equal(new[] {
-			// the enclosed cell: no path
-			new KeyValuePair<Vector3, bool>(inside.transform.position, false),
-			// the solid cell's goal moved to the nearest open cell, which is reachable
-			new KeyValuePair<Vector3, bool>(new Vector3(6f, 0f, 4f), true),
-			new KeyValuePair<Vector3, bool>(free.transform.position, true) }, results);
-		Assert.Equal(new[] { onWall.transform.position }, blocked);
+		Assert.True(checkedAll.Value);
+		Assert.True(inside.isBlocked);
+		Assert.True(onWall.isBlocked);
+		Assert.False(free.isBlocked);
+		// the helper is gone
+		PlayerLoop.RunFrame();
+		Assert.Null(Object.FindObjectOfType(typeof(CheckPathHelper)));
 	}
 
 	[Fact]
