@@ -188,6 +188,49 @@ public class InputAudioTests : GameTest
 	}
 
 	[Fact]
+	public void ActiveMagnetPullsCoinsInRangeOnly()
+	{
+		// RewardMagnet's magnet: coins sit on layer 9.
+		Magnetic magnetic = new GameObject("magnet").AddComponent<Magnetic>();
+		magnetic.layers = 1 << 9;
+		GameObject near = new GameObject("nearCoin");
+		near.layer = 9;
+		near.transform.position = new Vector3(3, 0, 0);
+		near.AddComponent<BoxCollider>();
+		GameObject far = new GameObject("farCoin");
+		far.layer = 9;
+		far.transform.position = new Vector3(20, 0, 0);
+		far.AddComponent<BoxCollider>();
+
+		PlayerLoop.RunFrames(10);
+		Assert.Equal(3f, near.transform.position.x);
+
+		magnetic.activate(true);
+		PlayerLoop.RunFrames(100);
+		Assert.Equal(Vector3.zero, near.transform.position);
+		Assert.Equal(20f, far.transform.position.x);
+	}
+
+	[Fact]
+	public void EmoticonShowsTheMoodsTextureAndHidesForNone()
+	{
+		// A customer's head icon, as Customer.setEmotion drives it.
+		EmoticonSwitcher switcher = new GameObject("emoticon").AddComponent<EmoticonSwitcher>();
+		switcher.r_icon = new GameObject("icon").AddComponent<Renderer>();
+		Texture happy = new Texture2D(1, 1, TextureFormat.RGB24, false), angry = new Texture2D(1, 1, TextureFormat.RGB24, false), wait = new Texture2D(1, 1, TextureFormat.RGB24, false);
+		switcher.t_emoticons = new Texture[] { null, happy, angry, wait };
+
+		switcher.setEmoticon(EmotionType.Wait);
+		Assert.Same(wait, switcher.r_icon.material.mainTexture);
+		switcher.setEmoticon(EmotionType.Angry);
+		Assert.Same(angry, switcher.r_icon.material.mainTexture);
+		Assert.True(switcher.r_icon.enabled);
+
+		switcher.setEmoticon(EmotionType.None);
+		Assert.False(switcher.r_icon.enabled);
+	}
+
+	[Fact]
 	public void MusicOffKeepsTheStoreMusicSilentUntilSwitchedBackOn()
 	{
 		// GameController.ApplyOptionChoicesToGame with canBGM false.
