@@ -1,5 +1,5 @@
 using UnityEngine;
-using Muneris;
+using static Muneris;
 
 
 internal class MunerisOfferDelegate : TakeoverListener, OfferListener {
