@@ -248,6 +248,74 @@ public class StoreTests : GameTest
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
+	[Fact]
+	public void NeighbourShopOpensFromTheFetchedSaveAndWritesNothing()
+	{
+		StoreData data = new StoreData();
+		data.parkingItemDatas.Add(Parking(Table, "2_0", 2, 3));
+		data.parkingItemDatas.Add(Parking(Chair, "1_0", 4, 2));
+		SaveStoreData(data);
+		// the neighbour's files as ServerSyncController fetches them
+		string path = CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml";
+		ServerSyncController.NeighbourSaves["storeData_versioned.xml"] = GameSerializer.DeserializeObject<VersionedSave>(path, false, true);
+		ServerSyncController.NeighbourSaves["playerData_versioned.xml"] = null;
+		ServerSyncController.NeighbourSaves["StaffSaveDatas_versioned.xml"] = null;
+		File.Delete(path);
+		GameData.Init(ShopOwnerType.Neighbour);
+		BuildScene();
+
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Assert.Single(store.hostTables);
+		Assert.Equal(1, Store.GetNumParkingItems(Chair, "1_0"));
+		Store.SaveCurrentStoreData(true, true, true);
+		Assert.False(File.Exists(path));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void UnreadableStoreSaveOpensAnEmptyShopAndAsksForTheOnlineCopy()
+	{
+		File.WriteAllText(CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", "not a save");
+		BuildScene();
+
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Assert.True(GameData.IsCriticalDataCorrupted);
+		Assert.Empty(store.storeData.parkingItemDatas);
+		Assert.Equal(9, store.storeData.numRow);
+		Assert.False(store.canOpenStore);
+	}
+
+	[Fact]
+	public void DesignModeKeepsTheLastHostTableAndDropsAnItemNotBought()
+	{
+		StoreData data = new StoreData();
+		data.parkingItemDatas.Add(Parking(Table, "2_0", 2, 3));
+		SaveStoreData(data);
+		BuildScene();
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		GridSystem floor = store.furnishingSystem.gridSystems[0];
+		SelectionSystem.DragToCancelSelection = false;
+		store.furnishingSystem.enable(true);
+
+		Select(store.hostTables[0].gameObject);
+		Click(FurishingItemPanel_ButtonType.Store);
+		Click(FurishingItemPanel_ButtonType.Sell);
+		PlayerLoop.RunFrame();
+		Assert.Single(store.hostTables);
+		Assert.Equal(0, InventorySystem.NumOfStoredItem("0_2_0"));
+
+		// a table taken from the market but not bought goes when design mode closes
+		InventorySystem.SelectedMarketItem(Table, "1_0");
+		Assert.NotNull(floor.getGrids()[0, 0].ownedGridObject);
+		store.furnishingSystem.enable(false);
+		PlayerLoop.RunFrame();
+		Assert.Empty(ItemsOf<Table>());
+		Assert.Null(floor.getGrids()[0, 0].ownedGridObject);
+		Assert.Equal(coins, GameData.CurrentPlayerData.basicCoins);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
 	//============================================================================
 	//	Data
 	//============================================================================
