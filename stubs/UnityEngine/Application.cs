@@ -221,7 +221,12 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object o;
-			if (registered.TryGetValue(path, out o) && !o._destroyed && systemTypeInstance.IsInstanceOfType(o)) return o;
+			if (registered.TryGetValue(path, out o) && !o._destroyed)
+			{
+				if (systemTypeInstance.IsInstanceOfType(o)) return o;
+				// A prefab asked for by one of its components' types answers that component.
+				if (o is GameObject && typeof(Component).IsAssignableFrom(systemTypeInstance)) return ((GameObject)o).GetComponent(systemTypeInstance);
+			}
 			if (loaded.TryGetValue(path + "|" + systemTypeInstance.Name, out o)) return o;
 			o = LoadFile(path, systemTypeInstance);
 			if (o == null)
