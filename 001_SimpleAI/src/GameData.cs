@@ -290,8 +290,8 @@ public class GameData
         if (ChallengeNewsRewardDatas == null) {
             IsCriticalDataCorrupted = true;
             ServerSyncController.MarkVersionedSaveAsDirty("ChallengeNewsRewardData_versioned.xml");
-            // Recovery reads a path without the versioned suffix, so the result may still be null.
-            ChallengeNewsRewardDatas = GameSerializer.DeserializeObject<ChallengeNewsRewardData>(CrossPlatformManager.DocumentRoot() + "ChallengeNewsRewardData", true, true);
+            // Recovery reads the legacy file, which may be missing, so the result may still be null.
+            ChallengeNewsRewardDatas = GameSerializer.DeserializeObject<ChallengeNewsRewardData>(CrossPlatformManager.DocumentRoot() + "ChallengeNewsRewardData.xml", true, true);
 
             FlurryController.LogEvent("Data Recovery", "Data Type", "Challenge News Reward Data");
             Debug.LogWarning("Data Recovery: Challenge News Reward Data");
@@ -340,9 +340,9 @@ public class GameData
             // On a first run the list written is the empty one created by the field initializer.
             GameSerializer.SerializeObject<List<TimedReward>>(TimedRewardDatas, CrossPlatformManager.DocumentRoot() + "TimedRewardDatas_versioned.xml", true);
         }
-        // The field stays null here, and a null list is what gets serialized.
         if (TimedRewardDatas == null) {
             ServerSyncController.MarkVersionedSaveAsDirty("TimedRewardDatas_versioned.xml");
+            TimedRewardDatas = new List<TimedReward>();
             GameSerializer.SerializeObject<List<TimedReward>>(TimedRewardDatas, CrossPlatformManager.DocumentRoot() + "TimedRewardDatas_versioned.xml", true);
         }
         //end	
@@ -381,7 +381,7 @@ public class GameData
                 CurrentPlayerData = ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml");
                 // The ID is always replaced with this device's identifier, including on a loaded
                 // save.
-                CurrentPlayerData.ID = CrossPlatformManager.GetUDID();
+                if (CurrentPlayerData != null) CurrentPlayerData.ID = CrossPlatformManager.GetUDID();
             }
             else if (CurrentPlatformSetting.currentPlatform == Platform.KindleFire) {
                 CurrentPlayerData = GameSerializer.DeserializeObject2<PlayerData>(((TextAsset)Resources.Load("XML/DefaultPlayerDataKindle",typeof(TextAsset))).text);

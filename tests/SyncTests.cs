@@ -1,0 +1,244 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Xml;
+using System.Xml.Serialization;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The game server stand-in (stubs/GameServer) run as its own process on a free loopback port,
+/// with a fresh memory for each test. The test reads and writes its values with the game's protocol.
+/// </summary>
+public sealed class GameServerProcess : IDisposable
+{
+	public readonly string url;
+	readonly Process process;
+	static readonly HttpClient client = new HttpClient();
+
+	public GameServerProcess()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		// built beside the tests, in the same configuration (tests/bin/<config>/net10.0/)
+		string config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+		string dll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/GameServer/bin", config, "net10.0/GameServer.dll"));
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + port);
+		start.RedirectStandardOutput = true;
+		start.UseShellExecute = false;
+		process = Process.Start(start);
+		ManualResetEventSlim listening = new ManualResetEventSlim();
+		process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening")) listening.Set(); };
+		process.BeginOutputReadLine();
+		Assert.True(listening.Wait(20000), "the game server stand-in starts");
+		url = "http://127.0.0.1:" + port + "/api.php";
+	}
+
+	public string Call(string method, string udid, string appid, string key, string value = null)
+	{
+		string data = "{\"udid\":\"" + udid + "\",\"appid\":\"" + appid + "\",\"ver\":\"1\",\"key\":\"" + key + "\"" + (value == null ? "" : ",\"value\":\"" + value + "\"") + "}";
+		FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "method", method }, { "data", data } });
+		return client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	public void Set(string udid, string appid, string key, string value)
+	{
+		Assert.Contains("success", Call("setvalue", udid, appid, key, value));
+	}
+
+	/// <summary>The stored value, null when there is none.</summary>
+	public string Get(string udid, string appid, string key)
+	{
+		Dictionary<string, string> reply = JsonSerializer.ToDictionary(Call("getvalue", udid, appid, key));
+		return reply["result"] == "success" ? reply["data"] : null;
+	}
+
+	public void Dispose()
+	{
+		process.Kill();
+		process.WaitForExit();
+	}
+}
+
+/// <summary>
+/// Saves and the jobs that sync through the game server: cloud save, neighbour visits, likes and the
+/// sister game's save transfer.
+/// </summary>
+public class SyncTests : GameTest
+{
+	protected GameServerProcess server;
+
+	public SyncTests()
+	{
+		ResetSyncStatics();
+		GameData.IsInited = false;
+	}
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		ResetSyncStatics();
+		server?.Dispose();
+	}
+
+	/// <summary>
+	/// ServerSyncController keeps its state in statics for the whole run (the game never resets
+	/// them); a test starts as a fresh run of the program does.
+	/// </summary>
+	static void ResetSyncStatics()
+	{
+		Type t = typeof(ServerSyncController);
+		ServerSyncController.LocalSaves.Clear();
+		ServerSyncController.OnlineSaves.Clear();
+		ServerSyncController.NeighbourSaves.Clear();
+		ServerSyncController.FilesSavedOnline.Clear();
+		ServerSyncController.IsUDIDRegistratedToServer = false;
+		ServerSyncController.TotalNeighbourProgress = 0f;
+		foreach (string f in new[] { "_InitialSaveCheckStatus", "_NeighbourLoadSaveStatus", "_GetNeighbourUDIDStatus" })
+		{
+			t.GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, ServerSyncController.ServerCheckStatus.NotStarted);
+		}
+		t.GetField("_IsRegisteringUDID", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		foreach (string e in new[] { "OnCheckToStartSyncCompleted", "OnOnlineSavesCheckCompleted", "OnNeigbourSavesFetchCompleted", "OnNeighbourUDIDFetchCompleted" })
+		{
+			t.GetField(e, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+		GameData.StoreOwnerType = ShopOwnerType.Player;
+	}
+
+	protected static string Udid { get { return CrossPlatformManager.GetUDID(); } }
+	protected static string AppID { get { return CurrentPlatformSetting.bundleID; } }
+
+	protected void StartServer()
+	{
+		server = new GameServerProcess();
+	}
+
+	/// <summary>The persistent ServerSyncController of scene "initialization", pointed at the stand-in.</summary>
+	protected ServerSyncController SyncController()
+	{
+		ServerSyncController sync = Make<ServerSyncController>("ServerSyncController");
+		sync.serverAPI = server != null ? server.url : "http://127.0.0.1:9/api.php";
+		sync.gameObject.SetActive(true);
+		return sync;
+	}
+
+	/// <summary>The first online check, as at start-up; answers when every save has been compared.</summary>
+	protected void SyncOnce()
+	{
+		bool done = false;
+		ServerSyncController.OnOnlineSavesCheckCompleted += () => done = true;
+		ServerSyncController.CheckToStartSync();
+		Assert.True(PlayerLoop.RunUntil(() => done, 200), "the online saves are compared");
+	}
+
+	/// <summary>A save file's text as the game writes it: a VersionedSave holding the encrypted XML.</summary>
+	protected static string VersionedSaveText<T>(T obj, int version)
+	{
+		return Xml(new VersionedSave { version = version, data = SecurityUtils.Encrypt(Xml(obj)) });
+	}
+
+	static string Xml<T>(T obj)
+	{
+		XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
+		ns.Add("", "");
+		StringWriter sw = new StringWriter();
+		using (XmlWriter w = XmlWriter.Create(sw, new XmlWriterSettings { OmitXmlDeclaration = true }))
+		{
+			new XmlSerializer(typeof(T)).Serialize(w, obj, ns);
+		}
+		return sw.ToString();
+	}
+
+	/// <summary>A save read back from a VersionedSave text (file or server value).</summary>
+	protected static T Open<T>(string versionedSaveText)
+	{
+		return GameSerializer.DeserializeObject2<T>(SecurityUtils.Decrypt(GameSerializer.DeserializeObject2<VersionedSave>(versionedSaveText).data));
+	}
+
+	protected static string SaveFile(string name)
+	{
+		return File.ReadAllText(CrossPlatformManager.DocumentRoot() + name);
+	}
+
+	static void Tamper(string name)
+	{
+		VersionedSave save = GameSerializer.DeserializeObject<VersionedSave>(CrossPlatformManager.DocumentRoot() + name);
+		File.WriteAllText(CrossPlatformManager.DocumentRoot() + name, Xml(new VersionedSave { version = save.version, data = "x" + save.data }));
+	}
+
+	//============================================================================
+	//	Saves on disk
+	//============================================================================
+
+	[Fact]
+	public void VersionedSaveIsEncryptedOnDiskAndReadBackWithItsDictionary()
+	{
+		SerializableDictionary<string, int> stored = new SerializableDictionary<string, int>();
+		stored["3_52_0"] = 2;
+		GameSerializer.SerializeObject(stored, CrossPlatformManager.DocumentRoot() + "InventoryStoreDatas_versioned.xml", true);
+		stored["3_52_0"] = 3;
+		GameSerializer.SerializeObject(stored, CrossPlatformManager.DocumentRoot() + "InventoryStoreDatas_versioned.xml", true);
+
+		string text = SaveFile("InventoryStoreDatas_versioned.xml");
+		Assert.StartsWith("<VersionedSave><version>1</version><data>", text);
+		Assert.DoesNotContain("3_52_0", text);
+		Assert.Equal(3, ServerSyncController.GetInstanceFromVersionedSave<SerializableDictionary<string, int>>("InventoryStoreDatas_versioned.xml")["3_52_0"]);
+		// the previous save is kept as the backup
+		Assert.Equal(2, Open<SerializableDictionary<string, int>>(SaveFile("InventoryStoreDatas_versioned.xml_backup"))["3_52_0"]);
+	}
+
+	[Fact]
+	public void TamperedPlayerSaveIsRebuiltFromTheDefaultsAndMarkedCorrupt()
+	{
+		GameData.Init(ShopOwnerType.Player);
+		GameData.CurrentPlayerData.basicCoins = 777;
+		GameData.SavePlayerData();
+		Tamper("playerData_versioned.xml");
+
+		GameData.Init(ShopOwnerType.Player);
+
+		Assert.True(GameData.IsInited);
+		Assert.True(GameData.IsCriticalDataCorrupted);
+		Assert.NotEqual(777, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(Udid, GameData.CurrentPlayerData.ID);
+		// marked dirty, so that any online copy is newer
+		Assert.Equal(-100, GameSerializer.DeserializeObject<VersionedSave>(CrossPlatformManager.DocumentRoot() + "playerData_versioned.xml").version);
+	}
+
+	[Fact]
+	public void TamperedTimedRewardSaveStartsAnEmptyList()
+	{
+		GameData.Init(ShopOwnerType.Player);
+		Tamper("TimedRewardDatas_versioned.xml");
+
+		GameData.Init(ShopOwnerType.Player);
+
+		Assert.Empty(GameData.TimedRewardDatas);
+		Assert.Empty(ServerSyncController.GetInstanceFromVersionedSave<List<TimedReward>>("TimedRewardDatas_versioned.xml"));
+	}
+
+	[Fact]
+	public void TamperedChallengeNewsSaveFallsBackToTheLegacyFile()
+	{
+		GameData.Init(ShopOwnerType.Player);
+		ChallengeNewsRewardData legacy = new ChallengeNewsRewardData();
+		legacy.michelinNews = new SerializableDictionary<int, bool>();
+		legacy.michelinNews[2] = true;
+		File.WriteAllText(CrossPlatformManager.DocumentRoot() + "ChallengeNewsRewardData.xml", SecurityUtils.Encrypt(Xml(legacy)));
+		Tamper("ChallengeNewsRewardData_versioned.xml");
+
+		GameData.Init(ShopOwnerType.Player);
+
+		Assert.True(GameData.IsCriticalDataCorrupted);
+		Assert.True(GameData.ChallengeNewsRewardDatas.michelinNews[2]);
+	}
+}
