@@ -241,4 +241,91 @@ public class SyncTests : GameTest
 		Assert.True(GameData.IsCriticalDataCorrupted);
 		Assert.True(GameData.ChallengeNewsRewardDatas.michelinNews[2]);
 	}
+
+	//============================================================================
+	//	Cloud save
+	//============================================================================
+
+	protected static PlayerData DefaultPlayer()
+	{
+		return GameSerializer.DeserializeObject2<PlayerData>(((TextAsset)Resources.Load("XML/DefaultPlayerData", typeof(TextAsset))).text);
+	}
+
+	/// <summary>Scene "initialization" as Initialization's inspector fields name it.</summary>
+	static Initialization InitializationScene(ServerSyncController sync)
+	{
+		Initialization init = Make<Initialization>("Initialization");
+		init.gameSerializer = sync;
+		init.pathManager = new GameObject("PathManager").AddComponent<PathManagerComponent>();
+		init.pathManager_facilityCheck = new GameObject("PathManager_facilityCheck").AddComponent<PathManagerComponent>();
+		init.tm_version = new GameObject("tm_version").AddComponent<TextMesh>();
+		init.tm_tips = new GameObject("tm_tips").AddComponent<TextMesh>();
+		init.gameObject.SetActive(true);
+		return init;
+	}
+
+	[Fact]
+	public void StartTakesTheNewerOnlineSaveAndAChangedSaveIsUploaded()
+	{
+		StartServer();
+		ServerSyncController sync = SyncController();
+		GameData.Init(ShopOwnerType.Player);
+		// another device of this player uploaded a newer save
+		PlayerData online = DefaultPlayer();
+		online.basicCoins = 4321;
+		server.Set(Udid, AppID, "playerData_versioned.xml", VersionedSaveText(online, 5));
+
+		InitializationScene(sync);
+		Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "story", 100), "the game is entered after the sync");
+
+		Assert.Equal(4321, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(5, GameSerializer.DeserializeObject<VersionedSave>(CrossPlatformManager.DocumentRoot() + "playerData_versioned.xml").version);
+		Assert.Null(server.Get(Udid, AppID, "OptionsData_versioned.xml"));
+
+		GameData.OptionsDatas.canBGM = false;
+		GameData.SaveOptionsData();
+		PlayerLoop.RunFrame();
+		Assert.Equal(SaveFile("OptionsData_versioned.xml").Trim(), server.Get(Udid, AppID, "OptionsData_versioned.xml"));
+		Assert.False(Open<OptionsData>(server.Get(Udid, AppID, "OptionsData_versioned.xml")).canBGM);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	/// <summary>Scene "syncWithServerSaving" as SyncWithServerAndLoadStore's inspector fields name it.</summary>
+	protected static SyncWithServerAndLoadStore SyncScene()
+	{
+		SyncWithServerAndLoadStore scene = Make<SyncWithServerAndLoadStore>("SyncWithServerAndLoadStore");
+		scene.car = new GameObject("car").transform;
+		scene.car.localPosition = new Vector3(4f, 0f, 0f);
+		scene.tm_loadingText = new GameObject("tm_loadingText").AddComponent<TextMesh>();
+		GameObject quit = new GameObject("btn_quitLoadStore");
+		scene.btn_quitLoadStore = quit.AddComponent<BoxCollider>();
+		quit.AddComponent<QuitLoadStoreButton>().loadingScreen = new GameObject("loadingScreen");
+		scene.gameObject.SetActive(true);
+		return scene;
+	}
+
+	[Fact]
+	public void UnreadablePlayerSaveIsReplacedByTheOnlineCopyThroughTheSyncScene()
+	{
+		StartServer();
+		SyncController();
+		GameData.Init(ShopOwnerType.Player);
+		SyncOnce();
+		GameData.CurrentPlayerData.basicCoins = 900;
+		GameData.SavePlayerData();
+		PlayerLoop.RunFrame();
+		Tamper("playerData_versioned.xml");
+		GameData.Init(ShopOwnerType.Player);
+		Assert.True(GameData.IsCriticalDataCorrupted);
+
+		// as GameController.ForceSyncWithServer leaves the store
+		SyncWithServerAndLoadStore.LoadShopType = ShopOwnerType.Player;
+		Application.sceneBuilder = name => { if (name == "syncWithServerSaving") SyncScene(); };
+		LoadScene.LoadLevel("syncWithServerSaving");
+		Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "store", 100), "the store is loaded after the sync");
+
+		Assert.False(GameData.IsCriticalDataCorrupted);
+		Assert.Equal(900, GameData.CurrentPlayerData.basicCoins);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
