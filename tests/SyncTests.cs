@@ -328,4 +328,151 @@ public class SyncTests : GameTest
 		Assert.Equal(900, GameData.CurrentPlayerData.basicCoins);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	//============================================================================
+	//	Neighbours
+	//============================================================================
+
+	protected const string NeighbourUdid = "neighbour-udid";
+
+	/// <summary>A neighbour's saves and its registry slots, as the neighbour's own game uploaded them.</summary>
+	protected void NeighbourOnline(string shopName, int likes)
+	{
+		PlayerData player = DefaultPlayer();
+		player.ID = NeighbourUdid;
+		player.playerName = shopName;
+		player.numBeingLikes = likes;
+		server.Set(NeighbourUdid, AppID, "playerData_versioned.xml", VersionedSaveText(player, 3));
+		server.Set(NeighbourUdid, AppID, "StaffSaveDatas_versioned.xml", VersionedSaveText(new SerializableDictionary<string, StaffSaveData>(), 1));
+		server.Set(NeighbourUdid, AppID, "storeData_versioned.xml", VersionedSaveText(new StoreData(), 1));
+		server.Set(NeighbourUdid, AppID, "interactiveEvent_versioned.xml", VersionedSaveText(new InteractiveEventSaveData(), 1));
+		for (int i = 0; i <= 70; i++)
+		{
+			server.Set("NeighbourShop", AppID, "NeighbourShop" + i, NeighbourUdid);
+		}
+	}
+
+	/// <summary>As GameController.VisitNeighbourStore(appID, udid) leaves the store.</summary>
+	static void LoadNeighbourSyncScene()
+	{
+		SyncWithServerAndLoadStore.LoadShopType = ShopOwnerType.Neighbour;
+		SyncWithServerAndLoadStore.NeighbourUDID = NeighbourUdid;
+		SyncWithServerAndLoadStore.NeighbourAPPID = AppID;
+		Application.sceneBuilder = name => { if (name == "syncWithServerSaving") SyncScene(); };
+		LoadScene.LoadLevel("syncWithServerSaving", false, false);
+	}
+
+	[Fact]
+	public void NeighbourSavesAreFetchedAndTheNeighbourShopOpens()
+	{
+		StartServer();
+		SyncController();
+		GameData.Init(ShopOwnerType.Player);
+		SyncOnce();
+		NeighbourOnline("Bistro", 4);
+
+		LoadNeighbourSyncScene();
+		Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "store", 100), "the neighbour's store is loaded");
+
+		Assert.True(GameData.IsNeighbourShop());
+		Assert.Equal("Bistro", GameData.CurrentPlayerData.playerName);
+		Assert.Equal(4, ServerSyncController.NeighbourSaves.Count);
+		Assert.Equal(1f, ServerSyncController.TotalNeighbourProgress);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void QuitButtonCancelsTheNeighbourLoadAndGoesHome()
+	{
+		StartServer();
+		SyncController();
+		GameData.Init(ShopOwnerType.Player);
+		SyncOnce();
+		NeighbourOnline("Bistro", 4);
+
+		LoadNeighbourSyncScene();
+		PlayerLoop.RunUntil(() => Application.loadedLevelName == "syncWithServerSaving", 2);
+		GameObject.Find("btn_quitLoadStore").SendMessage("FingerEnd", new FingerTouch());
+		PlayerLoop.RunFrames(5);
+
+		Assert.Equal("store", Application.loadedLevelName);
+		Assert.True(GameData.IsCurrentPlayerShop());
+		Assert.Equal(ServerSyncController.ServerCheckStatus.Completed, ServerSyncController.GetNeighbourLoadSaveStatus());
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void EmptyNeighbourSlotAnswersFailureAndNoVisitStarts()
+	{
+		StartServer();
+		SyncController();
+		GameData.Init(ShopOwnerType.Player);
+		SyncOnce();
+		bool? found = null;
+		ServerSyncController.OnNeighbourUDIDFetchCompleted += b => found = b;
+
+		ServerSyncController.LoadRandomNeighbour();
+		PlayerLoop.RunFrames(3);
+
+		Assert.False(found);
+		Assert.Equal("initialization", Application.loadedLevelName);
+		Assert.True(GameData.IsCurrentPlayerShop());
+	}
+
+	/// <summary>A server answering every request with the same text (a reply the stand-in never gives).</summary>
+	sealed class FixedReplyServer : IDisposable
+	{
+		readonly HttpListener listener = new HttpListener();
+		public readonly string url;
+
+		public FixedReplyServer(string reply)
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			listener.Prefixes.Add(url);
+			listener.Start();
+			byte[] body = System.Text.Encoding.UTF8.GetBytes(reply);
+			new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						HttpListenerContext c = listener.GetContext();
+						c.Response.OutputStream.Write(body, 0, body.Length);
+						c.Response.Close();
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}) { IsBackground = true }.Start();
+		}
+
+		public void Dispose()
+		{
+			listener.Close();
+		}
+	}
+
+	[Fact]
+	public void NeighbourReplyWithAnUnknownResultCountsAsAFailedFile()
+	{
+		using (FixedReplyServer busy = new FixedReplyServer("{\"result\":\"busy\"}"))
+		{
+			SyncController().serverAPI = busy.url;
+			GameData.Init(ShopOwnerType.Player);
+			SyncOnce();
+			bool? fetched = null;
+			ServerSyncController.OnNeigbourSavesFetchCompleted += b => fetched = b;
+
+			ServerSyncController.CheckToLoadNeighbour(AppID, NeighbourUdid);
+			PlayerLoop.RunFrames(5);
+
+			Assert.False(fetched);
+			Assert.Null(ServerSyncController.NeighbourSaves["playerData_versioned.xml"]);
+		}
+	}
 }

@@ -495,8 +495,8 @@ public class ServerSyncController : MonoBehaviour {
 	}
 	
 	IEnumerator uploadNeighbourLike(string neighbourUDID, int numLikes) {
-		string UDID = getUDID();
-		string appID = CurrentPlatformSetting.bundleID;
+		string UDID = neighbourUDID;
+		string appID = SyncWithServerAndLoadStore.NeighbourAPPID;
 		string ver = CurrentPlatformSetting.version;
 		
 		string jsonText = "{\"udid\":\"" + UDID + "\",\"appid\":\"" + appID + "\",\"ver\":\"" + ver + "\",\"key\":\"NumLikes\",\"value\":\"" + numLikes + "\"}";
@@ -794,6 +794,9 @@ public class ServerSyncController : MonoBehaviour {
 						advanceNumNeighbourSavesChecked();
 						yield break;
 					}
+				} else {
+					NeighbourSaves[saveFileName] = null;
+					advanceNumNeighbourSavesChecked();
 				}
 			} else {
 				Debug.Log("WWW returns wrong format data at neighbour save loading: " + www.text);
