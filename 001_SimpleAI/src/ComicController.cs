@@ -190,7 +190,7 @@ public class ComicController : MonoBehaviour
 		}
 		else
 		{
-			previousPageBtn.SetActiveRecursively(false);
+			previousPageBtn.SetActiveRecursively(true);
 		}
 		
 		

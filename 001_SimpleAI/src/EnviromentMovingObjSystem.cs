@@ -84,9 +84,7 @@ public class EnviromentMovingObjSystem : MonoBehaviour {
 		GameObject _gameObj=null;
 		MovingPath _mp = null;
 		if(emot == EnvMovingObjType.People){
-			// These checks look at all paths. If none are unlocked yet, Random.Range returns 0 and
-			// indexing the empty list throws.
-			if(pplMovingPath.Length<1){
+			if(pplAvailableMovingPath.Count<1){
 				return;
 			}
 			_r = Random.Range(0,instanceGenerator.p_toBeGenerated.Length);
@@ -94,10 +92,10 @@ public class EnviromentMovingObjSystem : MonoBehaviour {
 			_r2 = Random.Range(0,pplAvailableMovingPath.Count);
 			_mp = pplAvailableMovingPath[_r2];
 		}else if(emot == EnvMovingObjType.Car){
-			if(carMovingPath.Length<1){
+			updateAvailableCarList();
+			if(carAvailableMovingPath.Count<1 || availableCar.Count<1){
 				return;
 			}
-			updateAvailableCarList();
 			_r = Random.Range(0,availableCar.Count);
 			_gameObj = availableCar[_r];
 			
