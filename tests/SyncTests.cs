@@ -475,4 +475,49 @@ public class SyncTests : GameTest
 			Assert.Null(ServerSyncController.NeighbourSaves["playerData_versioned.xml"]);
 		}
 	}
+
+	//============================================================================
+	//	Likes and the network status icon
+	//============================================================================
+
+	[Fact]
+	public void LikesGivenByOthersAreFetchedToBeClaimed()
+	{
+		StartServer();
+		GameData.Init(ShopOwnerType.Player);
+		GameData.CurrentPlayerData.numBeingLikes = 2;
+		server.Set(Udid, AppID, "NumLikes", "5");
+		LikedButton liked = Make<LikedButton>("LikedButton");
+		liked.serverAPI = server.url;
+		liked.tm_numLikes = new GameObject("tm_numLikes").AddComponent<TextMesh>();
+		liked.r_Likes = new GameObject("r_Likes").AddComponent<Renderer>();
+		liked.gameObject.AddComponent<Renderer>();
+
+		liked.gameObject.SetActive(true);
+		Assert.Equal("2", liked.tm_numLikes.text);
+		PlayerLoop.RunFrame();
+
+		Assert.Equal("5", liked.tm_numLikes.text);
+		Assert.Equal(3, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").numLikesToClaim);
+		Assert.Equal(5, GameData.CurrentPlayerData.numBeingLikes);
+	}
+
+	[Fact]
+	public void NetworkIconShowsWhetherTheServerAnswers()
+	{
+		StartServer();
+		NetworkStatusIndicator icon = Make<NetworkStatusIndicator>("NetworkStatusIndicator");
+		icon.serverURL = server.url;
+		icon.t_networkOn = new Texture2D(1, 1, TextureFormat.RGB24, false);
+		icon.t_networkOff = new Texture2D(1, 1, TextureFormat.RGB24, false);
+		icon.gameObject.AddComponent<Renderer>();
+		icon.gameObject.SetActive(true);
+
+		PlayerLoop.RunFrames(2);
+		Assert.Same(icon.t_networkOn, icon.renderer.material.mainTexture);
+		server.Dispose();
+		server = null;
+		PlayerLoop.RunFrames((int)(30f / PlayerLoop.frameTime) + 2);
+		Assert.Same(icon.t_networkOff, icon.renderer.material.mainTexture);
+	}
 }
