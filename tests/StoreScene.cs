@@ -1,0 +1,741 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// The "store" scene as the code expects it (shared/JOBS.md (i) "Scene store"), for the tests: the
+/// persistent objects of the first scene, the prefabs the store's jobs instantiate, and the scene's
+/// objects with their inspector wiring, made inactive and then activated in the order the code needs
+/// (GameView before GameController, the Store's data before the Starts, MichelinController before
+/// GameView.Start). The data is the shipped Resources/XML. Art is blank: renderers, text meshes and
+/// colliders where the code reads or switches them.
+/// </summary>
+public class StoreScene
+{
+	// The 9 x 7 floor: cells at x 0..6, z 0..8, the door in the front wall at x 3.
+	public Store store;
+	public GameController gameController;
+	public GameView gameView;
+	public InventorySystem inventory;
+	public MarketSystem market;
+	public ProductSystem productSystem;
+	public StaffManager staffManager;
+	public VIPSystem vipSystem;
+	public InteractiveEventSystem interactiveEvents;
+	public GameObject[] eventSpots;
+	public GenOfflineRewardSystem offlineRewards;
+	public TouchOrbit touchOrbit;
+	public FingerManager fingerManager_facility;
+	public Camera cam;
+
+	/// <summary>
+	/// As the first scene does: its persistent objects wake, then GameData.Init reads the data.
+	/// </summary>
+	public StoreScene()
+	{
+		FirstScene();
+		GameData.Init(ShopOwnerType.Player);
+	}
+
+	/// <summary>
+	/// The first scene's persistent objects, then the level load that builds the store; Awake has run
+	/// when this returns, Start runs on the next frame.
+	/// </summary>
+	public StoreScene Open()
+	{
+		if (!Resources.Load("prefabs/furniture/table_1"))
+		{
+			RegisterPrefabs();
+		}
+		FirstScene();
+		Application.sceneBuilder = name =>
+		{
+			if (name == "store")
+			{
+				Build();
+			}
+		};
+		Application.LoadLevel("store");
+		PlayerLoop.RunFrame();
+		return this;
+	}
+
+	/// <summary>
+	/// As leaving the store does: GameController.ResetGameData, then the next level.
+	/// </summary>
+	public void Leave()
+	{
+		typeof(GameController).GetMethod("ResetGameData", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		Application.sceneBuilder = null;
+		Application.LoadLevel("initialization");
+		PlayerLoop.RunFrame();
+		store = null;
+	}
+
+	//============================================================================
+	//	Objects
+	//============================================================================
+
+	public static GameObject Prefab(string path)
+	{
+		GameObject go = new GameObject(path);
+		Resources.Register(path, go);
+		return go;
+	}
+
+	public static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = localPosition;
+		return go;
+	}
+
+	public static GameObject Inactive(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>An inactive root with the component, so fields are set before Awake.</summary>
+	static T Add<T>(List<GameObject> order, string name) where T : Component
+	{
+		GameObject go = Inactive(name);
+		order.Add(go);
+		return go.AddComponent<T>();
+	}
+
+	static Material Mat()
+	{
+		return (Material)Resources.Load("test/material", typeof(Material));
+	}
+
+	static TextMesh Text(GameObject parent, string name)
+	{
+		return Child(parent, name).AddComponent<TextMesh>();
+	}
+
+	/// <summary>A HUD button: shown by its renderer's alpha, tapped through its collider.</summary>
+	static GameObject Button(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<Renderer>();
+		go.AddComponent<BoxCollider>();
+		return go;
+	}
+
+	static TweenElement[] Tweens(GameObject parent, int n)
+	{
+		TweenElement[] te = new TweenElement[n];
+		for (int i = 0; i < n; i++)
+		{
+			te[i] = new TweenElement();
+			te[i].mainObject = Child(parent, "panel" + i);
+			te[i].scaleOrgSize = Vector3.one;
+		}
+		return te;
+	}
+
+	/// <summary>
+	/// A dialog: the panel registers its type in Awake; the content (with its two texts) shows and
+	/// hides.
+	/// </summary>
+	static GameDialogPanel Dialog(List<GameObject> order, GameDialogPanelType type)
+	{
+		GameDialogPanel panel = Add<GameDialogPanel>(order, type.ToString());
+		panel.panelType = type;
+		GameObject content = Child(panel.gameObject, "content");
+		content.SetActive(false);
+		panel.contentContainer = content;
+		panel.tweenElement = new TweenElement();
+		panel.tweenElement.mainObject = content;
+		panel.tweenElement.scaleOrgSize = Vector3.one;
+		panel.dialogInfo = new DialogInfo();
+		panel.dialogBg = panel.gameObject.AddComponent<Renderer>();
+		GameDialogInfo info = content.AddComponent<GameDialogInfo>();
+		info.description1 = Text(content, "description1");
+		info.description2 = Text(content, "description2");
+		return panel;
+	}
+
+	//============================================================================
+	//	The first scene ("initialization") keeps these
+	//============================================================================
+
+	static void FirstScene()
+	{
+		if (!UnityEngine.Object.FindObjectOfType(typeof(ServerSyncController)))
+		{
+			// the save server is out of reach
+			GameObject go = Inactive("ServerSyncController");
+			go.AddComponent<ServerSyncController>().serverAPI = "http://127.0.0.1:9/api.php";
+			go.SetActive(true);
+		}
+		if (!ChallengeSystemController.sharedInstance)
+		{
+			GameObject go = Inactive("ChallengeSystemController");
+			ChallengeSystemController csc = go.AddComponent<ChallengeSystemController>();
+			csc.challengeFee = new int[] { 1000 };
+			csc.longChallengeFee = new int[] { 1000 };
+			go.SetActive(true);
+		}
+		if (!UnityEngine.Object.FindObjectOfType(typeof(ToastController)))
+		{
+			GameObject go = Inactive("ToastController");
+			ToastController tc = go.AddComponent<ToastController>();
+			GameObject toast = Prefab("test/toast");
+			Child(toast, "text").AddComponent<TextMesh>();
+			tc.toastObject = toast;
+			tc.displayToastTran = Child(go, "place").transform;
+			go.SetActive(true);
+		}
+	}
+
+	//============================================================================
+	//	The store scene
+	//============================================================================
+
+	void Build()
+	{
+		List<GameObject> order = new List<GameObject>();
+
+		// the camera looks straight down on the floor
+		GameObject camGO = new GameObject("Main Camera");
+		camGO.tag = "MainCamera";
+		cam = camGO.AddComponent<Camera>();
+		cam.orthographic = true;
+		cam.orthographicSize = 5f;
+		camGO.transform.position = new Vector3(3f, 20f, 4f);
+		camGO.transform.eulerAngles = new Vector3(90f, 0f, 0f);
+
+		// the walking grid reaches two cells out into the street
+		PathGridComponent pathGrid = Add<PathGridComponent>(order, "PathGrid");
+		pathGrid.transform.position = new Vector3(-0.5f, 0f, -2.5f);
+		pathGrid.m_numberOfRows = 14;
+		pathGrid.m_numberOfColumns = 8;
+		PathManagerComponent pm = Add<PathManagerComponent>(order, "PathManager_quick");
+		pm.m_pathGridComponent = pathGrid;
+		pm.m_maxNumberOfRequestsPerFrame = 20;
+		CheckPathHelper p_checkPathHelper = (CheckPathHelper)Resources.Load("test/checkPathHelper", typeof(CheckPathHelper));
+		StaffPathChecker spc = Add<StaffPathChecker>(order, "StaffPathChecker");
+		spc.terrainComponent = pathGrid;
+		spc.p_checkPathHelper = p_checkPathHelper;
+
+		// camera rig and touches
+		TouchLocalMovement panAgent = Add<TouchLocalMovement>(order, "CamPanAgent");
+		touchOrbit = Add<TouchOrbit>(order, "CameraRig");
+		touchOrbit.cameraPanAgent = panAgent;
+		touchOrbit.gameObject.AddComponent<Camera>();
+		FingerManager fingerManager_UIs = Add<FingerManager>(order, "FingerManager_UIs");
+		fingerManager_UIs.cam = cam;
+		fingerManager_facility = Add<FingerManager>(order, "FingerManager_facility");
+		fingerManager_facility.cam = cam;
+		fingerManager_facility.passLayer = 1;
+		CameraManager cameraManager = Add<CameraManager>(order, "CameraManager");
+		CameraManager.CameraUnit uiCam = new CameraManager.CameraUnit();
+		uiCam.camType = CameraType.FaceCamUIs_NonScaled;
+		uiCam.cam = cameraManager.gameObject.AddComponent<Camera>();
+		cameraManager.cameraUnits = new CameraManager.CameraUnit[] { uiCam };
+		NavigationPanelController navigation = Add<NavigationPanelController>(order, "NavigationPanel");
+		navigation.tweenElement = Tweens(navigation.gameObject, 3);
+		navigation.freeCamBtnsGroup = Child(navigation.gameObject, "freeCamBtns");
+		navigation.openPanelBtn = Child(navigation.gameObject, "openPanelBtn").AddComponent<Btn_TouchOrbitControl>();
+		FreeCamController freeCam = Add<FreeCamController>(order, "FreeCamController");
+		freeCam.touchOrbit = touchOrbit;
+		freeCam.touchLocalMovement = panAgent;
+		freeCam.navigationPanelController = navigation;
+		GameObject selectionIcon = Prefab("test/tile");
+		selectionIcon.AddComponent<Renderer>();
+		Add<SelectionSystem>(order, "SelectionSystem").displayIcon = selectionIcon;
+		Add<ExpendAreaIcon_Controller>(order, "ExpendAreaIcon");
+
+		// systems; OfflineEarningController hears StaffManager read its data
+		Add<OfflineEarningController>(order, "OfflineEarningController");
+		staffManager = Add<StaffManager>(order, "StaffManager");
+		staffManager.staffPathChecker = spc;
+		staffManager.container_staffs = Child(staffManager.gameObject, "staffs").transform;
+		Add<StaffServiceManager>(order, "StaffServiceManager");
+		StaffBookController staffBook = Add<StaffBookController>(order, "StaffBook");
+		staffBook.selectionBtn = new GameObject[] { StaffCard(Child(staffBook.gameObject, "slot")) };
+		staffBook.tweenElement = Tweens(staffBook.gameObject, 1)[0];
+		productSystem = Add<ProductSystem>(order, "ProductSystem");
+		productSystem.productBookController = BuildProductBook(Child(productSystem.gameObject, "ProductBook"));
+		inventory = Add<InventorySystem>(order, "InventorySystem");
+		BuildInventory(inventory);
+		market = Add<MarketSystem>(order, "MarketSystem");
+		Add<TutorSystem>(order, "TutorSystem");
+		QuestSystem quests = Add<QuestSystem>(order, "QuestSystem");
+		quests.defaultResDataPath = "XML/DefaultQuestInfoData";
+		quests.activeQuestGroups = new QuestGroup[0];
+		Add<QuestCheckingManager>(order, "QuestCheckingManager");
+		Add<QuestDialogViewController>(order, "QuestDialog");
+		MichelinController michelin = Add<MichelinController>(order, "MichelinController");
+		michelin.trophyFullIDs = new List<string>();
+		michelin.challengeTrophyData = new List<ChallengeTrophyData>();
+		RemindSystem remind = Add<RemindSystem>(order, "RemindSystem");
+		remind.remindIconPlace = new GameObject[] { Child(remind.gameObject, "place0"), Child(remind.gameObject, "place1"), Child(remind.gameObject, "place2") };
+		remind.interactiveEventRemindIcon = RemindIcon("test/remindEvent", RemindIconType.InteractiveEvent);
+		remind.vipArriveRemindIcon = RemindIcon("test/remindVIP", RemindIconType.VIP);
+		remind.shortChallengeRemindIcon = RemindIcon("test/remindChallenge", RemindIconType.ShortChallenge);
+		vipSystem = Add<VIPSystem>(order, "VIPSystem");
+		vipSystem.tm_vipNames = new TextMesh[] { Text(vipSystem.gameObject, "vipName") };
+		vipSystem.focusCam = new GameObject("focusCam").transform;
+		interactiveEvents = Add<InteractiveEventSystem>(order, "InteractiveEventSystem");
+		// the event spots stand in the street, out of the walking grid
+		eventSpots = new GameObject[] { Child(interactiveEvents.gameObject, "1", new Vector3(-3f, 0f, 4f)) };
+		interactiveEvents.appearPoint = eventSpots;
+		interactiveEvents.arrowPrefab = Prefab("test/eventArrow");
+		offlineRewards = Add<GenOfflineRewardSystem>(order, "GenOfflineRewardSystem");
+		Add<FunctionalItemManager>(order, "FunctionalItemManager");
+		EnviromentSystem env = Add<EnviromentSystem>(order, "EnviromentSystem");
+		env.growPlace = new GameObject[0];
+
+		foreach (GameDialogPanelType type in new[] { GameDialogPanelType.MsgDialog, GameDialogPanelType.YesNoPanel,
+			GameDialogPanelType.NoticeBoard, GameDialogPanelType.OfflineEarning, GameDialogPanelType.PurchaseLoadingDialog,
+			GameDialogPanelType.NotEnoughPremiumCoinsDialog })
+		{
+			Dialog(order, type);
+		}
+		GameDialogPanel notEnoughCoins = Dialog(order, GameDialogPanelType.NotEnoughCoinsDialog);
+		Child(notEnoughCoins.contentContainer, "convert").AddComponent<ConvertGameCoinsBtn>();
+		market.sellingBelongedPanel = Dialog(order, GameDialogPanelType.SellingDialog);
+		GameDialogPanel levelUp = Dialog(order, GameDialogPanelType.LevelUpDialog);
+		LevelUpDialogController luc = levelUp.gameObject.AddComponent<LevelUpDialogController>();
+		luc.belongedPanel = levelUp;
+		luc.coinsIcon = Child(levelUp.contentContainer, "coinsIcon");
+		luc.pCoinsIcon = Child(levelUp.contentContainer, "pCoinsIcon");
+		luc.coinsText = Text(luc.coinsIcon, "coins");
+		luc.pCoinsText = Text(luc.pCoinsIcon, "pCoins");
+
+		// the shop
+		GameObject floorGO = Inactive("FloorGrid");
+		order.Add(floorGO);
+		GridSystem floor = floorGO.AddComponent<GridSystem>();
+		floor.ID = "Floor";
+		floor.pt_left = Child(floorGO, "left").transform;
+		floor.pt_right = Child(floorGO, "right").transform;
+		floor.pt_up = Child(floorGO, "up").transform;
+		floor.pt_down = Child(floorGO, "down").transform;
+		floor.p_grid1 = selectionIcon.transform;
+		floor.p_grid2 = selectionIcon.transform;
+
+		store = Add<Store>(order, "Store");
+		GameObject storeGO = store.gameObject;
+		FurnishingSystem furnishing = storeGO.AddComponent<FurnishingSystem>();
+		furnishing.gridSystems = new GridSystem[] { floor };
+		CustomerGenerator generator = storeGO.AddComponent<CustomerGenerator>();
+		generator.store = store;
+		GameObject doorGO = Child(storeGO, "Door", new Vector3(3f, 0f, -0.5f));
+		PathChecker pathChecker = Child(doorGO, "pathChecker", new Vector3(0f, 0f, 0.5f)).AddComponent<PathChecker>();
+		pathChecker.p_checkPathHelp = p_checkPathHelper;
+		Door door = doorGO.AddComponent<Door>();
+		door.store = store;
+		door.enterPoint = Child(doorGO, "enter", new Vector3(0f, 0f, -1.5f)).AddComponent<StayPoint>();
+		door.leavePoint = Child(doorGO, "leave", new Vector3(0f, 0f, 0.5f)).AddComponent<StayPoint>();
+		door.pathChecker = pathChecker;
+		door.doorPivot = Child(doorGO, "pivot");
+		store.door = door;
+		store.furnishingSystem = furnishing;
+		store.customerGenerator = generator;
+		store.vipSystem = vipSystem;
+		store.gridComponent = pathGrid;
+		store.p_customers = new GameObject[] { (GameObject)Resources.Load("test/customer") };
+		store.groundProps = new GameObject[0];
+
+		Store_Test storeTest = Add<Store_Test>(order, "Store_Test");
+		storeTest.store = store;
+		storeTest.storeCam = cam;
+		storeTest.touchOrbit = touchOrbit;
+
+		gameView = Add<GameView>(order, "GameView");
+		BuildHud(gameView);
+
+		gameController = Add<GameController>(order, "GameController");
+		gameController.gameView = gameView;
+		gameController.inventorySystem = inventory;
+		gameController.store = store;
+		gameController.fingerManager_UIs = fingerManager_UIs;
+		gameController.fingerManager_facility = fingerManager_facility;
+		gameController.touchOrbit = touchOrbit;
+		gameController.container_coins = new GameObject("coins").transform;
+
+		foreach (GameObject go in order)
+		{
+			go.SetActive(true);
+		}
+	}
+
+	static GameObject StaffCard(GameObject card)
+	{
+		StaffSelection ss = card.AddComponent<StaffSelection>();
+		ss.preparingBlockPage = Child(card, "preparing");
+		ss.preparingBlockPage.SetActive(false);
+		ss.tm_staffName = Text(card, "name");
+		ss.tm_staffLv = Text(card, "lv");
+		ss.tm_hirePrice = Text(card, "hirePrice");
+		ss.ren_staffIcon = Child(card, "icon").AddComponent<Renderer>();
+		ss.go_hireSet = Child(card, "hireSet");
+		ss.go_hiredSet = Child(card, "hiredSet");
+		ss.go_recoverBtn = Child(card, "recover");
+		ss.go_wakeUpBtn = Child(card, "wakeUp");
+		return card;
+	}
+
+	static GameObject RemindIcon(string path, RemindIconType type)
+	{
+		GameObject icon = Prefab(path);
+		icon.AddComponent<Renderer>();
+		icon.AddComponent<RemindIconInfo>().remindIconType = type;
+		return icon;
+	}
+
+	/// <summary>
+	/// The HUD: tweenElement 0 top, 1 bottom, 2 VIP OK, 3 VIP name, 4 VIP alert, 5/11 photo panel,
+	/// 6 photo frame, 8 home, 9 sandclock, 10 neighbour, 12 challenge notice.
+	/// </summary>
+	static void BuildHud(GameView view)
+	{
+		GameObject hud = view.gameObject;
+		view.tweenElement = Tweens(hud, 13);
+		view.tm_basicCoins = Text(hud, "coins");
+		view.tm_premiumCoins = Text(hud, "premiumCoins");
+		view.tm_exp = Text(hud, "exp");
+		view.tm_lv = Text(hud, "lv");
+		view.tm_popularity = Text(hud, "popularity");
+		view.tm_shopName = Text(hud, "shopName");
+		view.tm_longTermChallengeExpireTime = Text(hud, "longChallengeTime");
+		view.expBar_percentage = Child(hud, "expBar");
+		view.statsDisplay = Child(hud, "stats");
+		view.photoTopFrame = Child(hud, "photoTopFrame");
+		view.photoBotFrame = Child(hud, "photoBotFrame");
+		view.notificationIcon = Child(hud, "notification");
+		view.functionalItemPanel = Child(hud, "functionalItemPanel").AddComponent<FunctionalItemPanel>();
+		view.bottomBtnDisplay = Child(hud, "bottomBtns");
+		view.staffBtn = Button(hud, "staffBtn");
+		view.createBtn = Button(hud, "createBtn");
+		view.functionalPanelBtn = Button(hud, "functionalPanelBtn");
+		view.neighbourBtn = Button(hud, "neighbourBtn");
+		view.newsBtn = Button(hud, "newsBtn");
+		view.photoBtn = Button(hud, "photoBtn");
+		view.questBtn = Button(hud, "questBtn");
+		view.homeBtn = Button(hud, "homeBtn");
+		view.PetCafeBonusBtn = Button(hud, "petCafeBonusBtn");
+		view.shortTermChallengeBtn = Button(hud, "shortChallengeBtn");
+		view.longTermChallengeBtn = Button(hud, "longChallengeBtn");
+		view.btn_design = Button(hud, "designBtn").GetComponent<Renderer>();
+		view.btn_news = view.newsBtn.GetComponent<Renderer>();
+		view.btn_LongTermChallenge = view.longTermChallengeBtn.GetComponent<Renderer>();
+		view.btn_ShortTermChallenge = view.shortTermChallengeBtn.GetComponent<Renderer>();
+		view.btn_Missions = view.questBtn.GetComponent<Renderer>();
+		view.starBarController = Child(hud, "starBar").AddComponent<StarBarController>();
+		view.starBarController.go_Star = new List<GameObject> { Child(view.starBarController.gameObject, "star") };
+		view.gui3d_neighbourSandclock = Child(hud, "sandclock").AddComponent<RotateAuto>();
+	}
+
+	/// <summary>
+	/// InventorySystem: tweenElement 0 book, 1 half book, 2 selected-item panel, 3 stats, 5
+	/// external-item panel; the catalogue with nine category tabs and one item slot.
+	/// </summary>
+	static void BuildInventory(InventorySystem inventory)
+	{
+		GameObject go = inventory.gameObject;
+		inventory.tweenElement = Tweens(go, 6);
+		foreach (int i in new[] { 2, 5 })
+		{
+			FurnishingItemPanel_Controller panel = inventory.tweenElement[i].mainObject.AddComponent<FurnishingItemPanel_Controller>();
+			panel.btn = new GameObject[3];
+			for (int j = 0; j < 3; j++)
+			{
+				panel.btn[j] = Button(inventory.tweenElement[i].mainObject, "btn" + j);
+			}
+		}
+		inventory.ib_basicCoins = Text(go, "coins");
+		inventory.ib_premiumCoins = Text(go, "premium");
+
+		GameObject bookGO = Child(go, "InventoryBook");
+		InventoryBookController book = bookGO.AddComponent<InventoryBookController>();
+		book.inventoryCategoryPage = new GameObject[9];
+		for (int i = 0; i < 9; i++)
+		{
+			book.inventoryCategoryPage[i] = Child(bookGO, "category" + i);
+			book.inventoryCategoryPage[i].AddComponent<Renderer>();
+		}
+		book.categoryPageSelectedMat = (Material)Resources.Load("UI/Materials/selected", typeof(Material));
+		book.cateogoryPageUnselectedMat = (Material)Resources.Load("UI/Materials/unselected", typeof(Material));
+		book.prevPageBtn = Child(bookGO, "prev");
+		book.nextPageBtn = Child(bookGO, "next");
+		book.inventoryLimitedItemLock = Child(bookGO, "lock").AddComponent<InventoryLimitedItemLock>();
+		GameObject slot = Child(bookGO, "slot");
+		InventoryItemSelectionInfo info = slot.AddComponent<InventoryItemSelectionInfo>();
+		info.coinIcon = Child(slot, "coin");
+		info.premiumCoinIcon = Child(slot, "premium");
+		info.storeIcon = Child(slot, "store");
+		info.lockLvBg = Child(slot, "lock");
+		info.itemname = Text(slot, "name");
+		info.itemPrice = Text(slot, "price");
+		info.numOfStored = Text(slot, "stored");
+		info.unlockLvText = Text(slot, "unlock");
+		info.ItemIcon = Child(slot, "icon").AddComponent<Renderer>();
+		book.inventorySelectionItem = new GameObject[] { slot };
+		inventory.inventoryBookController = book;
+		// the book is closed
+		inventory.tweenElement[0].mainObject = bookGO;
+		bookGO.SetActive(false);
+	}
+
+	/// <summary>
+	/// The recipe book: five category titles (all and four categories), a page of two dish slots.
+	/// </summary>
+	static ProductBookController BuildProductBook(GameObject go)
+	{
+		ProductBookController book = go.AddComponent<ProductBookController>();
+		book.tweenElement = new TweenElement();
+		book.tweenElement.mainObject = Child(go, "book");
+		book.tweenElement.mainObject.SetActive(false);
+		GameObject page = book.tweenElement.mainObject;
+		book.productBook = page;
+		book.tutor = Child(page, "tutor");
+		book.bgMat = page.AddComponent<Renderer>();
+		book.coinsText = Text(page, "coins");
+		book.pcoinsText = Text(page, "pcoins");
+		book.previousPage = Child(page, "previous");
+		book.nextPage = Child(page, "next");
+		book.displayBar = Child(page, "pageBar");
+		book.displayPageIcon = Prefab("test/pageIcon");
+		book.displayPageIcon.AddComponent<DisplayPageIcon>();
+		book.displaySelectPageIcon = Prefab("test/selectedPageIcon");
+		book.displaySelectPageIcon.AddComponent<DisplayPageIcon>();
+		book.categorySelection = new GameObject[5];
+		book.selectedCategoryMat = new Material[5];
+		book.unselectedCategoryMat = new Material[5];
+		for (int i = 0; i < 5; i++)
+		{
+			GameObject title = Button(page, "category" + i);
+			ProductBookCategoryTitle pbct = title.AddComponent<ProductBookCategoryTitle>();
+			pbct.categoryTitle = Text(title, "title");
+			pbct.categoryTitleBg = Text(title, "titleBg");
+			book.categorySelection[i] = title;
+			book.selectedCategoryMat[i] = Mat();
+			book.unselectedCategoryMat[i] = Mat();
+		}
+		book.productSelection = new GameObject[2];
+		book.selectionMat = new Renderer[2];
+		book.selectionLockMat = new Renderer[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject slot = Button(page, "slot" + i);
+			ProductBookSelectionInfo info = slot.AddComponent<ProductBookSelectionInfo>();
+			info.productName = Text(slot, "name");
+			info.productionFee = Text(slot, "fee");
+			info.expGain = Text(slot, "exp");
+			info.coinsEarn = Text(slot, "coins");
+			info.preparationTime = Text(slot, "time");
+			info.numPlatesPerPreparation = Text(slot, "plates");
+			info.lvDisplay = Text(slot, "lv");
+			info.unlockLvDisplayText = Text(slot, "unlock");
+			info.productIcon = Child(slot, "icon").AddComponent<Renderer>();
+			info.lvBar = Child(slot, "lvBar");
+			info.lvLock = Child(slot, "lock");
+			info.lvLock.AddComponent<Renderer>();
+			info.productLvRating = new GameObject[3];
+			for (int j = 0; j < 3; j++)
+			{
+				info.productLvRating[j] = Child(slot, "star" + j);
+				info.productLvRating[j].AddComponent<Renderer>();
+			}
+			ProductBookSelectionBtn btn = slot.AddComponent<ProductBookSelectionBtn>();
+			btn.productBookSelectionInfo = info;
+			btn.productBookController = book;
+			book.productSelection[i] = slot;
+			book.selectionMat[i] = slot.GetComponent<Renderer>();
+			book.selectionLockMat[i] = info.lvLock.GetComponent<Renderer>();
+		}
+		book.ratingOnMat = Mat();
+		book.ratingOffMat = Mat();
+		return book;
+	}
+
+	//============================================================================
+	//	Prefabs: registered before their components are added, so no Awake runs on them
+	//============================================================================
+
+	/// <summary>
+	/// A piece of furniture fills its cell and blocks it for walking.
+	/// </summary>
+	static void Body(GameObject go)
+	{
+		BoxCollider bc = go.AddComponent<BoxCollider>();
+		bc.size = new Vector3(0.9f, 1f, 0.9f);
+		bc.center = new Vector3(0f, 0.5f, 0f);
+		go.AddComponent<FootprintComponent>();
+	}
+
+	static void RegisterPrefabs()
+	{
+		GameObject note = Prefab("prefabs/notes/normalNote");
+		NormalNote normalNote = note.AddComponent<NormalNote>();
+		normalNote.tm_texts = new TextMesh[2];
+		Resources.Register("prefabs/notes/normalNote", normalNote);
+		GameObject actionNoteGO = Prefab("prefabs/notes/actionNote");
+		NormalNote actionNote = actionNoteGO.AddComponent<NormalNote>();
+		actionNote.tm_texts = new TextMesh[1];
+		Resources.Register("prefabs/notes/actionNote", actionNote);
+
+		GameObject host = Prefab("prefabs/furniture/hostTable_1");
+		GameObject hostEntrance = Child(host, "entrance", new Vector3(0f, 0f, -1f));
+		GameObject hostStay = Child(host, "stay", new Vector3(0f, 0f, 1f));
+		GameObject hostSelectable = Child(host, "selectable");
+		Body(host);
+		HostTable h = host.AddComponent<HostTable>();
+		h.entrancePoints = new List<EntrancePoint> { hostEntrance.AddComponent<EntrancePoint>() };
+		h.stayPoint = hostStay.AddComponent<StayPoint>();
+		h.focusPoint = host.transform;
+		h.staffDutyStatus = new StaffDutyStatus();
+		h.simpleSelectableItem = hostSelectable.AddComponent<SimpleSelectableItem>();
+
+		GameObject table = Prefab("prefabs/furniture/table_1");
+		GameObject tableAttach = Child(table, "attachPoint", new Vector3(0f, 1f, 0f));
+		GameObject tableSelectable = Child(table, "selectable");
+		Body(table);
+		Table t = table.AddComponent<Table>();
+		t.attachPoint = tableAttach.AddComponent<AttachPoint>();
+		t.staffDutyStatus = new StaffDutyStatus();
+		t.simpleSelectableItem = tableSelectable.AddComponent<SimpleSelectableItem>();
+		tableSelectable.AddComponent<BoxCollider>();
+
+		// the table is in front (+z); guests come from the sides or behind
+		GameObject chair = Prefab("prefabs/furniture/chair_1");
+		GameObject chairStay = Child(chair, "stay", new Vector3(0f, 0.3f, 0f));
+		GameObject chairTablePoint = Child(chair, "tablePoint", new Vector3(0f, 0f, 1f));
+		GameObject ep0 = Child(chair, "entranceLeft", new Vector3(-1f, 0f, 0f));
+		GameObject ep1 = Child(chair, "entranceRight", new Vector3(1f, 0f, 0f));
+		GameObject ep2 = Child(chair, "entranceBack", new Vector3(0f, 0f, -1f));
+		GameObject chairSelectable = Child(chair, "selectable");
+		Body(chair);
+		Chair c = chair.AddComponent<Chair>();
+		c.stayPoint = chairStay.AddComponent<StayPoint>();
+		c.tablePoint = chairTablePoint.transform;
+		c.checkTableMask = ~0;
+		c.entrancePoints = new List<EntrancePoint> { ep0.AddComponent<EntrancePoint>(), ep1.AddComponent<EntrancePoint>(), ep2.AddComponent<EntrancePoint>() };
+		c.simpleSelectableItem = chairSelectable.AddComponent<SimpleSelectableItem>();
+
+		GameObject counter = Prefab("prefabs/furniture/counter_1");
+		GameObject counterAttach = Child(counter, "attachPoint", new Vector3(0f, 1f, 0f));
+		GameObject counterSelectable = Child(counter, "selectable");
+		Body(counter);
+		ProductCounter pc = counter.AddComponent<ProductCounter>();
+		pc.attachPoint = counterAttach.AddComponent<AttachPoint>();
+		ActionSelectableItem asi = counterSelectable.AddComponent<ActionSelectableItem>();
+		asi.pt_normalNote = counterSelectable.transform;
+		asi.pt_actionNote = counterSelectable.transform;
+		pc.actionSelectableItem = asi;
+
+		GameObject pool = Prefab("prefabs/products/dishPool_1");
+		GameObject dish = Child(pool, "dish");
+		ProductPool pp = pool.AddComponent<ProductPool>();
+		pp.product = dish.AddComponent<Product>();
+		pp.product.productData = dish.AddComponent<ProductData>();
+		pp.product.productData.name = "DISH_1";
+
+		GameObject lifeCycle = Prefab("prefabs/products/dish_1");
+		GameObject lifeCyclePool = Child(lifeCycle, "pool");
+		ProductLifeCycle plc = lifeCycle.AddComponent<ProductLifeCycle>();
+		plc.productPool = lifeCyclePool.AddComponent<ProductPool>();
+		plc.productPool.product = Child(lifeCyclePool, "dish").AddComponent<Product>();
+		plc.productPool.product.productData = plc.productPool.product.gameObject.AddComponent<ProductData>();
+		plc.productProgresses = new ProductProgress[] { Prefab("test/progress0").AddComponent<ProductProgress>(), Prefab("test/progress1").AddComponent<ProductProgress>() };
+		plc.voidedProductProgress = Prefab("test/voided").AddComponent<ProductProgress>();
+
+		GameObject staff = Prefab("prefabs/staffs/waiter0");
+		GameObject carry = Child(staff, "carry", new Vector3(0f, 1f, 0.3f));
+		staff.AddComponent<SimpleWalkAgentComponent>();
+		Interaction_Patrol staffPatrol = staff.AddComponent<Interaction_Patrol>();
+		Staff s = staff.AddComponent<Staff>();
+		s.patrolAgent = staffPatrol;
+		s.pathAgent = staff.GetComponent<NavigationAgentComponent>();
+		s.pt_productCarried = carry.transform;
+		s.animation = staff.AddComponent<Animation>();
+		s.renderer = staff.AddComponent<Renderer>();
+
+		Prefab("prefabs/visual/particle_refill_counter");
+		GameObject heart = Prefab("prefabs/visual/particle_heart");
+		heart.AddComponent<ParticleEmitter>();
+
+		CoinsDisplayPrefab("prefabs/visual/coinsDisplay");
+		CoinsDisplayPrefab("prefabs/visual/premiumCoinsDisplay");
+		GameObject star = Prefab("prefabs/visual/expStar");
+		star.AddComponent<Rigidbody>();
+		star.AddComponent<ProductProgressCompleteRewardStar>();
+		Prefab("prefabs/visual/expStarParticle");
+		// coins and trash lie on layer 9, where the magnet pulls
+		CoinPrefab(CoinsRewardCreator.coinsPath, 10);
+		CoinPrefab(CoinsRewardCreator.pcoinsPath, 1);
+		foreach (string garbage in CoinsRewardCreator.garbages)
+		{
+			CoinPrefab(garbage, 2);
+		}
+
+		GameObject model = Prefab("prefabs/interactiveEvents/event_1");
+		GameObject body = Child(model, "body");
+		InteractiveEventAnimationController iac = body.AddComponent<InteractiveEventAnimationController>();
+		iac.animationObj = body.AddComponent<Animation>();
+		iac.audioSource = body.AddComponent<AudioSource>();
+		body.AddComponent<BoxCollider>();
+		body.AddComponent<InteractiveEventActiveBtn>().interactiveEventAnimationController = iac;
+
+		CustomerPrefab("test/customer");
+		CheckPathHelperPrefab();
+	}
+
+	static void CoinsDisplayPrefab(string path)
+	{
+		GameObject coinsDisplay = Prefab(path);
+		coinsDisplay.AddComponent<Rigidbody>();
+		CoinsDisplayInfo cdi = coinsDisplay.AddComponent<CoinsDisplayInfo>();
+		cdi.gainOrSpendIconText = Child(coinsDisplay, "sign").AddComponent<TextMesh>();
+		cdi.coinsText = Child(coinsDisplay, "amount").AddComponent<TextMesh>();
+	}
+
+	static void CoinPrefab(string path, int amount)
+	{
+		GameObject coin = Prefab(path);
+		coin.layer = 9;
+		coin.AddComponent<Rigidbody>();
+		coin.AddComponent<BoxCollider>();
+		CoinsReward reward = coin.AddComponent<CoinsReward>();
+		reward.coinAmount = amount;
+		reward.randomCoinLimit = 1;
+		coin.AddComponent<CoinsRewardDetector>().coinsReward = reward;
+	}
+
+	static void CustomerPrefab(string path)
+	{
+		GameObject customer = Prefab(path);
+		GameObject icon = Child(customer, "emoticon", new Vector3(0f, 2f, 0f));
+		customer.AddComponent<SimpleWalkAgentComponent>();
+		Interaction_Patrol patrol = customer.AddComponent<Interaction_Patrol>();
+		EmoticonSwitcher emoticon = customer.AddComponent<EmoticonSwitcher>();
+		emoticon.r_icon = icon.AddComponent<Renderer>();
+		emoticon.t_emoticons = new Texture[] { null, new Texture2D(1, 1, TextureFormat.RGB24, false), new Texture2D(1, 1, TextureFormat.RGB24, false), new Texture2D(1, 1, TextureFormat.RGB24, false) };
+		Customer c = customer.AddComponent<Customer>();
+		c.patrolAgent = patrol;
+		c.pathAgent = customer.GetComponent<NavigationAgentComponent>();
+		c.animation = customer.AddComponent<Animation>();
+		c.emoticonSwitcher = emoticon;
+	}
+
+	static void CheckPathHelperPrefab()
+	{
+		GameObject helper = Prefab("test/checkPathHelper");
+		Interaction_RequestOnce requestOnce = helper.AddComponent<Interaction_RequestOnce>();
+		// a saved prefab holds empty arrays
+		requestOnce.m_patrolNodes = new GameObject[0];
+		requestOnce.m_plannerIDs = new string[0];
+		CheckPathHelper cph = helper.AddComponent<CheckPathHelper>();
+		cph.patrolAgent = requestOnce;
+		cph.navigationAgent = helper.GetComponent<NavigationAgentComponent>();
+		cph.pathAgent = cph.navigationAgent;
+	}
+}
