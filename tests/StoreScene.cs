@@ -25,6 +25,7 @@ public class StoreScene
 	public InteractiveEventSystem interactiveEvents;
 	public GameObject[] eventSpots;
 	public GenOfflineRewardSystem offlineRewards;
+	public FunctionalItemManager functionalItems;
 	public TouchOrbit touchOrbit;
 	public FingerManager fingerManager_facility;
 	public Camera cam;
@@ -241,6 +242,7 @@ public class StoreScene
 		NavigationPanelController navigation = Add<NavigationPanelController>(order, "NavigationPanel");
 		navigation.tweenElement = Tweens(navigation.gameObject, 3);
 		navigation.freeCamBtnsGroup = Child(navigation.gameObject, "freeCamBtns");
+		navigation.openFreeCamPanelBtn = Child(navigation.gameObject, "openFreeCamPanelBtn");
 		navigation.openPanelBtn = Child(navigation.gameObject, "openPanelBtn").AddComponent<Btn_TouchOrbitControl>();
 		FreeCamController freeCam = Add<FreeCamController>(order, "FreeCamController");
 		freeCam.touchOrbit = touchOrbit;
@@ -288,7 +290,7 @@ public class StoreScene
 		interactiveEvents.appearPoint = eventSpots;
 		interactiveEvents.arrowPrefab = Prefab("test/eventArrow");
 		offlineRewards = Add<GenOfflineRewardSystem>(order, "GenOfflineRewardSystem");
-		Add<FunctionalItemManager>(order, "FunctionalItemManager");
+		functionalItems = Add<FunctionalItemManager>(order, "FunctionalItemManager");
 		EnviromentSystem env = Add<EnviromentSystem>(order, "EnviromentSystem");
 		env.growPlace = new GameObject[0];
 
@@ -301,6 +303,49 @@ public class StoreScene
 		GameDialogPanel notEnoughCoins = Dialog(order, GameDialogPanelType.NotEnoughCoinsDialog);
 		Child(notEnoughCoins.contentContainer, "convert").AddComponent<ConvertGameCoinsBtn>();
 		market.sellingBelongedPanel = Dialog(order, GameDialogPanelType.SellingDialog);
+		Dialog(order, GameDialogPanelType.MsgDialog2);
+		Dialog(order, GameDialogPanelType.PurchaseDialog);
+		GameDialogPanel productLevelUp = Dialog(order, GameDialogPanelType.ProductLevelUpDialog);
+		ProductLevelUpDialog plud = productLevelUp.gameObject.AddComponent<ProductLevelUpDialog>();
+		GameObject plc = productLevelUp.contentContainer;
+		plud.productNameText = Text(plc, "name");
+		plud.productIcon = Child(plc, "icon").AddComponent<Renderer>();
+		plud.productLvRating = new Renderer[] { Child(plc, "star0").AddComponent<Renderer>(), Child(plc, "star1").AddComponent<Renderer>(), Child(plc, "star2").AddComponent<Renderer>() };
+		plud.ratingOnMat = Mat();
+		plud.ratingOffMat = Mat();
+		plud.coinsIcon = Child(plc, "coinsIcon");
+		plud.expIcon = Child(plc, "expIcon");
+		plud.pcoinsIcon = Child(plc, "pcoinsIcon");
+		plud.giftCoinsText = Text(plud.coinsIcon, "coins");
+		plud.giftExpText = Text(plud.expIcon, "exp");
+		plud.giftPCoinsText = Text(plud.pcoinsIcon, "pcoins");
+		foreach (ProductLifeCycleState state in new[] { ProductLifeCycleState.Waiting, ProductLifeCycleState.Voided })
+		{
+			ProductCreatorManagePanel pcmp = Add<ProductCreatorManagePanel>(order, "ManageAppliance" + state);
+			pcmp.managedProductLifeCycleState = state;
+			pcmp.tweenElement = Tweens(pcmp.gameObject, 1)[0];
+			pcmp.contentContainer = pcmp.tweenElement.mainObject;
+			pcmp.contentContainer.SetActive(false);
+			pcmp.bgDialog = pcmp.gameObject.AddComponent<Renderer>();
+			foreach (ProductCreator_ManageAppliance_Button.ManageType type in Enum.GetValues(typeof(ProductCreator_ManageAppliance_Button.ManageType)))
+			{
+				ProductCreator_ManageAppliance_Button b = Button(pcmp.contentContainer, type.ToString()).AddComponent<ProductCreator_ManageAppliance_Button>();
+				b.manageType = type;
+				b.belongedPanel = pcmp;
+			}
+		}
+		ProductCounterManagePanel counterPanel = Add<ProductCounterManagePanel>(order, "ManageCounter");
+		counterPanel.panelType = ProductCounterManageType.ProductPoolManagement;
+		counterPanel.tweenElement = Tweens(counterPanel.gameObject, 1)[0];
+		counterPanel.contentContainer = counterPanel.tweenElement.mainObject;
+		counterPanel.contentContainer.SetActive(false);
+		counterPanel.bgDialog = counterPanel.gameObject.AddComponent<Renderer>();
+		foreach (ProductCounterManagePanel_Button.ManageType type in Enum.GetValues(typeof(ProductCounterManagePanel_Button.ManageType)))
+		{
+			ProductCounterManagePanel_Button b = Button(counterPanel.contentContainer, type.ToString()).AddComponent<ProductCounterManagePanel_Button>();
+			b.manageType = type;
+			b.belongedPanel = counterPanel;
+		}
 		GameDialogPanel levelUp = Dialog(order, GameDialogPanelType.LevelUpDialog);
 		LevelUpDialogController luc = levelUp.gameObject.AddComponent<LevelUpDialogController>();
 		luc.belongedPanel = levelUp;
@@ -351,6 +396,7 @@ public class StoreScene
 
 		gameView = Add<GameView>(order, "GameView");
 		BuildHud(gameView);
+		functionalItems.functionalItemPanel = gameView.functionalItemPanel;
 
 		gameController = Add<GameController>(order, "GameController");
 		gameController.gameView = gameView;
@@ -412,6 +458,16 @@ public class StoreScene
 		view.photoBotFrame = Child(hud, "photoBotFrame");
 		view.notificationIcon = Child(hud, "notification");
 		view.functionalItemPanel = Child(hud, "functionalItemPanel").AddComponent<FunctionalItemPanel>();
+		foreach (FunctionalItemType type in new[] { FunctionalItemType.PickAllCoins, FunctionalItemType.CleanGarbage })
+		{
+			FunctionalItemBtn fib = Button(view.functionalItemPanel.gameObject, type.ToString()).AddComponent<FunctionalItemBtn>();
+			fib.itemType = type;
+			fib.iconRen = Child(fib.gameObject, "icon").AddComponent<Renderer>();
+		}
+		view.functionalItemPanel.gameObject.SetActive(false);
+		GameViewBtn vipOK = Button(view.tweenElement[2].mainObject, "VIP_OK").AddComponent<GameViewBtn>();
+		vipOK.gameView = view;
+		vipOK.gameViewBtnType = GameViewBtnType.VIP_OK;
 		view.bottomBtnDisplay = Child(hud, "bottomBtns");
 		view.staffBtn = Button(hud, "staffBtn");
 		view.createBtn = Button(hud, "createBtn");
@@ -576,12 +632,10 @@ public class StoreScene
 	{
 		GameObject note = Prefab("prefabs/notes/normalNote");
 		NormalNote normalNote = note.AddComponent<NormalNote>();
-		normalNote.tm_texts = new TextMesh[2];
-		Resources.Register("prefabs/notes/normalNote", normalNote);
+		normalNote.tm_texts = new TextMesh[] { Text(note, "text0"), Text(note, "text1") };
 		GameObject actionNoteGO = Prefab("prefabs/notes/actionNote");
 		NormalNote actionNote = actionNoteGO.AddComponent<NormalNote>();
-		actionNote.tm_texts = new TextMesh[1];
-		Resources.Register("prefabs/notes/actionNote", actionNote);
+		actionNote.tm_texts = new TextMesh[] { Text(actionNoteGO, "text0") };
 
 		GameObject host = Prefab("prefabs/furniture/hostTable_1");
 		GameObject hostEntrance = Child(host, "entrance", new Vector3(0f, 0f, -1f));
@@ -593,7 +647,7 @@ public class StoreScene
 		h.stayPoint = hostStay.AddComponent<StayPoint>();
 		h.focusPoint = host.transform;
 		h.staffDutyStatus = new StaffDutyStatus();
-		h.simpleSelectableItem = hostSelectable.AddComponent<SimpleSelectableItem>();
+		h.simpleSelectableItem = Selectable(hostSelectable);
 
 		GameObject table = Prefab("prefabs/furniture/table_1");
 		GameObject tableAttach = Child(table, "attachPoint", new Vector3(0f, 1f, 0f));
@@ -602,7 +656,7 @@ public class StoreScene
 		Table t = table.AddComponent<Table>();
 		t.attachPoint = tableAttach.AddComponent<AttachPoint>();
 		t.staffDutyStatus = new StaffDutyStatus();
-		t.simpleSelectableItem = tableSelectable.AddComponent<SimpleSelectableItem>();
+		t.simpleSelectableItem = Selectable(tableSelectable);
 		tableSelectable.AddComponent<BoxCollider>();
 
 		// the table is in front (+z); guests come from the sides or behind
@@ -619,7 +673,7 @@ public class StoreScene
 		c.tablePoint = chairTablePoint.transform;
 		c.checkTableMask = ~0;
 		c.entrancePoints = new List<EntrancePoint> { ep0.AddComponent<EntrancePoint>(), ep1.AddComponent<EntrancePoint>(), ep2.AddComponent<EntrancePoint>() };
-		c.simpleSelectableItem = chairSelectable.AddComponent<SimpleSelectableItem>();
+		c.simpleSelectableItem = Selectable(chairSelectable);
 
 		GameObject counter = Prefab("prefabs/furniture/counter_1");
 		GameObject counterAttach = Child(counter, "attachPoint", new Vector3(0f, 1f, 0f));
@@ -663,6 +717,28 @@ public class StoreScene
 		GameObject heart = Prefab("prefabs/visual/particle_heart");
 		heart.AddComponent<ParticleEmitter>();
 
+		// the café: appliances, dishes and their pools, functional items
+		GameObject bar = Prefab("test/progressBar");
+		ProductProgressBar progressBar = bar.AddComponent<ProductProgressBar>();
+		progressBar.midBar = Child(bar, "mid").transform;
+		progressBar.finalXScale = 1f;
+		Prefab("test/productBookIcon");
+		ProgressPrefab("test/stage");
+		ProgressPrefab("test/voidedStage");
+		Prefab("test/voidedIcon");
+		Prefab("test/serveIcon");
+		AppliancePrefab("prefabs/furniture/stove_1");
+		AppliancePrefab("prefabs/furniture/coffeeMachine_1");
+		DishPrefab("prefabs/products/omelette", "OMELETTE");
+		DishPrefab("prefabs/products/pie", "PIE");
+		DishPrefab("prefabs/products/coffee", "COFFEE");
+		PoolPrefab("prefabs/products/omelettePool", "OMELETTE");
+		PoolPrefab("prefabs/products/piePool", "PIE");
+		PoolPrefab("prefabs/products/coffeePool", "COFFEE");
+		RobotPrefab("prefabs/furniture/coinRobot", FunctionalItemType.PickAllCoins, 9);
+		RobotPrefab("prefabs/furniture/trashRobot", FunctionalItemType.CleanGarbage, 10);
+		CustomerPrefab("prefabs/customers/vip_1");
+
 		CoinsDisplayPrefab("prefabs/visual/coinsDisplay");
 		CoinsDisplayPrefab("prefabs/visual/premiumCoinsDisplay");
 		GameObject star = Prefab("prefabs/visual/expStar");
@@ -674,7 +750,7 @@ public class StoreScene
 		CoinPrefab(CoinsRewardCreator.pcoinsPath, 1);
 		foreach (string garbage in CoinsRewardCreator.garbages)
 		{
-			CoinPrefab(garbage, 2);
+			CoinPrefab(garbage, 2).layer = 10;
 		}
 
 		GameObject model = Prefab("prefabs/interactiveEvents/event_1");
@@ -698,7 +774,7 @@ public class StoreScene
 		cdi.coinsText = Child(coinsDisplay, "amount").AddComponent<TextMesh>();
 	}
 
-	static void CoinPrefab(string path, int amount)
+	static GameObject CoinPrefab(string path, int amount)
 	{
 		GameObject coin = Prefab(path);
 		coin.layer = 9;
@@ -708,6 +784,100 @@ public class StoreScene
 		reward.coinAmount = amount;
 		reward.randomCoinLimit = 1;
 		coin.AddComponent<CoinsRewardDetector>().coinsReward = reward;
+		return coin;
+	}
+
+	/// <summary>A touchable child with the item's selection and its notes.</summary>
+	static ActionSelectableItem ActionSelectable(GameObject item)
+	{
+		GameObject go = Child(item, "selectable");
+		go.AddComponent<BoxCollider>();
+		ActionSelectableItem asi = go.AddComponent<ActionSelectableItem>();
+		asi.pt_normalNote = Child(go, "normalNote", new Vector3(0f, 2f, 0f)).transform;
+		asi.pt_actionNote = Child(go, "actionNote", new Vector3(0f, 1.5f, 0f)).transform;
+		asi.canShowNormalNote = true;
+		asi.canShowActionNote = true;
+		return asi;
+	}
+
+	static SimpleSelectableItem Selectable(GameObject go)
+	{
+		SimpleSelectableItem ssi = go.AddComponent<SimpleSelectableItem>();
+		ssi.pt_normalNote = Child(go, "normalNote", new Vector3(0f, 2f, 0f)).transform;
+		return ssi;
+	}
+
+	static void AppliancePrefab(string path)
+	{
+		GameObject go = Prefab(path);
+		Body(go);
+		GameObject attach = Child(go, "attachPoint", new Vector3(0f, 1f, 0f));
+		attach.AddComponent<AttachPoint>();
+		ProductCreator pc = go.AddComponent<ProductCreator>();
+		pc.actionSelectableItem = ActionSelectable(go);
+		pc.pt_attachProductLifeCycle = attach.transform;
+		pc.p_productProgressBar = (ProductProgressBar)Resources.Load("test/progressBar", typeof(ProductProgressBar));
+		pc.p_icon_productBook = ((GameObject)Resources.Load("test/productBookIcon")).transform;
+		pc.audioSource = go.AddComponent<AudioSource>();
+	}
+
+	static void ProgressPrefab(string path)
+	{
+		GameObject go = Prefab(path);
+		go.AddComponent<Renderer>();
+		go.AddComponent<ProductProgress>().p_productProgressIcon = Prefab(path + "Icon").transform;
+	}
+
+	/// <summary>A dish in the making: a preparation stage, the cooking wait, then cooked.</summary>
+	static void DishPrefab(string path, string name)
+	{
+		GameObject go = Prefab(path);
+		go.AddComponent<Renderer>();
+		ProductLifeCycle plc = go.AddComponent<ProductLifeCycle>();
+		ProductProgress stage = (ProductProgress)Resources.Load("test/stage", typeof(ProductProgress));
+		plc.productProgresses = new ProductProgress[] { stage, stage, stage };
+		plc.voidedProductProgress = (ProductProgress)Resources.Load("test/voidedStage", typeof(ProductProgress));
+		plc.p_voidedIcon = ((GameObject)Resources.Load("test/voidedIcon")).transform;
+		plc.p_serveIcon = ((GameObject)Resources.Load("test/serveIcon")).transform;
+		plc.productPool = Pool(Child(go, "pool"), name);
+	}
+
+	static void PoolPrefab(string path, string name)
+	{
+		Pool(Prefab(path), name);
+	}
+
+	static ProductPool Pool(GameObject go, string name)
+	{
+		ProductPool pp = go.AddComponent<ProductPool>();
+		GameObject dish = Child(go, "dish");
+		pp.product = dish.AddComponent<Product>();
+		pp.product.productData = dish.AddComponent<ProductData>();
+		pp.product.productData.name = name;
+		return pp;
+	}
+
+	/// <summary>A robot whose magnet pulls the pickups on its layer.</summary>
+	static void RobotPrefab(string path, FunctionalItemType type, int layer)
+	{
+		GameObject go = Prefab(path);
+		Body(go);
+		go.AddComponent<Animation>();
+		MagneticHelper helper = go.AddComponent<MagneticHelper>();
+		helper.itemType = type;
+		helper.functionalDuration = 5f;
+		GameObject magnet = Child(go, "magnet");
+		magnet.AddComponent<BoxCollider>();
+		RewardMagnet rm = magnet.AddComponent<RewardMagnet>();
+		rm.layers = 1 << layer;
+		rm.magnetic = magnet.AddComponent<Magnetic>();
+		rm.magnetic.layers = 1 << layer;
+		rm.magnetic.range = 20f;
+		rm.magnetic.pullSpeed = 10f;
+		helper.rewardMagnet = rm;
+		FunctionalGameObject fgo = go.AddComponent<FunctionalGameObject>();
+		fgo.actionSelectableItem = ActionSelectable(go);
+		fgo.functionalItem = helper;
 	}
 
 	static void CustomerPrefab(string path)

@@ -730,7 +730,7 @@ public class ProductProgressBar : MonoBehaviour
 		_scaleHash = iTween.Hash(
 			"x", finalXScale,
 			"easetype", iTween.EaseType.linear,
-			"scaleTime", scaleTime, 
+			"time", scaleTime, 
 			"oncomplete", "onScaleComplete",
 			"oncompletetarget", this.gameObject);
 		_originalScale = transform.localScale;

@@ -85,18 +85,9 @@ public class ProductLevelUpDialog : MonoBehaviour
 				}
 			}
 		}
-		// Icons for gift types not paid are hidden; they are never turned back on here.
-		if (!isGiveCoins)
-		{
-			coinsIcon.SetActiveRecursively(false);
-		}
-        if (!isGivePCoins)
-        {
-            pcoinsIcon.SetActiveRecursively(false);
-        }
-		if (!isGiveExp)
-		{
-			expIcon.SetActiveRecursively(false);
-		}
+		// Only the icons of the gift types paid are shown.
+		coinsIcon.SetActiveRecursively(isGiveCoins);
+        pcoinsIcon.SetActiveRecursively(isGivePCoins);
+		expIcon.SetActiveRecursively(isGiveExp);
 	}
 }
