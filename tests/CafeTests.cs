@@ -88,12 +88,7 @@ public class CafeTests : GameTest
 	public void ProgressBarFillsOverItsScaleTime()
 	{
 		// a dish left in its first stage when the shop was saved
-		ProductLifeCycleData saved = new ProductLifeCycleData();
-		saved.categoryIndex = Dish;
-		saved.itemIndex = "1_0";
-		saved.row = 2;
-		saved.col = 2;
-		Open(new[] { saved }, Item(Appliance, "1_0", 2, 2));
+		Open(Cooking(Shop(Item(Appliance, "1_0", 2, 2)), 2, 2, 0));
 		ProductCreator stove = store.productCreators[0];
 
 		TapTwice(stove.actionSelectableItem);
@@ -123,6 +118,158 @@ public class CafeTests : GameTest
 		Assert.Equal(exp + 20, GameData.CurrentPlayerData.playerExp);
 	}
 
+	[Fact]
+	public void VoidedDishIsRecoveredForPremiumCoinsAndACounterIsCleared()
+	{
+		Open(Cooking(Shop(Item(Appliance, "1_0", 2, 2), Item(Counter, "1_0", 5, 5)), 2, 2, -1));
+		ProductCreator stove = store.productCreators[0];
+		Assert.Equal(ProductLifeCycleState.Voided, stove.productLifeCycle.state);
+		int premium = GameData.CurrentPlayerData.premiumCoins;
+
+		TapTwice(stove.actionSelectableItem);
+		Click(Button<ProductCreator_ManageAppliance_Button>(b => b.manageType == ProductCreator_ManageAppliance_Button.ManageType.RecoverVoidedProduct));
+		Assert.Equal(premium - 5, GameData.CurrentPlayerData.premiumCoins);
+		Assert.Equal(ProductLifeCycleState.WaitCompleted, stove.productLifeCycle.state);
+
+		// the cooked dish on the counter, then the counter cleared from its panel
+		TapTwice(stove.actionSelectableItem);
+		Wait(2f);
+		TapTwice(stove.actionSelectableItem);
+		Wait(2f);
+		ProductCounter counter = store.nonEmptyProductCounters[0];
+		TapTwice(counter.actionSelectableItem);
+		Click(Button<ProductCounterManagePanel_Button>(b => b.manageType == ProductCounterManagePanel_Button.ManageType.ClearCounter));
+		PlayerLoop.RunFrame();
+		Assert.Empty(store.nonEmptyProductCounters);
+		Assert.True(counter.productPool == null);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Select a facility
+	//============================================================================
+
+	[Fact]
+	public void SelectedFacilitiesShowTheirNamesAndStockAndOneStaysSelected()
+	{
+		Open(Stock(Shop(Item(Table, "1_0", 2, 2), Item(Counter, "1_0", 5, 5)), 5, 5, 3));
+		Table table = store.tables[0];
+		ProductCounter counter = store.nonEmptyProductCounters[0];
+
+		Tap(table.simpleSelectableItem);
+		Wait(0.2f);
+		Assert.Same(table.simpleSelectableItem, SelectionSystem.SelectedItem);
+		Assert.Equal("TABLE_1", table.simpleSelectableItem.normalNote.tm_texts[0].text);
+
+		// another item takes the selection; a stocked counter shows its dish, the plates left and
+		// its action
+		Tap(counter.actionSelectableItem);
+		Wait(0.2f);
+		PlayerLoop.RunFrame();
+		Assert.True(table.simpleSelectableItem.normalNote == null);
+		Assert.Same(counter.actionSelectableItem, SelectionSystem.SelectedItem);
+		TextMesh[] texts = counter.actionSelectableItem.normalNote.tm_texts;
+		Assert.Equal("OMELETTE", texts[0].text);
+		Assert.Equal("3 STORE_LEFT", texts[1].text);
+		Assert.Equal("STORE_TAP_AGAIN_TO\nSTORE_MANAGE", counter.actionSelectableItem.actionNote.tm_texts[0].text);
+
+		// notes follow the camera's zoom
+		Vector3 scale = counter.actionSelectableItem.normalNote.transform.localScale;
+		scene.cam.orthographicSize = 10f;
+		PlayerLoop.RunFrame();
+		Assert.Equal(scale.x * 2f, counter.actionSelectableItem.normalNote.transform.localScale.x, 3);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Collect coins and trash
+	//============================================================================
+
+	[Fact]
+	public void FifthPayingCustomerDropsABonusCoinThatATouchCredits()
+	{
+		OpenServingShop(Stock(ServingShop(), 7, 5, 5));
+		GameData.GameStatisticsDatas.numCustomersServed = 4;
+		Assert.True(PlayerLoop.RunUntil(() => scene.gameController.container_coins.GetComponentInChildren<CoinsReward>(), 6000), "a bonus coin drops");
+		Assert.Equal(5, GameData.GameStatisticsDatas.numCustomersServed);
+		Assert.Equal(1, scene.gameController.currentBonusCoin);
+
+		CoinsReward coin = scene.gameController.container_coins.GetComponentInChildren<CoinsReward>();
+		PlayerData player = GameData.CurrentPlayerData;
+		int coins = player.basicCoins, premium = player.premiumCoins;
+		Tap(coin);
+		PlayerLoop.RunFrame();
+		// the first 200 picks pay double
+		bool isPremium = coin.currencyType == CurrencyType.PremiumCoin;
+		Assert.Equal(coins + (isPremium ? 0 : 20), player.basicCoins);
+		Assert.Equal(premium + (isPremium ? 2 : 0), player.premiumCoins);
+		Assert.True(coin == null);
+		Assert.Equal(0, scene.gameController.currentBonusCoin);
+		Assert.Equal(1, GameData.GameStatisticsDatas.numOfPickBonus);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void TimeAwayLeavesOnePieceOfTrashPer90SecondsUpTo20()
+	{
+		GameData.PickableDatas.lastTimeGenPickableItem = DateTime.Now.AddSeconds(-300);
+		Open();
+		PlayerLoop.RunFrames(10);
+		Assert.Equal(3, scene.offlineRewards.GetComponentsInChildren<CoinsReward>().Length);
+		Leave();
+
+		GameData.PickableDatas.lastTimeGenPickableItem = DateTime.Now.AddHours(-2);
+		Open();
+		PlayerLoop.RunFrames(30);
+		CoinsReward[] trash = scene.offlineRewards.GetComponentsInChildren<CoinsReward>();
+		Assert.Equal(20, trash.Length);
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		Tap(trash[0]);
+		Assert.Equal(coins + 4, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(1, GameData.GameStatisticsDatas.numOfPickOfflineBonus);
+	}
+
+	[Fact]
+	public void PickedCoinsPayDoubleThenOneAndAHalfThenTheirValue()
+	{
+		Open();
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		foreach (int picks in new[] { 200, 400, 401 })
+		{
+			GameData.GameStatisticsDatas.numOfPickBonus = picks;
+			CoinsRewardCreator.CreateRewardCoin(Vector3.zero, RewardType.Offline, null);
+			Tap((CoinsReward)UnityEngine.Object.FindObjectOfType(typeof(CoinsReward)));
+			PlayerLoop.RunFrame();
+		}
+		// trash worth 2: 4, 3, 2
+		Assert.Equal(coins + 9, GameData.CurrentPlayerData.basicCoins);
+	}
+
+	[Fact]
+	public void CustomerWaitingInVainForFoodShowsHisWaitThenLeavesAngry()
+	{
+		OpenServingShop(ServingShop());
+		Assert.True(PlayerLoop.RunUntil(() => store.customers.Count > 0, 200), "a guest comes in");
+		Customer customer = store.customers[0];
+		EmoticonSwitcher emoticon = customer.emoticonSwitcher;
+		Assert.True(PlayerLoop.RunUntil(() => customer.state == CustomerState.WaitToUseProduct, 3000), "the guest sits");
+		Assert.False(emoticon.r_icon.enabled);
+		Assert.True(PlayerLoop.RunUntil(() => emoticon.r_icon.enabled, 500), "the guest shows he waits");
+		Assert.Same(emoticon.t_emoticons[(int)EmotionType.Wait], emoticon.r_icon.material.mainTexture);
+		Assert.True(PlayerLoop.RunUntil(() => emoticon.r_icon.material.mainTexture == emoticon.t_emoticons[(int)EmotionType.Angry], 1000), "no dish comes");
+		Assert.True(emoticon.r_icon.enabled);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void CustomerWhoFindsASeatEndsTheRunOfCustomersLeavingForWantOfSeats()
+	{
+		OpenServingShop(Stock(ServingShop(), 7, 5, 5));
+		GameData.GameStatisticsDatas.maxSpreeCustomersLeaveDueToNotEnoughSeatsInThisSession = 1;
+		Assert.True(PlayerLoop.RunUntil(() => store.availableChairs.Count == 0, 4000), "a guest takes the chair");
+		Assert.Equal(0, GameData.GameStatisticsDatas.maxSpreeCustomersLeaveDueToNotEnoughSeatsInThisSession);
+	}
+
 	//============================================================================
 	//	Scene, data and touches
 	//============================================================================
@@ -137,22 +284,91 @@ public class CafeTests : GameTest
 		return pid;
 	}
 
-	void Open(params ParkingItemData[] items)
-	{
-		Open(new ProductLifeCycleData[0], items);
-	}
-
-	/// <summary>
-	/// The shop saved with these items, opened, its items generated.
-	/// </summary>
-	void Open(ProductLifeCycleData[] dishes, params ParkingItemData[] items)
+	static StoreData Shop(params ParkingItemData[] items)
 	{
 		StoreData data = new StoreData();
 		data.parkingItemDatas.AddRange(items);
-		data.productLifeCycleDatas.AddRange(dishes);
+		return data;
+	}
+
+	/// <summary>A counter at (row, col) stocked with plates of the omelette.</summary>
+	static StoreData Stock(StoreData data, int row, int col, int quantity)
+	{
+		ProductPoolData ppd = new ProductPoolData();
+		ppd.poolCategoryIndex = "10";
+		ppd.poolItemIndex = "2_0";
+		ppd.lifeCycleCategoryIndex = Dish;
+		ppd.lifeCycleItemIndex = "1_0";
+		ppd.quantity = quantity;
+		ppd.row = row;
+		ppd.col = col;
+		data.productPoolDatas.Add(ppd);
+		return data;
+	}
+
+	/// <summary>An omelette in the stage given, on the appliance at (row, col).</summary>
+	static StoreData Cooking(StoreData data, int row, int col, int cycleIndex)
+	{
+		ProductLifeCycleData plcd = new ProductLifeCycleData();
+		plcd.categoryIndex = Dish;
+		plcd.itemIndex = "1_0";
+		plcd.cycleIndex = cycleIndex;
+		plcd.row = row;
+		plcd.col = col;
+		data.productLifeCycleDatas.Add(plcd);
+		return data;
+	}
+
+	void Open(params ParkingItemData[] items)
+	{
+		Open(Shop(items));
+	}
+
+	/// <summary>
+	/// The shop saved with this data, opened, its items generated.
+	/// </summary>
+	void Open(StoreData data)
+	{
 		GameSerializer.SerializeObject<StoreData>(data, CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", true);
 		store = scene.Open().store;
 		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+	}
+
+	void Leave()
+	{
+		scene.Leave();
+		store = null;
+	}
+
+	/// <summary>
+	/// Host table (guests queue at (1, 3)), a table with a chair facing it, a counter at (7, 5).
+	/// </summary>
+	static StoreData ServingShop()
+	{
+		return Shop(Item(HostTable, "2_0", 2, 3), Item(Table, "1_0", 5, 2), Item(Chair, "1_0", 4, 2), Item(Counter, "1_0", 7, 5));
+	}
+
+	/// <summary>With waiter0 on duty; the shop opened, a guest a second.</summary>
+	void OpenServingShop(StoreData data)
+	{
+		StaffOnDuty("waiter0");
+		Open(data);
+		store.customerGenerationPerMin = 60f;
+		Assert.True(PlayerLoop.RunUntil(() => store.state == StoreState.Running, 2000), "the shop opens");
+	}
+
+	static void StaffOnDuty(string staffID)
+	{
+		SerializableDictionary<string, StaffSaveData> saves = new SerializableDictionary<string, StaffSaveData>();
+		StaffSaveData ssd = new StaffSaveData();
+		ssd.staffID = staffID;
+		ssd.isOnDuty = true;
+		ssd.isFirstTimeOnDuty = true;
+		ssd.staffDutyState = StaffDutyState.Working;
+		ssd.workFinishTime = DateTime.Now.AddHours(3);
+		ssd.restFinishTime = DateTime.Now;
+		saves[staffID] = ssd;
+		GameSerializer.SerializeObject(saves, CrossPlatformManager.DocumentRoot() + "StaffSaveDatas_versioned.xml", true);
 	}
 
 	static void Wait(float seconds)

@@ -590,7 +590,7 @@ public class GameController : MonoBehaviour {
 
     private void onCustomerFoundASeat(Customer c)
     {
-        GameData.GameStatisticsDatas.maxSpreeCustomersLeaveDueToNotEnoughStaffsInThisSession = 0;
+        GameData.GameStatisticsDatas.maxSpreeCustomersLeaveDueToNotEnoughSeatsInThisSession = 0;
 
     }
 

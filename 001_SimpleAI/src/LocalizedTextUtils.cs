@@ -7,10 +7,14 @@ public static class LocalizedTextUtils
 {
 	/// <summary>
 	/// Breaks at spaces; keeps the text's own line breaks; a word longer than a line (or text
-	/// written without spaces) is cut at the line length.
+	/// written without spaces) is cut at the line length. No text (a note line never set) stays none.
 	/// </summary>
 	public static string WordWrap(string text, int charsPerLine)
 	{
+		if (text == null)
+		{
+			return null;
+		}
 		List<string> lines = new List<string>();
 		foreach (string paragraph in text.Split('\n'))
 		{
