@@ -271,6 +271,198 @@ public class CafeTests : GameTest
 	}
 
 	//============================================================================
+	//	Functional items
+	//============================================================================
+
+	[Fact]
+	public void CoinMagnetFromTheItemPanelCollectsTheCoinsOnTheFloor()
+	{
+		Open(Item(Robot, "52_0", 6, 5));
+		PlayerLoop.RunFrames(30);
+		Transform floor = scene.gameController.container_coins;
+		foreach (Vector3 at in new[] { new Vector3(1f, 0f, 1f), new Vector3(3f, 0f, 7f), new Vector3(6f, 0f, 2f) })
+		{
+			CoinsRewardCreator.CreateRewardCoin(at, RewardType.Online, floor);
+		}
+		PlayerData player = GameData.CurrentPlayerData;
+		int before = player.basicCoins + 100 * player.premiumCoins;
+		int worth = 0;
+		foreach (CoinsReward c in floor.GetComponentsInChildren<CoinsReward>())
+		{
+			worth += 2 * c.coinAmount * (c.currencyType == CurrencyType.PremiumCoin ? 100 : 1);
+		}
+
+		// the HUD's item panel, its coin button
+		Click(scene.gameView.functionalPanelBtn);
+		Assert.True(scene.gameView.functionalItemPanel.gameObject.activeSelf);
+		Click(Button<FunctionalItemBtn>(b => b.itemType == FunctionalItemType.PickAllCoins));
+		Assert.False(scene.gameView.functionalItemPanel.gameObject.activeSelf);
+		Wait(2f);
+		Assert.Empty(floor.GetComponentsInChildren<CoinsReward>());
+		Assert.Equal(before + worth, player.basicCoins + 100 * player.premiumCoins);
+		Assert.Equal(3, GameData.GameStatisticsDatas.numOfPickBonus);
+
+		// the magnet stops after its time and the coins are saved then
+		Wait(4f);
+		PlayerData saved = ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml");
+		Assert.Equal(player.basicCoins, saved.basicCoins);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Offline earnings
+	//============================================================================
+
+	[Fact]
+	public void TimeAwayEarnsOnceAndNoMoreThanTheDishesInStock()
+	{
+		OpenServingShop(Stock(ServingShop(), 7, 5, 4));
+		store.customerGenerator.stopGenerateRoutine();
+		int coins = GameData.CurrentPlayerData.basicCoins;
+
+		// ten hours away: the four plates (4 x 20) with the staff's tips (x 1.5), less 13 %
+		PlayerLoop.SendApplicationPause(true);
+		GameData.CurrentPlayerData.lastLogoutTime = DateTime.Now.AddHours(-10);
+		PlayerLoop.SendApplicationPause(false);
+		Assert.Equal(coins + 104, GameData.CurrentPlayerData.basicCoins);
+		Assert.Empty(store.nonEmptyProductCounters);
+		GameDialogPanel dialog = Panel(GameDialogPanelType.OfflineEarning);
+		Assert.True(dialog.contentContainer.activeSelf);
+		Assert.Equal("104", dialog.contentContainer.GetComponent<GameDialogInfo>().description1.text);
+
+		PlayerLoop.SendApplicationPause(true);
+		PlayerLoop.SendApplicationPause(false);
+		Assert.Equal(coins + 104, GameData.CurrentPlayerData.basicCoins);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Exp and levels
+	//============================================================================
+
+	[Fact]
+	public void ExpPastTheNeedsRaisesTheLevelPaysItsGiftsAndOpensTheDialog()
+	{
+		Open();
+		PlayerData player = GameData.CurrentPlayerData;
+		player.playerLevel = 2;
+		player.playerExp = 1500;
+		int coins = player.basicCoins, premium = player.premiumCoins;
+
+		// past the needs of level 3 (100 coins) and 4 (5 premium coins) at once
+		GameController.GainExp(1600);
+		Assert.Equal(4, player.playerLevel);
+		Assert.Equal(coins + 100, player.basicCoins);
+		Assert.Equal(premium + 5, player.premiumCoins);
+		Assert.Equal(3, player.ownProductCreatorSlot);
+		GameDialogPanel dialog = Panel(GameDialogPanelType.LevelUpDialog);
+		Assert.True(dialog.contentContainer.activeSelf);
+		LevelUpDialogController controller = dialog.GetComponent<LevelUpDialogController>();
+		Assert.Equal("100", controller.coinsText.text);
+		Assert.Equal("5", controller.pCoinsText.text);
+		Assert.Equal("4", scene.gameView.tm_lv.text);
+		Assert.Equal(4, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").playerLevel);
+
+		// reaching level 3 scatters 20 premium coins
+		PlayerLoop.RunFrames(30);
+		Assert.Equal(20, scene.offlineRewards.GetComponentsInChildren<CoinsReward>().Length);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void AtTheTopLevelNoMoreExpIsGained()
+	{
+		Open();
+		PlayerData player = GameData.CurrentPlayerData;
+		player.playerLevel = 5;
+		player.playerExp = 6000;
+		GameController.GainExp(1000);
+		Assert.Equal(6000, player.playerExp);
+		Assert.Equal("Max", scene.gameView.updateLvText());
+	}
+
+	//============================================================================
+	//	VIP guests
+	//============================================================================
+
+	[Fact]
+	public void VipIsShownOffGivesHisBonusesWhileInTheShopAndTakesThemAway()
+	{
+		OpenServingShop(Stock(ServingShop(), 7, 5, 5));
+		store.customerGenerator.stopGenerateRoutine();
+		// past the first minute of play, and the VIP is due
+		PlayerLoop.frameTime = 1f;
+		PlayerLoop.RunFrames(61);
+		PlayerLoop.frameTime = 0.02f;
+		VIPSystem.VIPSave.nextVIPTime = DateTime.Now;
+		store.customerGenerator.startGenerateRoutine();
+		Assert.True(PlayerLoop.RunUntil(() => store.customers.Count > 0, 200), "a guest comes in");
+		store.customerGenerator.stopGenerateRoutine();
+		Customer vip = store.customers[0];
+		Assert.Equal("prefabs/customers/vip_1", vip.vipData.assetPath);
+		Assert.Equal(2f, store.customerGenerationFreqMultiplier);
+		Assert.Equal(0.5f, store.customerUseProductTimeMutliplier);
+		Assert.Single(VIPSystem.CurrentVIPDatasInEffect);
+		Assert.Equal(1, VIPSystem.VIPSave.numAppearances["prefabs/customers/vip_1"]);
+		Assert.NotNull(Button<RemindIconInfo>(r => r.remindIconType == RemindIconType.VIP));
+
+		// first appearance: the camera follows him, his name, then the OK button
+		Assert.True(VIPSystem.IsVIPViewOn);
+		Wait(8.5f);
+		Assert.Equal("VIP_1", scene.vipSystem.tm_vipNames[0].text);
+		Click(Button<GameViewBtn>(b => b.gameViewBtnType == GameViewBtnType.VIP_OK));
+		Assert.False(VIPSystem.IsVIPViewOn);
+
+		// served, he pays his fixed tips and exp, and his bonuses leave with him
+		int exp = GameData.CurrentPlayerData.playerExp;
+		Assert.True(PlayerLoop.RunUntil(() => VIPSystem.CurrentVIPDatasInEffect.Count == 0, 6000), "the VIP leaves");
+		Assert.Equal(1f, store.customerGenerationFreqMultiplier);
+		Assert.Equal(1f, store.customerUseProductTimeMutliplier);
+		Assert.Null(Button<RemindIconInfo>(r => r.remindIconType == RemindIconType.VIP));
+		Assert.Equal(exp + 10, GameData.CurrentPlayerData.playerExp);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Host events
+	//============================================================================
+
+	[Fact]
+	public void HostEventAppearsWhenDueIsActivatedByTouchAndPays()
+	{
+		Open();
+		PlayerLoop.RunFrame();
+		InteractiveEventAnimationController hostEvent = scene.eventSpots[0].GetComponentInChildren<InteractiveEventAnimationController>();
+		Assert.NotNull(hostEvent);
+		Assert.NotNull(Button<RemindIconInfo>(r => r.remindIconType == RemindIconType.InteractiveEvent));
+		// the next one is due in five minutes
+		Assert.InRange((GameData.InteractiveEventNextActiveData.nextInteractiveEventDateTime - DateTime.Now).TotalSeconds, 290, 300);
+		PlayerLoop.RunFrames(10);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(InteractiveEventAnimationController)));
+
+		PlayerData player = GameData.CurrentPlayerData;
+		int coins = player.basicCoins, premium = player.premiumCoins, exp = player.playerExp;
+		Tap(hostEvent.GetComponent<InteractiveEventActiveBtn>());
+		PlayerLoop.RunFrames(2);
+		Assert.True(hostEvent == null);
+		Assert.Equal(coins + 50, player.basicCoins);
+		Assert.Equal(exp + 10, player.playerExp);
+		Assert.Equal(premium, player.premiumCoins);
+		Assert.Null(Button<RemindIconInfo>(r => r.remindIconType == RemindIconType.InteractiveEvent));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void NoChanceOfPremiumCoinsNeverPaysThem()
+	{
+		for (int i = 0; i < 1000; i++)
+		{
+			Assert.False(InteractiveEventSystem.CanGetPremiumCoins(0));
+		}
+		Assert.True(InteractiveEventSystem.CanGetPremiumCoins(100));
+	}
+
+	//============================================================================
 	//	Scene, data and touches
 	//============================================================================
 

@@ -465,9 +465,7 @@ public class StoreScene
 			fib.iconRen = Child(fib.gameObject, "icon").AddComponent<Renderer>();
 		}
 		view.functionalItemPanel.gameObject.SetActive(false);
-		GameViewBtn vipOK = Button(view.tweenElement[2].mainObject, "VIP_OK").AddComponent<GameViewBtn>();
-		vipOK.gameView = view;
-		vipOK.gameViewBtnType = GameViewBtnType.VIP_OK;
+
 		view.bottomBtnDisplay = Child(hud, "bottomBtns");
 		view.staffBtn = Button(hud, "staffBtn");
 		view.createBtn = Button(hud, "createBtn");
@@ -488,6 +486,15 @@ public class StoreScene
 		view.starBarController = Child(hud, "starBar").AddComponent<StarBarController>();
 		view.starBarController.go_Star = new List<GameObject> { Child(view.starBarController.gameObject, "star") };
 		view.gui3d_neighbourSandclock = Child(hud, "sandclock").AddComponent<RotateAuto>();
+		HudButton(view, view.functionalPanelBtn, GameViewBtnType.ToggleFunctionalItemPanel);
+		HudButton(view, Button(view.tweenElement[2].mainObject, "VIP_OK"), GameViewBtnType.VIP_OK);
+	}
+
+	static void HudButton(GameView view, GameObject go, GameViewBtnType type)
+	{
+		GameViewBtn btn = go.AddComponent<GameViewBtn>();
+		btn.gameView = view;
+		btn.gameViewBtnType = type;
 	}
 
 	/// <summary>

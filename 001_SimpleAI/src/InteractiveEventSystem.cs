@@ -200,13 +200,12 @@ public class InteractiveEventSystem : MonoBehaviour {
     #region Global Method
 
     /// <summary>
-    /// Random.Range(0,100) returns 0-99 and the check is &lt;=, so a chance of 0 still succeeds 1
-    /// time in 100, and 99 or more always succeeds.
+    /// Random.Range(0,100) returns 0-99, so the chance is in percent: 0 never, 100 always.
     /// </summary>
     public static bool CanGetPremiumCoins(int chanceToGetPremiumCoins) {
         bool can = false;
         int chosen = UnityEngine.Random.Range(0, 100);
-        if (chosen <= chanceToGetPremiumCoins) {
+        if (chosen < chanceToGetPremiumCoins) {
             can = true;
         }
         return can;
