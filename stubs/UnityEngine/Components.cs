@@ -239,6 +239,9 @@ namespace UnityEngine
 	{
 		internal string _current;
 
+		/// <summary>Harness: every clip asked for (Play, CrossFade, CrossFadeQueued), in order.</summary>
+		public List<string> clipsAsked = new List<string>();
+
 		public bool isPlaying { get { return false; } }
 
 		public bool Play()
@@ -249,17 +252,20 @@ namespace UnityEngine
 		public bool Play(string animation)
 		{
 			_current = animation;
+			clipsAsked.Add(animation);
 			return true;
 		}
 
 		public void CrossFade(string animation)
 		{
 			_current = animation;
+			clipsAsked.Add(animation);
 		}
 
 		public AnimationState CrossFadeQueued(string animation)
 		{
 			_current = animation;
+			clipsAsked.Add(animation);
 			return new AnimationState { _name = animation };
 		}
 
