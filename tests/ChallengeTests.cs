@@ -117,6 +117,119 @@ public class ChallengeTests : GameTest
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
+	[Fact]
+	public void ProductMatchWonNormallyPlaysTheNormalWinOnThePlayer()
+	{
+		SaveDrills(15);
+		SaveShortChallenge("product_level");
+		Boot();
+		EnterChallengeGame();
+
+		Assert.True(view.go_VSPage.activeSelf);
+		Assert.Equal("60%", view.tm_VSPagePlayerWinPercentage.text);	// 15 dishes against the benchmark of 10
+		for (int i = 0; i < 50 && challenge.getWinLoseStatus() != ChallengeSystemController.ChallengeWinLoseStatus.Win; i++)
+		{
+			challenge.computeChallengeResult(Session.Short, false);
+		}
+		Tap(ChallengeGameBtnType.StartVs);
+		Assert.True(PlayerLoop.RunUntil(() => game.challengeSceneSettings[2].pt_player.childCount > 0, 100));
+		PlayerLoop.RunFrame();
+
+		Animation player = game.challengeSceneSettings[2].pt_player.GetChild(0).GetComponent<ChallengeStaff>().ani;
+		Animation opponent = game.challengeSceneSettings[2].pt_opponent.GetChild(0).GetComponent<ChallengeStaff>().ani;
+		Assert.Equal(new List<string> { "idle", "activeWin", "win" }, player.clipsAsked);
+		Assert.Equal(new List<string> { "idle", "activeLose", "lose" }, opponent.clipsAsked);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void StaffPageNextTakesTheFirstStaffShown()
+	{
+		SaveStaffs("waiter1");
+		SaveShortChallenge("staff_speed");
+		Boot();
+		EnterChallengeGame();
+
+		Tap(ChallengeGameBtnType.StaffPageNext);
+
+		Assert.True(view.go_VSPage.activeSelf);
+		Assert.Equal("waiter1", ((StaffData)challenge.getParticipant()).staffID);
+		int theirs = ((StaffData)challenge.getOpponent()).staffLvData[0].speed;
+		Assert.Equal(Mathf.Floor(200f / (2 + theirs)) + "%", view.tm_VSPagePlayerWinPercentage.text);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void ResultPageLaysOutTheRewardsThatFitItsSlots()
+	{
+		rewardSlots = 3;	// coins, premium coins and exp fill them; the item finds no slot
+		SaveDrills(15);
+		SaveShortChallenge("product_level");
+		Boot();
+		EnterChallengeGame();
+		foreach (ChallengeRewardInfo slot in view.challengeRewardIconList) slot.gameObject.SetActive(false);
+
+		Tap(ChallengeGameBtnType.BuyConsumableItem);
+		Tap(ChallengeGameBtnType.StartVs);
+		Assert.True(PlayerLoop.RunUntil(() => view.go_ResultPage.activeSelf, 1000));
+
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.True(view.challengeRewardIconList[i].gameObject.activeSelf);
+			Assert.Equal(-1.5f * i, view.challengeRewardIconList[i].transform.localPosition.x);
+		}
+		Assert.Equal("+10", view.challengeRewardIconList[2].tm_NumOfReward.text);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void EveryOpponentShopNameCanBeDrawn()
+	{
+		Boot();
+		HashSet<string> names = new HashSet<string>();
+		for (int i = 0; i < 500; i++)
+		{
+			names.Add(challenge.getOpponentShopName());
+		}
+		Assert.Equal(14, names.Count);
+		Assert.Contains("Soft Rock", names);
+	}
+
+	//============================================================================
+	//	Job 29: the challenge tutorial
+	//============================================================================
+
+	[Fact]
+	public void PowerUpTutorialIsReadToTheEndBuysTheBoostAndIsRemembered()
+	{
+		GameData.CurrentPlayerData.playerLevel = 3;
+		SaveDrills(15);
+		SaveShortChallenge("product_level");
+		Boot();
+		EnterChallengeGame();
+
+		ChallengeTutorialDialogInfo page = tutorial.GetComponentInChildren<ChallengeTutorialDialogInfo>();
+		Assert.True(ChallengeTutorialViewController.IsInChallengeTutorial);
+		Assert.Equal("TUTOR_1", page.tutorialMsg.text);
+		GameObject next = tutorial.tutorial_root.transform.Find("next").gameObject;
+		next.SendMessage("FingerBegin", new FingerTouch());
+		Assert.Equal("TUTOR_2", page.tutorialMsg.text);
+		next.SendMessage("FingerBegin", new FingerTouch());
+		PlayerLoop.RunFrame();
+
+		Assert.False(ChallengeTutorialViewController.IsInChallengeTutorial);
+		Assert.True(page == null);
+		Assert.Equal(1, PlayerPrefs.GetInt("ShortChallengeBuyPowerUp", 0));
+		Assert.True(challenge.isUsingConsumableItem());
+		Assert.Equal(405, GameData.CurrentPlayerData.premiumCoins);	// 5 given, 100 for the boost
+
+		Application.LoadLevel("ChallengeGame");
+		PlayerLoop.RunFrames(2);
+		Assert.True(ChallengeTutorialViewController.CheckTutorFinish(ChallengeTutorialType.ShortChallengeBuyPowerUp));
+		Assert.False(ChallengeTutorialViewController.IsInChallengeTutorial);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
 	//============================================================================
 	//	Helpers: the first scene's controller, the saves
 	//============================================================================
@@ -211,15 +324,28 @@ public class ChallengeTests : GameTest
 	}
 
 	/// <summary>The short-challenge save as the controller keeps it, on the given challenge type.</summary>
-	void SaveShortChallenge(string type, int staffLevel = 0, int envLevel = 0, int productLevel = 0)
+	/// <summary>The short-challenge save as the controller keeps it, on the given challenge type
+	/// (levels and progress given in the order Env, Product, Staff).</summary>
+	static void SaveShortChallenge(string type, int[] levels = null, float[] progress = null)
 	{
 		ChallengeStatus status = GameSerializer.DeserializeObject2<ChallengeStatus>(((TextAsset)Resources.Load("XML/DefaultChallengeTargets")).text);
 		status.currentChallengeTypeID = type;
 		status.currentRewards = Rewards(100, 1, 10, Reward);
-		status.challengeLevels[ChallengeCategory.Staff] = staffLevel;
-		status.challengeLevels[ChallengeCategory.Env] = envLevel;
-		status.challengeLevels[ChallengeCategory.Product] = productLevel;
+		foreach (ChallengeCategory category in Enum.GetValues(typeof(ChallengeCategory)))
+		{
+			if (levels != null) status.challengeLevels[category] = levels[(int)category];
+			if (progress != null) status.challengeProgress[category] = progress[(int)category];
+		}
 		GameSerializer.SerializeObject(status, CrossPlatformManager.DocumentRoot() + "ChallengeData_versioned.xml", true);
+	}
+
+	/// <summary>The dishes cooked so far, and the product tables as the last store scene left them.</summary>
+	static void SaveDrills(int dishes)
+	{
+		SerializableDictionary<string, int> drills = new SerializableDictionary<string, int>();
+		drills[Dish] = dishes;
+		GameSerializer.SerializeObject(drills, CrossPlatformManager.DocumentRoot() + "ProductDrill_versioned.xml", true);
+		new GameObject("ProductSystem").AddComponent<ProductSystem>();
 	}
 
 	/// <summary>Hired staff, and the staff tables as the last store scene left them.</summary>

@@ -329,8 +329,7 @@ public class ChallengeNewsViewController : MonoBehaviour {
 	}
 	
 	private void setAsVIPNewspaper(RandomNewsInfo rni){
-		// The background comes from shopNewsInfo, not vipNewsInfo.
-		NewsValueInfo nvi = shopNewsInfo[Random.Range(0,shopNewsInfo.Count)];
+		NewsValueInfo nvi = vipNewsInfo[Random.Range(0,vipNewsInfo.Count)];
 		VIPData vd = vipDatas[Random.Range(0,vipDatas.Count)];
 		tm_NormalNewsSubTitle.text = LocalizedTextUtils.WordWrap(Language.Get(vd.vipName,"VIP"),30);
 		ren_NewsPhotoObj.enabled = false;

@@ -1125,7 +1125,7 @@ public class ChallengeSystemController : MonoBehaviour {
 			}
 			else
 			{
-				cStaff.playAnimationSequence(aGroup.ani_game_char_idle, aGroup.ani_game_char_activeWinBig, aGroup.ani_game_char_win);
+				cStaff.playAnimationSequence(aGroup.ani_game_char_idle, aGroup.ani_game_char_activeWin, aGroup.ani_game_char_win);
 				cStaff_opponent.playAnimationSequence(aGroup.ani_game_char_idle, aGroup.ani_game_char_activeLose, aGroup.ani_game_char_lose);
 			}
 		}
@@ -1418,7 +1418,7 @@ public class ChallengeSystemController : MonoBehaviour {
 	public string getOpponentShopName()
 	{
 		string[] shopNames = {"Cook Papa",  "Fat Cafe", "Slim Angelo's", "Felix's", "McRonald", "Moonbucks", "Ruby Sunday", "Cafe Carol", "Williboy", "Mandy's", "Harley's", "Artic Cafe", "Two Seasons", "Soft Rock"};
-	    return shopNames[UnityEngine.Random.Range(0, shopNames.Length-1)];
+	    return shopNames[UnityEngine.Random.Range(0, shopNames.Length)];
 	}
 
     public bool isUsingConsumableItem()

@@ -506,8 +506,8 @@ public class ChallengeSystemViewController : MonoBehaviour {
 					
 					case ChallengeGameBtnType.StaffPageNext:{
 						AudioController.PlayOneShot(0);	
-						// Sets whatever _sd_selectedStaff holds, which may be null if no staff was
-						// chosen.
+						// Goes on with the first staff shown.
+						setDefaultStaff();
 						ChallengeSystemController.sharedInstance.setParticipant(_sd_selectedStaff);
 						enableStaffPage(false);
 						enableVSInfoPage(true);
@@ -1137,10 +1137,9 @@ public class ChallengeSystemViewController : MonoBehaviour {
 					GameData.ItemGenericDataIDMaps[crg.itemRewards[i].additionalInfo].thumbnailPath);
 				
 				
-				// When the slots run out, the remaining items are not shown. This also returns
-				// before the visibility and layout passes below.
+				// When the slots run out, the remaining items are not shown.
 				if(iconCount >= challengeRewardIconList.Count){
-					return;
+					break;
 				}
 				
 				

@@ -221,12 +221,11 @@ public class LongTermChallengeViewController : MonoBehaviour {
 			Texture itemTexture = (Texture)Resources.Load(GameData.ItemGenericDataIDMaps[rewardGroup.itemRewards[i].additionalInfo].thumbnailPath);
 		
 			
-			// Three slots at most; extra items are dropped. Returning here skips the show/hide and
-			// layout passes below, so slots keep their state from the last call.
+			// Three slots at most; extra items are dropped.
 			if(controllerCounter >= 3)//reward more than 3, stop setting.
 			{
 				Debug.Log("More than 3 reward");
-				return;
+				break;
 			}
 			
 			challengeRewardIconList[controllerCounter].updateRewardIcon(itemTexture, (int)rewardGroup.itemRewards[i].amount);
