@@ -34,10 +34,13 @@ public class ChallengeTests : GameTest
 		GameData.Init(ShopOwnerType.Player);
 		SetCoins(5000, 500);
 		GameData.CurrentPlayerData.playerLevel = 12;	// past the challenge tutorials
+		GameData.CurrentPlayerData.lastLogoutTime = DateTime.Now;
+		LoadScene.PreviousScene = string.Empty;
 		ChallengeSystemViewController.currentChallengeSessionType = Session.Short;
 		Application.sceneBuilder = name =>
 		{
 			if (name == "ChallengeGame") BuildChallengeGame();
+			else if (name.ToLower() == "store") BuildStorePages();
 		};
 	}
 
@@ -70,6 +73,29 @@ public class ChallengeTests : GameTest
 		Assert.False(page.root_UI.activeSelf);
 		Assert.Equal(5000, GameData.CurrentPlayerData.basicCoins);
 		Assert.Equal("initialization", Application.loadedLevelName);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void LongChallengePageInItsWindowShowsTheFeeAndLaysOutThreeRewards()
+	{
+		Boot();
+		PlayerLoop.RunFrames(2);	// Start: the first long challenge ever opens at once
+		LongTermChallengeViewController page = LongPage();
+		foreach (ChallengeRewardInfo slot in page.challengeRewardIconList) slot.gameObject.SetActive(false);
+
+		page.enableChallengePage(true);
+
+		Assert.Equal(Status.Ready, challenge.canStartChallenge(Session.Long));
+		Assert.True(page.root_UI.activeSelf);
+		Assert.Equal("200", page.tm_ChallengeFee.text);
+		float[] x = { 1.2f, 0f, -1.2f };	// coins, premium coins, exp; the item finds no slot
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.True(page.challengeRewardIconList[i].gameObject.activeSelf);
+			Assert.Equal(x[i], page.challengeRewardIconList[i].transform.localPosition.x, 3);
+		}
+		Assert.Equal("+300", page.challengeRewardIconList[0].tm_NumOfReward.text);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -231,6 +257,119 @@ public class ChallengeTests : GameTest
 	}
 
 	//============================================================================
+	//	Job 30: the challenge newspaper
+	//============================================================================
+
+	[Fact]
+	public void NewspaperAfterAWonMatchTellsOfTheStaffLevelReached()
+	{
+		SaveStaffs("waiter1");
+		SaveShortChallenge("staff_HP", null, new[] { 0f, 0f, 0.6f });
+		Boot();
+		EnterChallengeGame();
+		view.challengeStaffSelectionBtn[0].SendMessage("FingerBegin", new FingerTouch());
+		Tap(ChallengeGameBtnType.BuyConsumableItem);
+		Tap(ChallengeGameBtnType.StartVs);
+		Assert.True(PlayerLoop.RunUntil(() => view.go_ResultPage.activeSelf, 1000));
+		Tap(ChallengeGameBtnType.ResultFinish);
+		shortBtns[ShortTermChallengeBtnType.CloseShortTermPage].SendMessage("FingerEnd", new FingerTouch());
+		PlayerLoop.RunFrames(2);
+
+		Assert.Equal("ChallengeGame", LoadScene.PreviousScene);
+		Assert.Equal(1, challenge.getLevel(ChallengeCategory.Staff));
+		Assert.True(news.go_CategorySet.activeSelf);
+		Assert.False(news.go_MichelinSet.activeSelf);
+		Assert.Equal("NewStaff_1", news.tm_CategorySetTitle.text);
+		Assert.True(GameData.ChallengeNewsRewardDatas.staffNews[1]);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void RandomVIPNewsShowsAVIPBackground()
+	{
+		Texture shopBg = new Texture2D(1, 1, TextureFormat.RGB24, false), vipBg = new Texture2D(1, 1, TextureFormat.RGB24, false);
+		Resources.Register("UI/news_shop", shopBg);
+		Resources.Register("UI/news_vip", vipBg);
+		VIPSystem.VIPDatas = new List<VIPData> { new VIPData { vipName = "VIP_A", thumbnailPath = "VIP/vip_a" } };
+		Boot();
+		PlayerLoop.RunFrame();
+		UnityEngine.Random.seed = 2;	// random news come 2 times in 3
+		Application.LoadLevel("Store");
+		PlayerLoop.RunFrames(2);
+
+		Assert.Equal("VIP_A", news.tm_NormalNewsSubTitle.text);
+		Assert.Same(vipBg, news.ren_NewsPhotoBg.material.mainTexture);
+		Assert.True(news.ren_VIPPhoto.enabled);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Job 31: the rating pages
+	//============================================================================
+
+	[Fact]
+	public void RatingPageShowsAsManyStarsAsTheLowestCategoryLevel()
+	{
+		SaveShortChallenge("staff_HP", new[] { 3, 2, 4 }, new[] { 0f, 0.25f, 0f });
+		Boot();
+		Application.LoadLevel("Store");
+		PlayerLoop.RunFrame();
+
+		shopInfo.openShopInfoPage();
+
+		Assert.Equal(2, michelin.getLevel());
+		List<GameObject> stars = shopInfo.shopInfoStarBarController.go_Star;
+		Assert.Equal(new[] { true, true, false, false, false }, stars.ConvertAll(star => star.activeSelf).ToArray());
+		Assert.StartsWith("2", shopInfo.product_TypeLvBarController.tm_NextLv.text);	// 0.75 to go at 0.5 a win
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Rules the jobs rest on
+	//============================================================================
+
+	[Fact]
+	public void CategoryLevelRisesOneAtATimeStopsAtTheTopAndProgressDecaysWithTime()
+	{
+		SaveShortChallenge("staff_HP", new[] { 0, 0, 4 }, new[] { 0f, 0f, 0.5f });
+		Boot();
+		List<int> raised = new List<int>();
+		ChallengeSystemController.OnChallengeCategoryLevelChanged += raised.Add;
+		try
+		{
+			challenge.advanceProgress(ChallengeCategory.Staff, 2.7f);
+			Assert.Equal(5, challenge.getLevel(ChallengeCategory.Staff));
+			Assert.Equal(2.2f, challenge.getProgress(ChallengeCategory.Staff), 3);	// one level a call
+			challenge.advanceProgress(ChallengeCategory.Staff, 0.1f);
+			Assert.Equal(5, challenge.getLevel(ChallengeCategory.Staff));
+			Assert.Equal(1f, challenge.getProgress(ChallengeCategory.Staff));	// the top level holds at 1
+			Assert.Equal(new List<int> { 5 }, raised);
+
+			challenge.updateProgress(ChallengeCategory.Staff, TimeSpan.FromMinutes(60));
+			Assert.Equal(1f - 60 * challenge.challengeTargetProgressDecayPerMin, challenge.getProgress(ChallengeCategory.Staff), 4);
+			challenge.reduceProgress(ChallengeCategory.Staff, 5f);
+			Assert.Equal(0f, challenge.getProgress(ChallengeCategory.Staff));
+			Assert.Equal(5, challenge.getLevel(ChallengeCategory.Staff));	// levels never drop
+		}
+		finally
+		{
+			ChallengeSystemController.OnChallengeCategoryLevelChanged -= raised.Add;
+		}
+	}
+
+	[Fact]
+	public void UnreadableChallengeSaveIsReplacedByTheDefaults()
+	{
+		System.IO.File.WriteAllText(CrossPlatformManager.DocumentRoot() + "ChallengeData_versioned.xml", "not a save");
+		Boot();
+
+		Assert.True(GameData.IsCriticalDataCorrupted);
+		Assert.Equal(0, challenge.getLevel(ChallengeCategory.Env));
+		Assert.NotNull(ServerSyncController.GetInstanceFromVersionedSave<ChallengeStatus>("ChallengeData_versioned.xml"));
+		Assert.NotNull(challenge.getChallengeTarget(Session.Short));
+	}
+
+	//============================================================================
 	//	Helpers: the first scene's controller, the saves
 	//============================================================================
 
@@ -268,7 +407,7 @@ public class ChallengeTests : GameTest
 			challenge.progressIncreasePerWin.Add(0.5f);
 			challenge.progressDecreasePerLose.Add(0.1f);
 			challenge.possibleRewardsInLevel.Add(Rewards(100, 1, 10, Reward));
-			challenge.possibleRewardsInLevel_longChallenge.Add(Rewards(300, 0, 30, LongReward));
+			challenge.possibleRewardsInLevel_longChallenge.Add(Rewards(300, 2, 30, LongReward));
 			ChallengeProductGroup products = new ChallengeProductGroup { benchmarkProductCompletionAmount = new int[levels], possibleItems = new List<SimpleItemData> { Item(Dish) } };
 			for (int i = 0; i < levels; i++) products.benchmarkProductCompletionAmount[i] = 10;
 			challenge.possibleProductToCompete.Add(products);
@@ -477,6 +616,42 @@ public class ChallengeTests : GameTest
 	//============================================================================
 	//	Helpers: the store's pages
 	//============================================================================
+
+	ChallengeNewsViewController news;
+	ShopInfoViewController shopInfo;
+
+	/// <summary>The store scene's rating page and challenge newspaper.</summary>
+	void BuildStorePages()
+	{
+		GameObject root = new GameObject("StorePages");
+		root.SetActive(false);
+		shopInfo = Part<ShopInfoViewController>(root, "ShopInfo");
+		Wire(shopInfo, 1);
+		for (int i = 0; i < 5; i++)
+		{
+			shopInfo.shopInfoStarBarController.go_Star.Add(Child(shopInfo.shopInfoStarBarController.gameObject, "star" + i));
+		}
+
+		news = Part<ChallengeNewsViewController>(root, "ChallengeNews");
+		news.shopInfoViewController = shopInfo;
+		news.challengeNewsList = new List<ChallengeNewsDisplayInfo>();
+		foreach (ChallengeNewsType type in Enum.GetValues(typeof(ChallengeNewsType)))
+		{
+			ChallengeNewsDisplayInfo info = new ChallengeNewsDisplayInfo { challengeNewsType = type, tips = "TIPS", desc = new string[6], levelIconPath = new string[6] };
+			for (int level = 0; level < 6; level++)
+			{
+				info.desc[level] = type + "_" + level;
+				info.levelIconPath[level] = "UI/news/" + type + "_" + level;
+			}
+			news.challengeNewsList.Add(info);
+		}
+		news.randomNewsInfo = new List<RandomNewsInfo> { new RandomNewsInfo { randomNewsType = RandomNewsType.VIP, title = "VIP_NEWS" } };
+		news.shopNewsInfo = new List<NewsValueInfo> { new NewsValueInfo { name = "SHOP_NEWS", background = "news_shop" } };
+		news.vipNewsInfo = new List<NewsValueInfo> { new NewsValueInfo { name = "VIP_NEWS", background = "news_vip" } };
+		Wire(news, 0);
+		Part<ChallengeNewsController>(root, "ChallengeNewsController").challengeNewsViewController = news;
+		root.SetActive(true);
+	}
 
 	static LongTermChallengeViewController LongPage()
 	{
