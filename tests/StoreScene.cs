@@ -28,6 +28,17 @@ public class StoreScene
 	public TouchOrbit touchOrbit;
 	public FingerManager fingerManager_facility;
 	public Camera cam;
+	public MichelinController michelin;
+	public ShortTermChallengeViewController shortChallengePage;
+	public LongTermChallengeViewController longChallengePage;
+	public ShopInfoViewController shopInfo;
+	public ChallengeTutorialViewController challengeTutorial;
+	public ChallengeNewsViewController challengeNews;
+	/// <summary>
+	/// Set before Open to have the challenge newspaper in the scene: at the store's start it tells of
+	/// the levels a challenge raised and, once the tutorial is done, brings random news 2 times in 3.
+	/// </summary>
+	public bool withChallengeNewspaper;
 
 	/// <summary>
 	/// As the first scene does: its persistent objects wake, then GameData.Init reads the data.
@@ -176,9 +187,7 @@ public class StoreScene
 		if (!ChallengeSystemController.sharedInstance)
 		{
 			GameObject go = Inactive("ChallengeSystemController");
-			ChallengeSystemController csc = go.AddComponent<ChallengeSystemController>();
-			csc.challengeFee = new int[] { 1000 };
-			csc.longChallengeFee = new int[] { 1000 };
+			ChallengeSettings(go.AddComponent<ChallengeSystemController>());
 			go.SetActive(true);
 		}
 		if (!UnityEngine.Object.FindObjectOfType(typeof(ToastController)))
@@ -271,9 +280,8 @@ public class StoreScene
 		quests.activeQuestGroups = new QuestGroup[0];
 		Add<QuestCheckingManager>(order, "QuestCheckingManager");
 		Add<QuestDialogViewController>(order, "QuestDialog");
-		MichelinController michelin = Add<MichelinController>(order, "MichelinController");
-		michelin.trophyFullIDs = new List<string>();
-		michelin.challengeTrophyData = new List<ChallengeTrophyData>();
+		michelin = Add<MichelinController>(order, "MichelinController");
+		Trophies(michelin);
 		RemindSystem remind = Add<RemindSystem>(order, "RemindSystem");
 		remind.remindIconPlace = new GameObject[] { Child(remind.gameObject, "place0"), Child(remind.gameObject, "place1"), Child(remind.gameObject, "place2") };
 		remind.interactiveEventRemindIcon = RemindIcon("test/remindEvent", RemindIconType.InteractiveEvent);
@@ -349,8 +357,12 @@ public class StoreScene
 		storeTest.storeCam = cam;
 		storeTest.touchOrbit = touchOrbit;
 
+		BuildChallengePages(order);
 		gameView = Add<GameView>(order, "GameView");
 		BuildHud(gameView);
+		gameView.shortTermChallengeViewController = shortChallengePage;
+		gameView.longTermChallengeViewController = longChallengePage;
+		gameView.shopInfoViewController = shopInfo;
 
 		gameController = Add<GameController>(order, "GameController");
 		gameController.gameView = gameView;
@@ -360,6 +372,8 @@ public class StoreScene
 		gameController.fingerManager_facility = fingerManager_facility;
 		gameController.touchOrbit = touchOrbit;
 		gameController.container_coins = new GameObject("coins").transform;
+		gameController.shortTermChallengeViewController = shortChallengePage;
+		gameController.longTermChallengeViewController = longChallengePage;
 
 		foreach (GameObject go in order)
 		{
@@ -737,5 +751,220 @@ public class StoreScene
 		cph.patrolAgent = requestOnce;
 		cph.navigationAgent = helper.GetComponent<NavigationAgentComponent>();
 		cph.pathAgent = cph.navigationAgent;
+	}
+
+	//============================================================================
+	//	Challenges: the first scene's ChallengeSystemController, the store's challenge pages
+	//============================================================================
+
+	public static readonly string[] ChallengeTypes = { "staff_speed", "staff_HP", "product_level", "env_value" };
+	public const string ChallengeReward = "3_10_0", LongChallengeReward = "3_11_0", ChallengeDish = "9_2_0";
+
+	/// <summary>
+	/// The first scene's Inspector values: a target per challenge type; per category level (0 to
+	/// MaxChallengeTargetLevel) the fees, progress steps, rewards and opponents; the characters of a
+	/// match and their clips.
+	/// </summary>
+	public static void ChallengeSettings(ChallengeSystemController csc)
+	{
+		int levels = ChallengeSystemController.MaxChallengeTargetLevel + 1;
+		csc.challengeFee = new int[levels];
+		csc.longChallengeFee = new int[levels];
+		csc.refillEnergyFee = 10;
+		foreach (string type in ChallengeTypes)
+		{
+			csc.challengeTargets.Add(new ChallengeTarget { challengeTypeID = type });
+			csc.challengeAnimations.Add(new ChallengeAnimationGroup
+			{
+				challengeTypeID = type, ani_game_char_idle = "idle", ani_game_char_activeWin = "activeWin", ani_game_char_activeWinBig = "activeWinBig",
+				ani_game_char_activeLose = "activeLose", ani_game_char_activeLoseBig = "activeLoseBig", ani_game_char_win = "win",
+				ani_game_char_winBig = "winBig", ani_game_char_lose = "lose", ani_game_char_loseBig = "loseBig"
+			});
+		}
+		for (int level = 0; level < levels; level++)
+		{
+			csc.challengeFee[level] = 100 * (level + 1);
+			csc.longChallengeFee[level] = 200 * (level + 1);
+			csc.progressIncreasePerWin.Add(0.5f);
+			csc.progressDecreasePerLose.Add(0.1f);
+			csc.possibleRewardsInLevel.Add(ChallengeRewards(100, 1, 10, ChallengeReward));
+			csc.possibleRewardsInLevel_longChallenge.Add(ChallengeRewards(300, 2, 30, LongChallengeReward));
+			ChallengeProductGroup products = new ChallengeProductGroup { benchmarkProductCompletionAmount = new int[levels], possibleItems = new List<SimpleItemData> { Item(ChallengeDish) } };
+			for (int i = 0; i < levels; i++) products.benchmarkProductCompletionAmount[i] = 10;
+			csc.possibleProductToCompete.Add(products);
+			csc.possibleProductToCompete_long.Add(products);
+			csc.possibleStoreItemOpponents.Add(new ChallengeStoreItemGroup { possibleItems = new List<SimpleItemData> { Item("0_1_0"), Item("1_1_0") } });
+		}
+		foreach (string id in new[] { "waiter0", "waiter1" })
+		{
+			GameObject prefab = Prefab("test/challengeStaff_" + id);
+			ChallengeStaff staff = prefab.AddComponent<ChallengeStaff>();
+			staff.ID = id;
+			staff.render = prefab.AddComponent<Renderer>();
+			staff.ani = prefab.AddComponent<Animation>();
+			staff.ani_additional = staff.ani;
+			staff.pt_grab = Child(prefab, "pt_grab").transform;
+			staff.pt_grab_env = Child(prefab, "pt_grab_env").transform;
+			csc.challengeStaffs.Add(staff);
+		}
+	}
+
+	public static ChallengeRewardGroup ChallengeRewards(int coins, int premium, int exp, string item)
+	{
+		return new ChallengeRewardGroup
+		{
+			coinReward = coins, premiumCoinReward = premium, expReward = exp,
+			itemRewards = new List<RewardData> { new RewardData { rewardType = "item", amount = 1, additionalInfo = item } }
+		};
+	}
+
+	public static SimpleItemData Item(string fullID)
+	{
+		int i = fullID.IndexOf('_');
+		return new SimpleItemData { categoryIndex = fullID.Substring(0, i), itemIndex = fullID.Substring(i + 1) };
+	}
+
+	/// <summary>The trophies: the Kitchelin one for star 1, one per category for level 1.</summary>
+	static void Trophies(MichelinController michelin)
+	{
+		michelin.trophyFullIDs = new List<string> { "", "3_20_0", "", "", "", "" };
+		michelin.challengeTrophyData = new List<ChallengeTrophyData>();
+		foreach (ChallengeCategory category in Enum.GetValues(typeof(ChallengeCategory)))
+		{
+			michelin.challengeTrophyData.Add(new ChallengeTrophyData
+			{
+				challengeCategory = category,
+				trophyFullIDs = new List<string> { "", "3_2" + (1 + (int)category) + "_0", "", "", "", "" }
+			});
+		}
+	}
+
+	/// <summary>
+	/// The short and long challenge pages (hidden), the rating page with five stars, the challenge
+	/// tutorial, their dialogs; if asked for, the challenge newspaper (a display per news type, random
+	/// VIP news).
+	/// </summary>
+	void BuildChallengePages(List<GameObject> order)
+	{
+		foreach (GameDialogPanelType type in new[] { GameDialogPanelType.ShopStarInfo, GameDialogPanelType.RewardList,
+			GameDialogPanelType.LongChallengeAvaiableTimeDialog })
+		{
+			Dialog(order, type);
+		}
+		shortChallengePage = Add<ShortTermChallengeViewController>(order, "ShortTermChallenge");
+		Wire(shortChallengePage, 0);
+		shortChallengePage.root_UI.SetActive(false);
+		longChallengePage = Add<LongTermChallengeViewController>(order, "LongTermChallenge");
+		longChallengePage.challengeRewardIconList = RewardSlots(longChallengePage.gameObject, 3);
+		Wire(longChallengePage, 0);
+		longChallengePage.root_UI.SetActive(false);
+
+		shopInfo = Add<ShopInfoViewController>(order, "ShopInfo");
+		Wire(shopInfo, 1);
+		for (int i = 0; i < 5; i++)
+		{
+			shopInfo.shopInfoStarBarController.go_Star.Add(Child(shopInfo.shopInfoStarBarController.gameObject, "star" + i));
+		}
+
+		challengeTutorial = Add<ChallengeTutorialViewController>(order, "ChallengeTutorial");
+		challengeTutorial.shortTermChallengeViewController = shortChallengePage;
+		challengeTutorial.longTermChallengeViewController = longChallengePage;
+		challengeTutorial.shopInfoViewController = shopInfo;
+		challengeTutorial.challengeTutorialSet = ChallengeTutorialSets(challengeTutorial.transform);
+		Wire(challengeTutorial, 0);
+		ChallengeTutorialBtn next = Child(challengeTutorial.tutorial_root, "next").AddComponent<ChallengeTutorialBtn>();
+		next.challengeTutorialViewController = challengeTutorial;
+		next.challengeTutorBtnType = ChallengeTutorBtnType.NextPage;
+		challengeTutorial.tutorial_root.SetActive(false);
+
+		if (!withChallengeNewspaper)
+		{
+			return;
+		}
+		challengeNews = Add<ChallengeNewsViewController>(order, "ChallengeNews");
+		Dialog(order, GameDialogPanelType.ChallengeNewsPaper);
+		challengeNews.shopInfoViewController = shopInfo;
+		challengeNews.challengeNewsList = new List<ChallengeNewsDisplayInfo>();
+		foreach (ChallengeNewsType type in Enum.GetValues(typeof(ChallengeNewsType)))
+		{
+			ChallengeNewsDisplayInfo info = new ChallengeNewsDisplayInfo { challengeNewsType = type, tips = "TIPS", desc = new string[6], levelIconPath = new string[6] };
+			for (int level = 0; level < 6; level++)
+			{
+				info.desc[level] = type + "_" + level;
+				info.levelIconPath[level] = "UI/news/" + type + "_" + level;
+			}
+			challengeNews.challengeNewsList.Add(info);
+		}
+		challengeNews.randomNewsInfo = new List<RandomNewsInfo> { new RandomNewsInfo { randomNewsType = RandomNewsType.VIP, title = "VIP_NEWS" } };
+		challengeNews.shopNewsInfo = new List<NewsValueInfo> { new NewsValueInfo { name = "SHOP_NEWS", background = "news_shop" } };
+		challengeNews.vipNewsInfo = new List<NewsValueInfo> { new NewsValueInfo { name = "VIP_NEWS", background = "news_vip" } };
+		Wire(challengeNews, 0);
+		Child(challengeNews.gameObject, "controller").AddComponent<ChallengeNewsController>().challengeNewsViewController = challengeNews;
+	}
+
+	public static List<ChallengeRewardInfo> RewardSlots(GameObject parent, int n)
+	{
+		List<ChallengeRewardInfo> slots = new List<ChallengeRewardInfo>();
+		for (int i = 0; i < n; i++)
+		{
+			ChallengeRewardInfo slot = Child(parent, "reward" + i).AddComponent<ChallengeRewardInfo>();
+			Wire(slot, 0);
+			slots.Add(slot);
+		}
+		return slots;
+	}
+
+	/// <summary>One set per challenge tutorial: two sentences on the page prefab, the flag under the type's name.</summary>
+	public static List<ChallengeTutorialSet> ChallengeTutorialSets(Transform at)
+	{
+		if (!Resources.Load("test/challengeTutorPage"))
+		{
+			GameObject page = Prefab("test/challengeTutorPage");
+			page.AddComponent<ChallengeTutorialDialogInfo>().tutorialMsg = Child(page, "msg").AddComponent<TextMesh>();
+		}
+		List<ChallengeTutorialSet> sets = new List<ChallengeTutorialSet>();
+		foreach (ChallengeTutorialType type in Enum.GetValues(typeof(ChallengeTutorialType)))
+		{
+			sets.Add(new ChallengeTutorialSet
+			{
+				challengeTutorialType = type, saveName = type.ToString(), tran_genPosition = at,
+				tutorialPagePath = "test/challengeTutorPage", tutorialSentence = new[] { "TUTOR_1", "TUTOR_2" }
+			});
+		}
+		return sets;
+	}
+
+	/// <summary>
+	/// The Inspector wiring of a scene component: every unset GameObject, Transform or engine
+	/// component field gets an object of its own under the component (the game's components too,
+	/// wired in turn, while depth lasts); strings, arrays and lists start empty and the game's
+	/// serializable classes are made, as a loaded scene has them. Art (textures, materials, clips)
+	/// stays unset.
+	/// </summary>
+	public static void Wire(Component c, int depth)
+	{
+		Assembly game = typeof(GameController).Assembly;
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if (f.GetValue(c) != null)
+			{
+				continue;
+			}
+			Type t = f.FieldType;
+			object v = null;
+			if (t == typeof(string)) v = "";
+			else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+			else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+			else if (t == typeof(GameObject)) v = Child(c.gameObject, f.Name);
+			else if (t == typeof(Transform)) v = Child(c.gameObject, f.Name).transform;
+			else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.Assembly != game || depth > 0))
+			{
+				Component part = Child(c.gameObject, f.Name).AddComponent(t);
+				if (t.Assembly == game) Wire(part, depth - 1);
+				v = part;
+			}
+			else if (t.Assembly == game && t.IsClass && t.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(t)) v = Activator.CreateInstance(t);
+			if (v != null) f.SetValue(c, v);
+		}
 	}
 }
