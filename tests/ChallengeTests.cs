@@ -375,6 +375,32 @@ public class ChallengeTests : GameTest
 	}
 
 	[Fact]
+	public void ShopMatchWeighsTheShopsPlacedItemsByTheirMarketValue()
+	{
+		StoreData data = new StoreData();
+		foreach (string item in new[] { "0_2_0", "0_1_0", "1_1_0", "7_1_0" })	// 200 + 100 + 50 + 150
+		{
+			SimpleItemData id = StoreScene.Item(item);
+			data.parkingItemDatas.Add(new ParkingItemData { categoryIndex = id.categoryIndex, itemIndex = id.itemIndex, row = 2 + data.parkingItemDatas.Count, col = 3 });
+		}
+		GameSerializer.SerializeObject(data, CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", true);
+		SaveShortChallenge("env_value");
+		Boot();
+		OpenStore();
+		EnterFromStore();
+
+		Assert.True(view.go_VSPage.activeSelf);
+		Assert.Equal(500f, challenge.getMyStoreValue());
+		Assert.Equal(150f, challenge.getOpponentStoreValue());	// a table and a chair at level 0
+		Assert.Equal("76%", view.tm_VSPagePlayerWinPercentage.text);
+		Tap(ChallengeGameBtnType.BuyConsumableItem);
+		Tap(ChallengeGameBtnType.StartVs);
+		Assert.True(PlayerLoop.RunUntil(() => view.go_ResultPage.activeSelf, 1000));
+		Assert.True(view.go_Win.activeSelf);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void UnreadableChallengeSaveIsReplacedByTheDefaults()
 	{
 		System.IO.File.WriteAllText(CrossPlatformManager.DocumentRoot() + "ChallengeData_versioned.xml", "not a save");
