@@ -478,6 +478,11 @@ public enum StaffDutyState{
 }
 
 public enum StaffSelectionBtnType{
+	Hire,
+	Train,
+	Recover,
+	WakeUp,
+	Duty
 }
 
 public enum StaffState{
