@@ -123,7 +123,7 @@ namespace Boot
 				coinReward = 100 * (level + 1) * scale,
 				premiumCoinReward = level * scale,
 				expReward = 20 * (level + 1) * scale,
-				itemRewards = new List<RewardData> { new RewardData { rewardType = "item", amount = 1, additionalInfo = "3_" + (level % 3) + "_0" } }
+				itemRewards = new List<RewardData> { new RewardData { rewardType = "item", amount = 1, additionalInfo = "3_" + (level % 3 + 1) + "_0" } }
 			};
 		}
 	}

@@ -27,7 +27,7 @@ public class StartTests : GameTest
 		Assert.True(Initialization.IsFirstTimePlayer);
 		Assert.Equal("story", Application.loadedLevelName);
 		Assert.True(GameData.IsInited);
-		Assert.Equal("ITEM_TRASH_ROBOT", GameData.GetItemGenericData("3", "53_0").name);
+		Assert.Equal("TRASH_ROBOT", GameData.GetItemGenericData("3", "53_0").name);
 		Assert.Equal("Floor", GameData.GetCategoryData("Staff").gridSystemID);
 		Assert.Equal(4500, GameData.LevelExpRequestDatas[10].expNeed);
 		Assert.Equal(1400, GameData.PriceDatas["99.99"].numOfPremiumCoins);
@@ -40,8 +40,8 @@ public class StartTests : GameTest
 		Assert.True(File.Exists(CrossPlatformManager.DocumentRoot() + "playerData_versioned.xml"));
 		Assert.True(File.Exists(CrossPlatformManager.DocumentRoot() + "ChallengeData_versioned.xml"));
 
-		// The long challenge of the default targets has expired: one is drawn from ChallengeTypeData
-		// with a reward of the scene's level table.
+		// No long challenge is set in the defaults: asking for one draws it from ChallengeTypeData with a
+		// reward of the scene's level table.
 		ChallengeSystemController challenge = ChallengeSystemController.sharedInstance;
 		ChallengeTarget target = challenge.getChallengeTarget(ChallengeSystemController.ChallengeSessionType.Long);
 		Assert.StartsWith("CHALLENGE_", challenge.getChallengeName(target));

@@ -1,0 +1,428 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The shop (Store, FurnishingSystem, CustomerGenerator) with the player loop: the scene's objects
+/// and the prefabs are built here as the store scene and the prefabs would hold them; the data comes
+/// from Resources/XML.
+/// </summary>
+public class StoreTests : GameTest
+{
+	const string Table = "0", Chair = "1", Counter = "7";
+
+	readonly StoreScene scene;
+	Store store;
+
+	public StoreTests()
+	{
+		scene = new StoreScene();
+	}
+
+	public override void Dispose()
+	{
+		if (store)
+		{
+			scene.Leave();
+		}
+		base.Dispose();
+	}
+
+	void BuildScene()
+	{
+		store = scene.Open().store;
+	}
+
+	void LeaveStore()
+	{
+		scene.Leave();
+	}
+
+	//============================================================================
+	//	Tests
+	//============================================================================
+
+	[Fact]
+	public void ShopServesAGeneratedCustomerWhoPaysAndLeaves()
+	{
+		StoreData data = new StoreData();
+		data.parkingItemDatas.Add(Parking(Table, "2_0", 2, 3));		// host table, guests queue at (1, 3)
+		data.parkingItemDatas.Add(Parking(Table, "1_0", 5, 2));		// table
+		data.parkingItemDatas.Add(Parking(Chair, "1_0", 4, 2));		// chair facing the table
+		data.parkingItemDatas.Add(Parking(Counter, "1_0", 7, 5));	// counter with 5 plates
+		data.productPoolDatas.Add(Pool(7, 5, 5));
+		SaveStoreData(data);
+		StaffOnDuty("waiter0");
+		BuildScene();
+		store.customerGenerationPerMin = 60f;
+
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		bool paid = false;
+		Customer.OnCustomerPaid += c => paid = true;
+
+		Assert.True(PlayerLoop.RunUntil(() => store.state == StoreState.Running, 2000), "the shop opens");
+		Assert.Same(store.hostTables[0], store.activeHostTable);
+		Assert.Single(store.availableChairs);
+
+		Assert.True(PlayerLoop.RunUntil(() => store.customers.Count > 0, 200), "a guest comes in");
+		Customer customer = store.customers[0];
+		store.customerGenerator.stopGenerateRoutine();
+
+		Assert.True(PlayerLoop.RunUntil(() => paid, 6000), "the guest is served and pays");
+		// 20 for the dish, tips of 0.5 x 20 from each of the host and the waiter (the same staff)
+		Assert.Equal(coins + 40, GameData.CurrentPlayerData.basicCoins);
+		// one happy bonus at reception, one at the table
+		Assert.Equal(4f, store.storeData.popularity);
+		Assert.Equal(4, store.nonEmptyProductCounters[0].productPool.quantity);
+
+		Assert.True(PlayerLoop.RunUntil(() => store.customers.Count == 0, 3000), "the guest leaves");
+		Assert.True(customer == null);
+		Assert.Single(store.availableChairs);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void StoreDataSavedAndLoadedAgainHoldsTheSameItems()
+	{
+		StoreData data = new StoreData();
+		data.parkingItemDatas.Add(Parking(Table, "2_0", 2, 3));
+		data.parkingItemDatas.Add(Parking(Table, "1_0", 5, 2));
+		data.parkingItemDatas.Add(Parking(Chair, "1_0", 4, 2, 90f));
+		data.parkingItemDatas.Add(Parking(Counter, "1_0", 7, 5));
+		data.productPoolDatas.Add(Pool(7, 5, 3));
+		data.popularity = 12f;
+		SaveStoreData(data);
+		BuildScene();
+
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Assert.Equal(2, Store.GetNumParkingItems(Table, "1_0") + Store.GetNumParkingItems(Table, "2_0"));
+		Store.SaveCurrentStoreData(true, true, true);
+
+		LeaveStore();
+		GameData.Init(ShopOwnerType.Player);
+		BuildScene();
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+
+		StoreData loaded = store.storeData;
+		Assert.Equal(12f, loaded.popularity);
+		Assert.Equal(Describe(data.parkingItemDatas), Describe(loaded.parkingItemDatas));
+		Assert.Equal(3, store.nonEmptyProductCounters[0].productPool.quantity);
+		Assert.Equal(1, Store.GetNumParkingItems(Chair, "1_0"));
+		Assert.Equal(90f, Mathf.Round(ItemsOf<Chair>()[0].transform.eulerAngles.y));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void ItemBoughtInDesignModeIsPlacedRotatedStoredAndSoldBack()
+	{
+		BuildScene();
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		FurnishingSystem furnishing = store.furnishingSystem;
+		GridSystem floor = furnishing.gridSystems[0];
+		// design mode as GameController.ChangeState(InInventory) sets it
+		ItemNote.MasterEnabled = false;
+		ActionSelectableItem.MasterLockAction = true;
+		SelectionSystem.DragToCancelSelection = false;
+		furnishing.enable(true);
+
+		// bought: put on the first free cells, paid on Buy
+		InventorySystem.SelectedMarketItem(Table, "1_0");
+		Table table = ItemsOfScene<Table>()[0];
+		GridObject gridObject = table.GetComponent<GridObject>();
+		Assert.Same(gridObject, floor.getGrids()[0, 0].ownedGridObject);
+		Assert.Empty(store.tables);
+		Click(FurishingItemPanel_ButtonType.Buy);
+		Assert.Equal(coins - 100, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(5, GameData.CurrentPlayerData.playerExp);
+		Assert.Single(store.tables);
+		PlayerLoop.RunFrame();
+
+		// moved with the finger to the cell (3, 4), then turned
+		Select(table.gameObject);
+		Drag(new Vector3(4f, 0f, 3f));
+		Assert.Same(gridObject, floor.getGrids()[3, 4].ownedGridObject);
+		Assert.Null(floor.getGrids()[0, 0].ownedGridObject);
+		Click(FurishingItemPanel_ButtonType.Rotate);
+		Assert.Equal(1, gridObject.rotationState);
+		Assert.Equal(90f, Mathf.Round(table.transform.eulerAngles.y));
+		Assert.Same(gridObject, floor.getGrids()[3, 4].ownedGridObject);
+
+		// stored: off the grid and counted in storage
+		Click(FurishingItemPanel_ButtonType.Store);
+		PlayerLoop.RunFrame();
+		Assert.True(table == null);
+		Assert.Null(floor.getGrids()[3, 4].ownedGridObject);
+		Assert.Equal(1, InventorySystem.NumOfStoredItem("0_1_0"));
+
+		// placed again from storage
+		InventorySystem.SelectedMarketItem(Table, "1_0");
+		table = ItemsOfScene<Table>()[0];
+		Click(FurishingItemPanel_ButtonType.Place);
+		Assert.Equal(0, InventorySystem.NumOfStoredItem("0_1_0"));
+		Assert.Equal(coins - 100, GameData.CurrentPlayerData.basicCoins);
+		Assert.Same(table, store.tables[0]);
+		PlayerLoop.RunFrame();
+
+		// sold back
+		Select(table.gameObject);
+		Click(FurishingItemPanel_ButtonType.Sell);
+		Assert.Same(table.gameObject, MarketSystem.ToBeSoldItem);
+		MarketSystem._Instance.clickedSellingBtn(MarketSellingItemBtnType.Yes);
+		PlayerLoop.RunFrame();
+		Assert.True(table == null);
+		Assert.Empty(store.tables);
+		Assert.Equal(coins - 50, GameData.CurrentPlayerData.basicCoins);
+		Assert.Null(floor.getGrids()[0, 0].ownedGridObject);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void FloorExpandsWhenBought()
+	{
+		StoreData data = new StoreData();
+		data.parkingItemDatas.Add(Parking(Table, "1_0", 8, 6));
+		SaveStoreData(data);
+		BuildScene();
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		GridSystem floor = store.furnishingSystem.gridSystems[0];
+		Assert.Equal(9, floor.numRows);
+
+		MarketSystem.ConfirmExpandArea("8", "1_0");
+
+		Assert.Equal(coins - 500, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(10, store.storeData.numRow);
+		Assert.Equal(8, store.storeData.numCols);
+		Assert.Equal(10, floor.numRows);
+		Assert.Equal(8, floor.numCols);
+		Assert.Equal(8f, store.width);
+		// the table keeps its cell, the new cells are free
+		Assert.NotNull(floor.getGrids()[8, 6].ownedGridObject);
+		Assert.True(floor.isGridAvailable(9, 7));
+		Assert.True(InventorySystem.OwnExpansionDatas["10_8"]);
+		Assert.Equal(10, LoadStoreData().numRow);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void CountersTakeCookedDishesUntilFullAndOfflineSalesEmptyThemEvenly()
+	{
+		StoreData data = new StoreData();
+		data.parkingItemDatas.Add(Parking(Counter, "1_0", 7, 5));
+		data.parkingItemDatas.Add(Parking(Counter, "1_0", 7, 3));
+		data.productPoolDatas.Add(Pool(7, 5, 4));
+		SaveStoreData(data);
+		BuildScene();
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Assert.Single(store.emptyProductCounters);
+
+		// as ProductCreator makes a dish
+		ProductLifeCycle dish = GameController.Instantiate("9", "1_0").GetComponent<ProductLifeCycle>();
+		dish.Start();
+		Assert.True(store.canServeProductPoolOnCounter(dish));
+		Assert.True(store.serveProductPoolOnCounter(dish));
+		Assert.Equal(2, store.nonEmptyProductCounters.Count);
+		Assert.False(store.canServeProductPoolOnCounter(dish));
+		Assert.False(store.serveProductPoolOnCounter(dish));
+
+		// 4 + 5 plates; 6 sold while away leaves 3 in all, no counter below 1
+		store.consumeRandomProductsEvenly(6);
+		Assert.Equal(3, store.nonEmptyProductCounters[0].productPool.quantity + store.nonEmptyProductCounters[1].productPool.quantity);
+		Assert.Equal(2, LoadStoreData().productPoolDatas.Count);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void NeighbourShopOpensFromTheFetchedSaveAndWritesNothing()
+	{
+		StoreData data = new StoreData();
+		data.parkingItemDatas.Add(Parking(Table, "2_0", 2, 3));
+		data.parkingItemDatas.Add(Parking(Chair, "1_0", 4, 2));
+		SaveStoreData(data);
+		// the neighbour's files as ServerSyncController fetches them
+		string path = CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml";
+		ServerSyncController.NeighbourSaves["storeData_versioned.xml"] = GameSerializer.DeserializeObject<VersionedSave>(path, false, true);
+		ServerSyncController.NeighbourSaves["playerData_versioned.xml"] = null;
+		ServerSyncController.NeighbourSaves["StaffSaveDatas_versioned.xml"] = null;
+		File.Delete(path);
+		GameData.Init(ShopOwnerType.Neighbour);
+		BuildScene();
+
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Assert.Single(store.hostTables);
+		Assert.Equal(1, Store.GetNumParkingItems(Chair, "1_0"));
+		Store.SaveCurrentStoreData(true, true, true);
+		Assert.False(File.Exists(path));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void UnreadableStoreSaveOpensAnEmptyShopAndAsksForTheOnlineCopy()
+	{
+		File.WriteAllText(CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", "not a save");
+		BuildScene();
+
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Assert.True(GameData.IsCriticalDataCorrupted);
+		Assert.Empty(store.storeData.parkingItemDatas);
+		Assert.Equal(9, store.storeData.numRow);
+		Assert.False(store.canOpenStore);
+	}
+
+	[Fact]
+	public void DesignModeKeepsTheLastHostTableAndDropsAnItemNotBought()
+	{
+		StoreData data = new StoreData();
+		data.parkingItemDatas.Add(Parking(Table, "2_0", 2, 3));
+		SaveStoreData(data);
+		BuildScene();
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		GridSystem floor = store.furnishingSystem.gridSystems[0];
+		SelectionSystem.DragToCancelSelection = false;
+		store.furnishingSystem.enable(true);
+
+		Select(store.hostTables[0].gameObject);
+		Click(FurishingItemPanel_ButtonType.Store);
+		Click(FurishingItemPanel_ButtonType.Sell);
+		PlayerLoop.RunFrame();
+		Assert.Single(store.hostTables);
+		Assert.Equal(0, InventorySystem.NumOfStoredItem("0_2_0"));
+
+		// a table taken from the market but not bought goes when design mode closes
+		InventorySystem.SelectedMarketItem(Table, "1_0");
+		Assert.NotNull(floor.getGrids()[0, 0].ownedGridObject);
+		store.furnishingSystem.enable(false);
+		PlayerLoop.RunFrame();
+		Assert.Empty(ItemsOf<Table>());
+		Assert.Null(floor.getGrids()[0, 0].ownedGridObject);
+		Assert.Equal(coins, GameData.CurrentPlayerData.basicCoins);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Data
+	//============================================================================
+
+	static ParkingItemData Parking(string categoryIndex, string itemIndex, int row, int col, float angle = 0f)
+	{
+		ParkingItemData pid = new ParkingItemData();
+		pid.categoryIndex = categoryIndex;
+		pid.itemIndex = itemIndex;
+		pid.row = row;
+		pid.col = col;
+		pid.angle = new Vector3(0f, angle, 0f);
+		return pid;
+	}
+
+	static ProductPoolData Pool(int row, int col, int quantity)
+	{
+		ProductPoolData ppd = new ProductPoolData();
+		ppd.poolCategoryIndex = "10";
+		ppd.poolItemIndex = "1_0";
+		ppd.lifeCycleCategoryIndex = "9";
+		ppd.lifeCycleItemIndex = "1_0";
+		ppd.quantity = quantity;
+		ppd.row = row;
+		ppd.col = col;
+		return ppd;
+	}
+
+	static void SaveStoreData(StoreData data)
+	{
+		GameSerializer.SerializeObject<StoreData>(data, CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", true);
+	}
+
+	static StoreData LoadStoreData()
+	{
+		return ServerSyncController.GetInstanceFromVersionedSave<StoreData>("storeData_versioned.xml");
+	}
+
+	static string Describe(List<ParkingItemData> items)
+	{
+		List<string> s = new List<string>();
+		foreach (ParkingItemData pid in items)
+		{
+			s.Add(pid.categoryIndex + "_" + pid.itemIndex + "@" + pid.row + "," + pid.col + "/" + Mathf.Round(pid.angle.y));
+		}
+		s.Sort();
+		return string.Join(" ", s);
+	}
+
+	static void StaffOnDuty(string staffID)
+	{
+		SerializableDictionary<string, StaffSaveData> saves = new SerializableDictionary<string, StaffSaveData>();
+		StaffSaveData ssd = new StaffSaveData();
+		ssd.staffID = staffID;
+		ssd.isOnDuty = true;
+		ssd.isFirstTimeOnDuty = true;
+		ssd.staffDutyState = StaffDutyState.Working;
+		ssd.workFinishTime = DateTime.Now.AddHours(3);
+		ssd.restFinishTime = DateTime.Now;
+		saves[staffID] = ssd;
+		GameSerializer.SerializeObject(saves, CrossPlatformManager.DocumentRoot() + "StaffSaveDatas_versioned.xml", true);
+	}
+
+	//============================================================================
+	//	Touches (what the touch layer and the panels send)
+	//============================================================================
+
+	static void Click(FurishingItemPanel_ButtonType type)
+	{
+		GameObject go = new GameObject("btn");
+		go.SetActive(false);
+		FurnishingItemPanel_Button btn = go.AddComponent<FurnishingItemPanel_Button>();
+		btn.furishingItemPanel_BtnType = type;
+		go.SetActive(true);
+		go.SendMessage("FingerBegin", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
+		UnityEngine.Object.DestroyImmediate(go);
+	}
+
+	static void Select(GameObject item)
+	{
+		Input.touches = new Touch[] { TouchAt(new Vector2(0f, 0f)) };
+		item.GetComponentInChildren<SelectableItem>().SendMessage("FingerBegin");
+	}
+
+	/// <summary>
+	/// The finger moves over the floor point; SelectionSystem reports the drag in LateUpdate.
+	/// </summary>
+	static void Drag(Vector3 floorPoint)
+	{
+		// the camera looks straight down on the floor
+		Camera cam = Camera.main;
+		float half = Screen.height * 0.5f;
+		Vector2 screen = new Vector2(
+			(floorPoint.x - cam.transform.position.x) / cam.orthographicSize * half + Screen.width * 0.5f,
+			(floorPoint.z - cam.transform.position.z) / cam.orthographicSize * half + half);
+		Input.touches = new Touch[] { TouchAt(screen) };
+		PlayerLoop.RunFrame();
+		Input.touches = new Touch[0];
+	}
+
+	static Touch TouchAt(Vector2 position)
+	{
+		Touch t = new Touch();
+		t.position = position;
+		return t;
+	}
+
+	static List<T> ItemsOf<T>() where T : Component
+	{
+		List<T> list = new List<T>();
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(T)))
+		{
+			list.Add((T)o);
+		}
+		return list;
+	}
+
+	static List<T> ItemsOfScene<T>() where T : Component
+	{
+		return ItemsOf<T>();
+	}
+}
