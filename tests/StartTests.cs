@@ -10,6 +10,13 @@ using Xunit;
 /// </summary>
 public class StartTests : GameTest
 {
+	public override void Dispose()
+	{
+		// as a fresh process has it
+		Initialization.IsFirstTimePlayer = false;
+		base.Dispose();
+	}
+
 	/// <summary>Builds the first scene and runs it, as a fresh process would start.</summary>
 	private static bool start()
 	{

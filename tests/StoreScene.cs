@@ -36,6 +36,9 @@ public class StoreScene
 	{
 		FirstScene();
 		GameData.Init(ShopOwnerType.Player);
+		// A new player's shop has no name until the naming dialog, which this scene does not hold.
+		GameData.CurrentPlayerData.playerName = "Cafe";
+		GameData.SavePlayerData();
 	}
 
 	/// <summary>
