@@ -346,22 +346,22 @@ public class CafeTests : GameTest
 		Open();
 		PlayerData player = GameData.CurrentPlayerData;
 		player.playerLevel = 2;
-		player.playerExp = 1500;
+		player.playerExp = 200;
 		int coins = player.basicCoins, premium = player.premiumCoins;
 
-		// past the needs of level 3 (100 coins) and 4 (5 premium coins) at once
-		GameController.GainExp(1600);
-		Assert.Equal(4, player.playerLevel);
-		Assert.Equal(coins + 100, player.basicCoins);
+		// past the needs of levels 3 (300 coins), 4 (400 coins) and 5 (5 premium coins) at once
+		GameController.GainExp(900);
+		Assert.Equal(5, player.playerLevel);
+		Assert.Equal(coins + 700, player.basicCoins);
 		Assert.Equal(premium + 5, player.premiumCoins);
 		Assert.Equal(3, player.ownProductCreatorSlot);
 		GameDialogPanel dialog = Panel(GameDialogPanelType.LevelUpDialog);
 		Assert.True(dialog.contentContainer.activeSelf);
 		LevelUpDialogController controller = dialog.GetComponent<LevelUpDialogController>();
-		Assert.Equal("100", controller.coinsText.text);
+		Assert.Equal("700", controller.coinsText.text);
 		Assert.Equal("5", controller.pCoinsText.text);
-		Assert.Equal("4", scene.gameView.tm_lv.text);
-		Assert.Equal(4, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").playerLevel);
+		Assert.Equal("5", scene.gameView.tm_lv.text);
+		Assert.Equal(5, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").playerLevel);
 
 		// reaching level 3 scatters 20 premium coins
 		PlayerLoop.RunFrames(30);
@@ -374,10 +374,10 @@ public class CafeTests : GameTest
 	{
 		Open();
 		PlayerData player = GameData.CurrentPlayerData;
-		player.playerLevel = 5;
-		player.playerExp = 6000;
+		player.playerLevel = GameData.LevelExpRequestDatas.Count;
+		player.playerExp = 20000;
 		GameController.GainExp(1000);
-		Assert.Equal(6000, player.playerExp);
+		Assert.Equal(20000, player.playerExp);
 		Assert.Equal("Max", scene.gameView.updateLvText());
 	}
 
