@@ -303,7 +303,8 @@ public class StoreScene
 		offlineRewards = Add<GenOfflineRewardSystem>(order, "GenOfflineRewardSystem");
 		functionalItems = Add<FunctionalItemManager>(order, "FunctionalItemManager");
 		EnviromentSystem env = Add<EnviromentSystem>(order, "EnviromentSystem");
-		env.growPlace = new GameObject[0];
+		// the street's plot (XML/EnviromentData)
+		env.growPlace = new GameObject[] { Child(env.gameObject, "GrowPlace0", new Vector3(-4f, 0f, 10f)) };
 
 		foreach (GameDialogPanelType type in new[] { GameDialogPanelType.MsgDialog, GameDialogPanelType.YesNoPanel,
 			GameDialogPanelType.NoticeBoard, GameDialogPanelType.OfflineEarning, GameDialogPanelType.PurchaseLoadingDialog,
@@ -654,6 +655,13 @@ public class StoreScene
 
 	static void RegisterPrefabs()
 	{
+		// the street's buildings (XML/EnviromentData), named as the data names them
+		foreach (string building in new[] { "Building0_0", "Building0_1" })
+		{
+			GameObject b = Prefab("prefabs/enviroment/" + building);
+			b.name = building;
+			b.AddComponent<BuildingInfo>();
+		}
 		GameObject note = Prefab("prefabs/notes/normalNote");
 		NormalNote normalNote = note.AddComponent<NormalNote>();
 		normalNote.tm_texts = new TextMesh[] { Text(note, "text0"), Text(note, "text1") };

@@ -87,6 +87,8 @@ public class SyncTests : GameTest
 		base.Dispose();
 		ResetSyncStatics();
 		server?.Dispose();
+		// as a fresh process has it
+		Initialization.IsFirstTimePlayer = false;
 	}
 
 	/// <summary>
@@ -251,31 +253,17 @@ public class SyncTests : GameTest
 		return GameSerializer.DeserializeObject2<PlayerData>(((TextAsset)Resources.Load("XML/DefaultPlayerData", typeof(TextAsset))).text);
 	}
 
-	/// <summary>Scene "initialization" as Initialization's inspector fields name it.</summary>
-	static Initialization InitializationScene(ServerSyncController sync)
-	{
-		Initialization init = Make<Initialization>("Initialization");
-		init.gameSerializer = sync;
-		init.pathManager = new GameObject("PathManager").AddComponent<PathManagerComponent>();
-		init.pathManager_facilityCheck = new GameObject("PathManager_facilityCheck").AddComponent<PathManagerComponent>();
-		init.tm_version = new GameObject("tm_version").AddComponent<TextMesh>();
-		init.tm_tips = new GameObject("tm_tips").AddComponent<TextMesh>();
-		init.gameObject.SetActive(true);
-		return init;
-	}
-
 	[Fact]
 	public void StartTakesTheNewerOnlineSaveAndAChangedSaveIsUploaded()
 	{
 		StartServer();
-		ServerSyncController sync = SyncController();
 		GameData.Init(ShopOwnerType.Player);
 		// another device of this player uploaded a newer save
 		PlayerData online = DefaultPlayer();
 		online.basicCoins = 4321;
 		server.Set(Udid, AppID, "playerData_versioned.xml", VersionedSaveText(online, 5));
 
-		InitializationScene(sync);
+		Boot.InitializationScene.Build(server.url);
 		Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "story", 100), "the game is entered after the sync");
 
 		Assert.Equal(4321, GameData.CurrentPlayerData.basicCoins);
