@@ -308,7 +308,7 @@ public class StoreScene
 
 		foreach (GameDialogPanelType type in new[] { GameDialogPanelType.MsgDialog, GameDialogPanelType.YesNoPanel,
 			GameDialogPanelType.NoticeBoard, GameDialogPanelType.OfflineEarning, GameDialogPanelType.PurchaseLoadingDialog,
-			GameDialogPanelType.NotEnoughPremiumCoinsDialog })
+			GameDialogPanelType.NotEnoughPremiumCoinsDialog, GameDialogPanelType.PetCafeBonusDialog })
 		{
 			Dialog(order, type);
 		}
@@ -505,6 +505,10 @@ public class StoreScene
 		view.starBarController.go_Star = new List<GameObject> { Child(view.starBarController.gameObject, "star") };
 		view.gui3d_neighbourSandclock = Child(hud, "sandclock").AddComponent<RotateAuto>();
 		HudButton(view, view.functionalPanelBtn, GameViewBtnType.ToggleFunctionalItemPanel);
+		HudButton(view, view.neighbourBtn, GameViewBtnType.VisitNeighbour);
+		HudButton(view, view.homeBtn, GameViewBtnType.BackHome);
+		HudButton(view, view.photoBtn, GameViewBtnType.ToTakePhotoMode);
+		HudButton(view, view.PetCafeBonusBtn, GameViewBtnType.GetPetCafeCoin);
 		HudButton(view, Button(view.tweenElement[2].mainObject, "VIP_OK"), GameViewBtnType.VIP_OK);
 	}
 

@@ -75,6 +75,7 @@ public sealed class GameServerProcess : IDisposable
 public class SyncTests : GameTest
 {
 	protected GameServerProcess server;
+	protected StoreScene scene;
 
 	public SyncTests()
 	{
@@ -84,6 +85,10 @@ public class SyncTests : GameTest
 
 	public override void Dispose()
 	{
+		if (scene != null && scene.store)
+		{
+			scene.Leave();
+		}
 		base.Dispose();
 		ResetSyncStatics();
 		server?.Dispose();
@@ -292,28 +297,55 @@ public class SyncTests : GameTest
 		return scene;
 	}
 
+	/// <summary>
+	/// The store scene, opened with the first scene's ServerSyncController pointed at the stand-in;
+	/// the sync scene is built when the game loads it.
+	/// </summary>
+	protected void OpenStore()
+	{
+		scene.Open();
+		Action<string> storeBuilder = Application.sceneBuilder;
+		Application.sceneBuilder = name =>
+		{
+			if (name == "syncWithServerSaving")
+			{
+				SyncScene();
+			}
+			else
+			{
+				storeBuilder(name);
+			}
+		};
+		Assert.True(PlayerLoop.RunUntil(() => scene.store && scene.store.areAllPropsGenerated, 100));
+	}
+
+	/// <summary>The store is open again for this owner, its props generated.</summary>
+	protected bool StoreOpenFor(ShopOwnerType owner)
+	{
+		return GameData.StoreOwnerType == owner && Application.loadedLevelName == "store" && scene.store && scene.store.areAllPropsGenerated;
+	}
+
 	[Fact]
-	public void UnreadablePlayerSaveIsReplacedByTheOnlineCopyThroughTheSyncScene()
+	public void UnreadablePlayerSaveMakesTheStoreTakeTheOnlineCopy()
 	{
 		StartServer();
 		SyncController();
 		GameData.Init(ShopOwnerType.Player);
 		SyncOnce();
+		GameData.CurrentPlayerData.playerName = "Cafe";
 		GameData.CurrentPlayerData.basicCoins = 900;
 		GameData.SavePlayerData();
 		PlayerLoop.RunFrame();
 		Tamper("playerData_versioned.xml");
-		GameData.Init(ShopOwnerType.Player);
+		scene = new StoreScene();
 		Assert.True(GameData.IsCriticalDataCorrupted);
 
-		// as GameController.ForceSyncWithServer leaves the store
-		SyncWithServerAndLoadStore.LoadShopType = ShopOwnerType.Player;
-		Application.sceneBuilder = name => { if (name == "syncWithServerSaving") SyncScene(); };
-		LoadScene.LoadLevel("syncWithServerSaving");
-		Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "store", 100), "the store is loaded after the sync");
+		OpenStore();
+		Assert.True(PlayerLoop.RunUntil(() => StoreOpenFor(ShopOwnerType.Player), 100), "the store is loaded after the sync");
 
 		Assert.False(GameData.IsCriticalDataCorrupted);
 		Assert.Equal(900, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal("900", scene.gameView.tm_basicCoins.text);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -332,7 +364,9 @@ public class SyncTests : GameTest
 		player.numBeingLikes = likes;
 		server.Set(NeighbourUdid, AppID, "playerData_versioned.xml", VersionedSaveText(player, 3));
 		server.Set(NeighbourUdid, AppID, "StaffSaveDatas_versioned.xml", VersionedSaveText(new SerializableDictionary<string, StaffSaveData>(), 1));
-		server.Set(NeighbourUdid, AppID, "storeData_versioned.xml", VersionedSaveText(new StoreData(), 1));
+		StoreData shop = new StoreData();
+		shop.parkingItemDatas.Add(new ParkingItemData { categoryIndex = "0", itemIndex = "2_0", row = 2, col = 3 });
+		server.Set(NeighbourUdid, AppID, "storeData_versioned.xml", VersionedSaveText(shop, 1));
 		server.Set(NeighbourUdid, AppID, "interactiveEvent_versioned.xml", VersionedSaveText(new InteractiveEventSaveData(), 1));
 		for (int i = 0; i <= 70; i++)
 		{
@@ -350,22 +384,43 @@ public class SyncTests : GameTest
 		LoadScene.LoadLevel("syncWithServerSaving", false, false);
 	}
 
+	static void Tap(GameObject go)
+	{
+		go.SendMessage("FingerBegin", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("FingerEnd", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
+	}
+
 	[Fact]
-	public void NeighbourSavesAreFetchedAndTheNeighbourShopOpens()
+	public void NeighbourVisitedFromTheHudIsLikedAndTheLikeReachesItAfterGoingHome()
 	{
 		StartServer();
-		SyncController();
-		GameData.Init(ShopOwnerType.Player);
+		// the registry is read under this game's own app id
+		SyncController().additionalNeighbourAPPID = string.Empty;
+		scene = new StoreScene();
 		SyncOnce();
 		NeighbourOnline("Bistro", 4);
+		OpenStore();
 
-		LoadNeighbourSyncScene();
-		Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "store", 100), "the neighbour's store is loaded");
-
-		Assert.True(GameData.IsNeighbourShop());
+		Tap(scene.gameView.neighbourBtn);
+		Assert.True(PlayerLoop.RunUntil(() => StoreOpenFor(ShopOwnerType.Neighbour), 200), "the neighbour's store opens");
 		Assert.Equal("Bistro", GameData.CurrentPlayerData.playerName);
-		Assert.Equal(4, ServerSyncController.NeighbourSaves.Count);
-		Assert.Equal(1f, ServerSyncController.TotalNeighbourProgress);
+		Assert.Single(scene.store.hostTables);
+
+		// the like button of the neighbour's shop
+		LikeButton like = Make<LikeButton>("LikeButton");
+		like.r_Like = new GameObject("r_Like").AddComponent<Renderer>();
+		like.gameObject.AddComponent<Renderer>();
+		like.gameObject.AddComponent<BoxCollider>();
+		like.gameObject.SetActive(true);
+		Tap(like.gameObject);
+		Assert.False(like.collider.enabled);
+
+		Tap(scene.gameView.homeBtn);
+		Assert.True(PlayerLoop.RunUntil(() => StoreOpenFor(ShopOwnerType.Player), 200), "home again");
+		PlayerLoop.RunFrames(2);
+		Assert.Equal("Cafe", GameData.CurrentPlayerData.playerName);
+		Assert.Equal("5", server.Get(NeighbourUdid, AppID, "NumLikes"));
+		Assert.Null(server.Get(Udid, AppID, "NumLikes"));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
