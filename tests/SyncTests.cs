@@ -76,6 +76,7 @@ public class SyncTests : GameTest
 {
 	protected GameServerProcess server;
 	protected StoreScene scene;
+	static readonly string OwnBundleID = CurrentPlatformSetting.bundleID;
 
 	public SyncTests()
 	{
@@ -94,6 +95,7 @@ public class SyncTests : GameTest
 		server?.Dispose();
 		// as a fresh process has it
 		Initialization.IsFirstTimePlayer = false;
+		CurrentPlatformSetting.bundleID = OwnBundleID;
 	}
 
 	/// <summary>
@@ -524,25 +526,90 @@ public class SyncTests : GameTest
 	//============================================================================
 
 	[Fact]
-	public void LikesGivenByOthersAreFetchedToBeClaimed()
+	public void LikesGivenByOthersAreFetchedAndClaimedAsPremiumCoinsOnTheFloor()
 	{
 		StartServer();
-		GameData.Init(ShopOwnerType.Player);
+		scene = new StoreScene();
 		GameData.CurrentPlayerData.numBeingLikes = 2;
 		server.Set(Udid, AppID, "NumLikes", "5");
+		bool firstTime = false;
+		LikedButton.OnFirstTimeLiked += () => firstTime = true;
+		OpenStore();
+
+		// the HUD's liked button wakes in the own shop and asks the server
 		LikedButton liked = Make<LikedButton>("LikedButton");
 		liked.serverAPI = server.url;
 		liked.tm_numLikes = new GameObject("tm_numLikes").AddComponent<TextMesh>();
 		liked.r_Likes = new GameObject("r_Likes").AddComponent<Renderer>();
 		liked.gameObject.AddComponent<Renderer>();
-
 		liked.gameObject.SetActive(true);
 		Assert.Equal("2", liked.tm_numLikes.text);
 		PlayerLoop.RunFrame();
-
 		Assert.Equal("5", liked.tm_numLikes.text);
+		Assert.False(firstTime);
 		Assert.Equal(3, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").numLikesToClaim);
-		Assert.Equal(5, GameData.CurrentPlayerData.numBeingLikes);
+
+		Tap(liked.gameObject);
+		PlayerLoop.RunFrames(5);
+		CoinsReward[] coins = scene.offlineRewards.GetComponentsInChildren<CoinsReward>();
+		Assert.Equal(3, coins.Length);
+		Assert.All(coins, c => Assert.Equal(CurrencyType.PremiumCoin, c.currencyType));
+		Assert.Equal(0, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").numLikesToClaim);
+		Tap(liked.gameObject);
+		PlayerLoop.RunFrames(5);
+		Assert.Equal(3, scene.offlineRewards.GetComponentsInChildren<CoinsReward>().Length);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	The sister game's save transfer
+	//============================================================================
+
+	const string SisterAppID = "com.example.sister";
+
+	[Fact]
+	public void SisterGameSavesAreValuedAndTheBonusIsPaidOnce()
+	{
+		StartServer();
+		// the one build the transfer runs in (ConvertPetCafeSaveToDinerCity.cs:41)
+		CurrentPlatformSetting.bundleID = "com.pelmevel.google.dinerCity";
+		scene = new StoreScene();
+		PlayerData sister = DefaultPlayer();
+		sister.basicCoins = 1000;
+		sister.premiumCoins = 10;
+		StoreData sisterShop = new StoreData();
+		sisterShop.numCols = 9;
+		sisterShop.parkingItemDatas.Add(new ParkingItemData { categoryIndex = "0", itemIndex = "1_0" });
+		SerializableDictionary<string, int> stored = new SerializableDictionary<string, int>();
+		stored["0_2_0"] = 1;
+		server.Set(Udid, SisterAppID, "playerData_versioned.xml", VersionedSaveText(sister, 7));
+		server.Set(Udid, SisterAppID, "storeData_versioned.xml", VersionedSaveText(sisterShop, 7));
+		server.Set(Udid, SisterAppID, "InventoryStoreDatas_versioned.xml", VersionedSaveText(stored, 7));
+		server.Set(Udid, SisterAppID, "StaffSaveDatas_versioned.xml", VersionedSaveText(new SerializableDictionary<string, StaffSaveData>(), 7));
+		OpenStore();
+		int coins = GameData.CurrentPlayerData.basicCoins, premium = GameData.CurrentPlayerData.premiumCoins;
+
+		// the store scene's transfer objects
+		ConvertPetCafeSaveToDinerCity transfer = Make<ConvertPetCafeSaveToDinerCity>("ConvertPetCafeSaveToDinerCity");
+		transfer.serverAPI = server.url;
+		transfer.petCafeGooglePlayAppID = SisterAppID;
+		new GameObject("PetCafeSaveMarketValueConverter").AddComponent<PetCafeSaveMarketValueConverter>();
+		transfer.gameObject.SetActive(true);
+		PlayerLoop.RunFrames(3);
+		Assert.True(scene.gameView.PetCafeBonusBtn.activeSelf);
+
+		Tap(scene.gameView.PetCafeBonusBtn);
+		PlayerLoop.RunFrames(3);
+		// (table 100 + stored host table 200 + 1000 coins) x 0.6; 10 premium coins x 0.6
+		Assert.Equal(coins + 780, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(premium + 6, GameData.CurrentPlayerData.premiumCoins);
+		Assert.True(ServerSyncController.GetInstanceFromVersionedSave<GameStatistics>("GameStatisticsData_versioned.xml").isSisterGameSaveConverted);
+		Assert.False(scene.gameView.PetCafeBonusBtn.activeSelf);
+
+		Tap(scene.gameView.PetCafeBonusBtn);
+		PlayerLoop.RunFrames(3);
+		Assert.Equal(coins + 780, GameData.CurrentPlayerData.basicCoins);
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	[Fact]
