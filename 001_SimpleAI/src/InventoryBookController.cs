@@ -282,9 +282,8 @@ public class InventoryBookController : MonoBehaviour
         int lvSlot = 1;
         int playerlv = GameData.CurrentPlayerData.playerLevel;
         int currentSlot = GameData.CurrentPlayerData.ownProductCreatorSlot;
-        // Uses Count as a key, so UnlockSlotReqDatas must be keyed by level, with an entry for
-        // Count as the top level.
-        if (currentSlot != MarketSystem.UnlockSlotReqDatas[MarketSystem.UnlockSlotReqDatas.Count].UnlockProductCreator) {
+        // UnlockSlotReqDatas is keyed by level from 0, so Count - 1 is the top level.
+        if (currentSlot != MarketSystem.UnlockSlotReqDatas[MarketSystem.UnlockSlotReqDatas.Count - 1].UnlockProductCreator) {
             for (int i = playerlv; i < MarketSystem.UnlockSlotReqDatas.Count; i++) {
                 if (MarketSystem.UnlockSlotReqDatas[i].UnlockProductCreator == (currentSlot + 1)) {
                     lvSlot = i;

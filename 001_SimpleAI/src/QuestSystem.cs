@@ -6,7 +6,7 @@ public class QuestSystem : MonoBehaviour
 {
 	public delegate bool boolDelegeate();
 
-	public string defaultResDataPath = "XML/XML/DefaultQuestInfoData";
+	public string defaultResDataPath = "XML/DefaultQuestInfoData";
 	public string saveFileName = "QuestSaveData_versioned.xml";
 
 	public QuestGroup[] activeQuestGroups;

@@ -33,9 +33,6 @@ public class StaffAbilityBar : MonoBehaviour {
 			}
 
 
-			// A current ability of 0 leaves every renderer's material unchanged, even when the
-			// next level shows a value.
-			if(currentAbility == 0) return;
 
 			if(i < currentAbility)
 			{

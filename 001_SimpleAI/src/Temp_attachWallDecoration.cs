@@ -36,9 +36,7 @@ public class Temp_attachWallDecoration : MonoBehaviour {
 		foreach(Transform m in childTransforms){
 			if(m.parent == transform)
 			{
-				// This searches the whole root, so every wall decoration receives the first
-				// SimpleSelectableItem found, not its own.
-				m.gameObject.GetComponent<WallDecoration>().simpleSelectableItem = transform.GetComponentInChildren<SimpleSelectableItem>();
+				m.gameObject.GetComponent<WallDecoration>().simpleSelectableItem = m.GetComponentInChildren<SimpleSelectableItem>();
 			}
 		}
 	}

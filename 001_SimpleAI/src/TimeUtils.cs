@@ -82,9 +82,7 @@ public static class TimeUtils {
 
 		if (seconds >= hourSeconds)
 		{
-			// Integer division has already truncated, so Ceil changes nothing: 5400 seconds gives
-			// 1 Hour.
-			originalTime = (int) Mathf.Ceil(seconds/ hourSeconds);
+			originalTime = (int) Mathf.Ceil(seconds/ (float)hourSeconds);
 
 			if (originalTime > 1)
 				unitText = "Hours";
