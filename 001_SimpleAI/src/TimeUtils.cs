@@ -72,7 +72,7 @@ public static class TimeUtils {
 	}
 
 	/// <summary>
-	/// Shows only the largest unit, e.g. 7300 seconds gives "2\nHours" and 90 gives "1\nMin".
+	/// Shows only the largest unit, e.g. 7300 seconds gives "3\nHours" and 90 gives "1\nMin".
 	/// </summary>
 	public static string GetTimeString (int seconds)
 	{
