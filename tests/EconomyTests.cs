@@ -6,13 +6,199 @@ using Xunit;
 
 /// <summary>
 /// Design mode and the economy (JOBS.md 16-22): the catalogue, stove slots, currency conversion,
-/// premium coins and the robot trial, with the data from Resources/XML.
+/// premium coins and the robot trial, in the store scene (StoreScene) with the data from
+/// Resources/XML.
 /// </summary>
 public class EconomyTests : GameTest
 {
+	readonly StoreScene scene;
+	Store store;
+
 	public EconomyTests()
 	{
-		GameData.Init(ShopOwnerType.Player);
+		scene = new StoreScene();
+	}
+
+	public override void Dispose()
+	{
+		if (store)
+		{
+			scene.Leave();
+		}
+		base.Dispose();
+	}
+
+	void Open()
+	{
+		store = scene.Open().store;
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+	}
+
+	//============================================================================
+	//	Design mode and the catalogue
+	//============================================================================
+
+	[Fact]
+	public void CatalogueOpensInDesignModeAndClosesWithTheShopSaved()
+	{
+		StoreData data = new StoreData();
+		data.parkingItemDatas.Add(Parking("0", "2_0", 2, 3));	// host table
+		data.parkingItemDatas.Add(Parking("0", "1_0", 5, 2));	// table
+		data.parkingItemDatas.Add(Parking("1", "1_0", 4, 2));	// chair
+		SaveStoreData(data);
+		Open();
+		store.customerGenerationPerMin = 60f;
+		Assert.True(PlayerLoop.RunUntil(() => store.customers.Count > 0, 400), "a guest comes in");
+		int version = SavedStoreVersion();
+
+		Tap<GameViewBtn>("FingerEnd", b => { b.gameView = scene.gameView; b.gameViewBtnType = GameViewBtnType.DesignMenu; });
+		PlayerLoop.RunFrame();
+
+		Assert.Equal(GameState.InInventory, GameController.State);
+		Assert.Equal(InventoryDisplayMode.Open, InventorySystem.CurrentInventoryDisplayMode);
+		Assert.Empty(store.customers);
+		Assert.Empty(ItemsOf<Customer>());
+		version = SavedStoreVersion();
+
+		Tap<InventoryBtn>("FingerBegin", b => { b.inventoryBookController = scene.inventory.inventoryBookController; b.inventoryBtnType = InventoryBtnType.Close; });
+
+		Assert.Equal(GameState.InProgress, GameController.State);
+		Assert.Equal(InventoryDisplayMode.Close, InventorySystem.CurrentInventoryDisplayMode);
+		Assert.True(SavedStoreVersion() > version, "the shop is saved");
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void StoveSlotIsBoughtForPremiumCoinsWhenTheStovesFillTheOwnedSlots()
+	{
+		StovePrefab();
+		StoreData data = new StoreData();
+		data.parkingItemDatas.Add(Parking("6", "1_0", 6, 1));
+		data.parkingItemDatas.Add(Parking("6", "1_0", 6, 3));
+		SaveStoreData(data);
+		GameData.CurrentPlayerData.premiumCoins = 40;
+		Open();
+		Assert.Equal(2, Store.GetNumActiveProductCreators());
+		InventoryLimitedItemLock slotLock = scene.inventory.inventoryBookController.inventoryLimitedItemLock;
+
+		// the stove page: both owned slots are used, the third comes at level 4 or for 36
+		InventorySystem.PresetCategoryIndex = (int)InventoryPage.ProductCreator;
+		InventorySystem.OpenMarketInventoryWithSelectedCategory();
+		PlayerLoop.RunFrame();
+		Assert.True(slotLock.buyBtn.activeSelf);
+		Assert.Equal("4", slotLock.unlockLv.text);
+
+		slotLock.buyBtn.SendMessage("FingerBegin", new FingerTouch());
+
+		Assert.Equal(3, GameData.CurrentPlayerData.ownProductCreatorSlot);
+		Assert.Equal(4, GameData.CurrentPlayerData.premiumCoins);
+		Assert.True(Shown(GameDialogPanelType.MsgDialog));
+		Assert.False(slotLock.gameObject.activeSelf);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Coins and premium coins
+	//============================================================================
+
+	[Fact]
+	public void PremiumCoinsConvertAtTheTableRateAndAShortfallOpensTheNotEnoughDialog()
+	{
+		GameData.CurrentPlayerData.premiumCoins = 150;
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		Open();
+
+		// the book's Special page, at the slot converting 100 premium coins
+		InventorySystem.PresetCategoryIndex = (int)InventoryPage.Special;
+		InventorySystem.PresetItemIndex = "2_1";
+		InventorySystem.OpenMarketInventoryWithSelectedCategory();
+		PlayerLoop.RunFrame();
+		GameObject slot = scene.inventory.inventoryBookController.inventorySelectionItem[0];
+		slot.SendMessage("FingerBegin", new FingerTouch());
+		slot.SendMessage("FingerEnd", new FingerTouch());
+
+		Assert.Equal(coins + 10000, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(50, GameData.CurrentPlayerData.premiumCoins);
+		Assert.False(Shown(GameDialogPanelType.NotEnoughPremiumCoinsDialog));
+
+		slot.SendMessage("FingerBegin", new FingerTouch());
+		slot.SendMessage("FingerEnd", new FingerTouch());
+
+		Assert.True(Shown(GameDialogPanelType.NotEnoughPremiumCoinsDialog));
+		Assert.Equal(coins + 10000, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(50, GameData.CurrentPlayerData.premiumCoins);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void PremiumCoinsBoughtAreCreditedOnlyWhenThePurchaseIsPaid()
+	{
+		Open();
+		int premium = GameData.CurrentPlayerData.premiumCoins;
+
+		// the billing service answers unpaid
+		Tap<PurchaseBtn>("FingerEnd", b => b.purchaseBtnType = PurchaseBtnType.Product0);
+		Assert.True(Shown(GameDialogPanelType.PurchaseLoadingDialog));
+		PlayerLoop.RunFrames(2);
+		Assert.False(Shown(GameDialogPanelType.PurchaseLoadingDialog));
+		Assert.True(Shown(GameDialogPanelType.MsgDialog2));
+		Assert.Equal(premium, GameData.CurrentPlayerData.premiumCoins);
+		GameController.CloseManagePanel(GameDialogPanelType.MsgDialog2);
+
+		Muneris.PayNextPurchase();
+		Tap<PurchaseBtn>("FingerEnd", b => b.purchaseBtnType = PurchaseBtnType.Product0);
+		PlayerLoop.RunFrames(2);
+
+		// product 1 is the "1.99" price entry
+		Assert.Equal(premium + 20, GameData.CurrentPlayerData.premiumCoins);
+		Assert.Equal(premium + 20, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").premiumCoins);
+		Assert.True(Shown(GameDialogPanelType.MsgDialog));
+		Assert.False(Shown(GameDialogPanelType.MsgDialog2));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Robot trial
+	//============================================================================
+
+	[Fact]
+	public void TrashRobotTrialIsOfferedAfterOfflineRewardsAndLeadsToItsCataloguePage()
+	{
+		GameData.CurrentPlayerData.playerLevel = 10;
+		GameData.PickableDatas.lastTimeGenPickableItem = DateTime.Now.AddHours(-1);
+		Open();
+
+		Assert.True(PlayerLoop.RunUntil(() => Shown(GameDialogPanelType.SalesTutor), 100), "the sales dialog opens");
+		SalesTutorDialogInfo sales = GameController.ManagePanelMaps[GameDialogPanelType.SalesTutor].GetComponentInChildren<SalesTutorDialogInfo>();
+		Assert.Equal("TrashRobot", sales.currentSalesTutorData.tutorID);
+		Assert.Equal(0, FeatureTrialController.GetNumTrialsLeft("TrashRobot"));
+		Assert.Equal(1, FeatureTrialController.GetNumTrialsLeft("CoinRobot"));
+
+		sales.button.SendMessage("FingerBegin", new FingerTouch());
+
+		Assert.False(Shown(GameDialogPanelType.SalesTutor));
+		Assert.Equal(GameState.InInventory, GameController.State);
+		Assert.Equal(InventoryDisplayMode.Open, InventorySystem.CurrentInventoryDisplayMode);
+		Assert.Same(scene.inventory.inventoryBookController.categoryPageSelectedMat, scene.inventory.inventoryBookController.inventoryCategoryPage[(int)InventoryPage.Assets].GetComponent<Renderer>().sharedMaterial);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void TrashRobotTrialIsNotOfferedWhenTheRobotIsOwned()
+	{
+		GameData.CurrentPlayerData.playerLevel = 10;
+		GameData.PickableDatas.lastTimeGenPickableItem = DateTime.Now.AddHours(-1);
+		Open();
+		InventorySystem.InventoryItemStoreDatas["3_53_0"] = 1;
+		bool rewardsCreated = false;
+		GenOfflineRewardSystem.OnOfflineRewardsCreated += n => rewardsCreated = true;
+
+		Assert.True(PlayerLoop.RunUntil(() => rewardsCreated, 100));
+		PlayerLoop.RunFrame();
+
+		Assert.False(Shown(GameDialogPanelType.SalesTutor));
+		Assert.Equal(1, FeatureTrialController.GetNumTrialsLeft("TrashRobot"));
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	//============================================================================
@@ -43,5 +229,86 @@ public class EconomyTests : GameTest
 			Assert.NotNull(own);
 			Assert.Same(own, decoration.GetComponent<WallDecoration>().simpleSelectableItem);
 		}
+	}
+
+	//============================================================================
+	//	Data, touches and prefabs
+	//============================================================================
+
+	static ParkingItemData Parking(string categoryIndex, string itemIndex, int row, int col)
+	{
+		ParkingItemData pid = new ParkingItemData();
+		pid.categoryIndex = categoryIndex;
+		pid.itemIndex = itemIndex;
+		pid.row = row;
+		pid.col = col;
+		return pid;
+	}
+
+	static void SaveStoreData(StoreData data)
+	{
+		GameSerializer.SerializeObject<StoreData>(data, CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", true);
+	}
+
+	static int SavedStoreVersion()
+	{
+		return GameSerializer.DeserializeObject<VersionedSave>(CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", false, true).version;
+	}
+
+	static bool Shown(GameDialogPanelType type)
+	{
+		return GameController.ManagePanelMaps[type].contentContainer.activeSelf;
+	}
+
+	/// <summary>
+	/// A button of the type, wired by the caller, receives the touch message the touch layer sends.
+	/// </summary>
+	static void Tap<T>(string message, Action<T> wire) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T btn = go.AddComponent<T>();
+		wire(btn);
+		go.SetActive(true);
+		go.SendMessage(message, new FingerTouch(), SendMessageOptions.DontRequireReceiver);
+		UnityEngine.Object.DestroyImmediate(go);
+	}
+
+	static List<T> ItemsOf<T>() where T : Component
+	{
+		List<T> list = new List<T>();
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(T)))
+		{
+			list.Add((T)o);
+		}
+		return list;
+	}
+
+	/// <summary>
+	/// The stove (GenericItemData 6_1_0) as its prefab would hold it, unless the scene builder
+	/// registers one.
+	/// </summary>
+	static void StovePrefab()
+	{
+		if (Resources.Load("prefabs/furniture/stove_1"))
+		{
+			return;
+		}
+		GameObject go = StoreScene.Prefab("prefabs/furniture/stove_1");
+		BoxCollider bc = go.AddComponent<BoxCollider>();
+		bc.size = new Vector3(0.9f, 1f, 0.9f);
+		go.AddComponent<FootprintComponent>();
+		GameObject attach = StoreScene.Child(go, "attachPoint", new Vector3(0f, 1f, 0f));
+		attach.AddComponent<AttachPoint>();
+		GameObject selectable = StoreScene.Child(go, "selectable");
+		selectable.AddComponent<BoxCollider>();
+		ActionSelectableItem asi = selectable.AddComponent<ActionSelectableItem>();
+		asi.pt_normalNote = selectable.transform;
+		asi.pt_actionNote = selectable.transform;
+		ProductCreator pc = go.AddComponent<ProductCreator>();
+		pc.actionSelectableItem = asi;
+		pc.pt_attachProductLifeCycle = attach.transform;
+		pc.p_icon_productBook = StoreScene.Prefab("test/productBookIcon").transform;
+		pc.audioSource = go.AddComponent<AudioSource>();
 	}
 }

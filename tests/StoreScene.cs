@@ -181,6 +181,10 @@ public class StoreScene
 			csc.longChallengeFee = new int[] { 1000 };
 			go.SetActive(true);
 		}
+		if (!PurchaseManager.GetInstance())
+		{
+			new GameObject("PurchaseManager").AddComponent<PurchaseManager>();
+		}
 		if (!UnityEngine.Object.FindObjectOfType(typeof(ToastController)))
 		{
 			GameObject go = Inactive("ToastController");
@@ -241,11 +245,18 @@ public class StoreScene
 		NavigationPanelController navigation = Add<NavigationPanelController>(order, "NavigationPanel");
 		navigation.tweenElement = Tweens(navigation.gameObject, 3);
 		navigation.freeCamBtnsGroup = Child(navigation.gameObject, "freeCamBtns");
-		navigation.openPanelBtn = Child(navigation.gameObject, "openPanelBtn").AddComponent<Btn_TouchOrbitControl>();
+		GameObject openPanelBtn = Child(navigation.gameObject, "openPanelBtn");
+		openPanelBtn.AddComponent<Renderer>();
+		navigation.openPanelBtn = openPanelBtn.AddComponent<Btn_TouchOrbitControl>();
+		navigation.openFreeCamPanelBtn = Button(navigation.gameObject, "openFreeCamPanelBtn");
+		navigation.freeCamBtn = Button(navigation.freeCamBtnsGroup, "freeCamBtn").AddComponent<Btn_TouchOrbitControl>();
+		navigation.panCamBtn = Button(navigation.freeCamBtnsGroup, "panCamBtn").AddComponent<Btn_TouchOrbitControl>();
 		FreeCamController freeCam = Add<FreeCamController>(order, "FreeCamController");
 		freeCam.touchOrbit = touchOrbit;
 		freeCam.touchLocalMovement = panAgent;
 		freeCam.navigationPanelController = navigation;
+		freeCam.touchOrbitControl = touchOrbit.gameObject.AddComponent<TouchOrbitControl>();
+		freeCam.touchOrbitControl.touchOrbit = touchOrbit;
 		GameObject selectionIcon = Prefab("test/tile");
 		selectionIcon.AddComponent<Renderer>();
 		Add<SelectionSystem>(order, "SelectionSystem").displayIcon = selectionIcon;
@@ -260,17 +271,61 @@ public class StoreScene
 		StaffBookController staffBook = Add<StaffBookController>(order, "StaffBook");
 		staffBook.selectionBtn = new GameObject[] { StaffCard(Child(staffBook.gameObject, "slot")) };
 		staffBook.tweenElement = Tweens(staffBook.gameObject, 1)[0];
+		staffBook.loadingScreen = Child(staffBook.gameObject, "loading");
+		staffBook.bgRd = staffBook.gameObject.AddComponent<Renderer>();
+		staffBook.selectionRd = new Renderer[0];
+		staffBook.selectionPrepareRd = new Renderer[0];
+		staffBook.displayBar = Child(staffBook.gameObject, "pageBar");
+		staffBook.displayPageIcon = Prefab("test/staffPageIcon");
+		staffBook.displayPageIcon.AddComponent<DisplayPageIcon>();
+		staffBook.displaySelectPageIcon = Prefab("test/staffSelectedPageIcon");
+		staffBook.displaySelectPageIcon.AddComponent<DisplayPageIcon>();
+		staffBook.nextPageBtn = Child(staffBook.gameObject, "next");
+		staffBook.prevPageBtn = Child(staffBook.gameObject, "prev");
 		productSystem = Add<ProductSystem>(order, "ProductSystem");
 		productSystem.productBookController = BuildProductBook(Child(productSystem.gameObject, "ProductBook"));
 		inventory = Add<InventorySystem>(order, "InventorySystem");
 		BuildInventory(inventory);
 		market = Add<MarketSystem>(order, "MarketSystem");
-		Add<TutorSystem>(order, "TutorSystem");
+		TutorSystem tutorSystem = Add<TutorSystem>(order, "TutorSystem");
 		QuestSystem quests = Add<QuestSystem>(order, "QuestSystem");
 		quests.defaultResDataPath = "XML/DefaultQuestInfoData";
-		quests.activeQuestGroups = new QuestGroup[0];
+		// the quest dialog's three slots
+		quests.activeQuestGroups = new QuestGroup[]
+		{
+			new QuestGroup { ID = "Shop", questTypes = new List<string> { "Cooking", "Buying" } },
+			new QuestGroup { ID = "Staff", questTypes = new List<string> { "Staff", "Staff2", "Staff3" } },
+			new QuestGroup { ID = "Goal", questTypes = new List<string> { "Goal", "Misc" } },
+		};
 		Add<QuestCheckingManager>(order, "QuestCheckingManager");
-		Add<QuestDialogViewController>(order, "QuestDialog");
+		QuestDialogViewController questDialog = Add<QuestDialogViewController>(order, "QuestDialogViewController");
+		GameDialogPanel questPanel = Dialog(order, GameDialogPanelType.QuestDialog);
+		for (int i = 0; i < 3; i++)
+		{
+			questDialog.displayQuestBar.Add(QuestBar(questPanel.contentContainer, "quest" + i));
+		}
+		questDialog.refreshPriceText = Text(questPanel.contentContainer, "refreshPrice");
+		questDialog.displayCompleteQuest = QuestBar(Dialog(order, GameDialogPanelType.QuestCompleteDialog).contentContainer, "completed");
+		GameDialogPanel newsPanel = Dialog(order, GameDialogPanelType.NewsDialog);
+		NewsSystem news = Add<NewsSystem>(order, "NewsSystem");
+		news.nextPageBtn = Button(newsPanel.contentContainer, "next");
+		news.prevPageBtn = Button(newsPanel.contentContainer, "prev");
+		news.goToTargetPageBtn = Button(newsPanel.contentContainer, "goTarget");
+		news.btnWording = Text(news.goToTargetPageBtn, "wording");
+		news.genNewsPos = Child(newsPanel.contentContainer, "page").transform;
+		GameDialogPanel salesPanel = Dialog(order, GameDialogPanelType.SalesTutor);
+		SalesTutorDialogInfo sales = salesPanel.contentContainer.AddComponent<SalesTutorDialogInfo>();
+		sales.titleText = Text(salesPanel.contentContainer, "title");
+		sales.descText = Text(salesPanel.contentContainer, "desc");
+		sales.displayIconRen = Child(salesPanel.contentContainer, "icon").AddComponent<Renderer>();
+		sales.button = Button(salesPanel.contentContainer, "toTarget");
+		sales.btnText = Text(sales.button, "text");
+		TutorBtn toTarget = sales.button.AddComponent<TutorBtn>();
+		toTarget.tutorBtnType = TutorBtnType.ToTarget;
+		toTarget.tutorSystem = tutorSystem;
+		GameFeatureTrialController trials = Add<GameFeatureTrialController>(order, "GameFeatureTrialController");
+		trials.defaultResDataPath = "XML/DefaultFeatureTrialData";
+		trials.saveFileName = "FeatureTrialData_versioned.xml";
 		MichelinController michelin = Add<MichelinController>(order, "MichelinController");
 		michelin.trophyFullIDs = new List<string>();
 		michelin.challengeTrophyData = new List<ChallengeTrophyData>();
@@ -294,7 +349,8 @@ public class StoreScene
 
 		foreach (GameDialogPanelType type in new[] { GameDialogPanelType.MsgDialog, GameDialogPanelType.YesNoPanel,
 			GameDialogPanelType.NoticeBoard, GameDialogPanelType.OfflineEarning, GameDialogPanelType.PurchaseLoadingDialog,
-			GameDialogPanelType.NotEnoughPremiumCoinsDialog })
+			GameDialogPanelType.NotEnoughPremiumCoinsDialog, GameDialogPanelType.MsgDialog2, GameDialogPanelType.PurchaseDialog,
+			GameDialogPanelType.ConventCoinsDialog })
 		{
 			Dialog(order, type);
 		}
@@ -383,6 +439,28 @@ public class StoreScene
 		return card;
 	}
 
+	static QuestViewController QuestBar(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		QuestViewController qvc = go.AddComponent<QuestViewController>();
+		qvc.descText = Text(go, "desc");
+		qvc.progressingText = Text(go, "progress");
+		qvc.coinText = Text(go, "coins");
+		qvc.pcoinText = Text(go, "pcoins");
+		qvc.expText = Text(go, "exp");
+		qvc.giftText = Text(go, "gift");
+		qvc.coinIcon = Child(go, "coinIcon");
+		qvc.pcoinIcon = Child(go, "pcoinIcon");
+		qvc.expIcon = Child(go, "expIcon");
+		qvc.giftIcon = Child(go, "giftIcon");
+		qvc.coinBgRen = qvc.coinIcon.AddComponent<Renderer>();
+		qvc.pcoinBgRen = qvc.pcoinIcon.AddComponent<Renderer>();
+		qvc.expBgRen = qvc.expIcon.AddComponent<Renderer>();
+		qvc.giftBgRen = qvc.giftIcon.AddComponent<Renderer>();
+		qvc.giftIconRen = Child(go, "giftImage").AddComponent<Renderer>();
+		return qvc;
+	}
+
 	static GameObject RemindIcon(string path, RemindIconType type)
 	{
 		GameObject icon = Prefab(path);
@@ -467,6 +545,11 @@ public class StoreScene
 		book.prevPageBtn = Child(bookGO, "prev");
 		book.nextPageBtn = Child(bookGO, "next");
 		book.inventoryLimitedItemLock = Child(bookGO, "lock").AddComponent<InventoryLimitedItemLock>();
+		InventoryLimitedItemLock slotLock = book.inventoryLimitedItemLock;
+		slotLock.LvReqSentense = Child(slotLock.gameObject, "lvReq");
+		slotLock.unlockLv = Text(slotLock.LvReqSentense, "lv");
+		slotLock.buyBtn = Button(slotLock.gameObject, "buy");
+		slotLock.buyBtn.AddComponent<InventoryBuyLimitSlotBtn>().inventoryLimitedItemLock = slotLock;
 		GameObject slot = Child(bookGO, "slot");
 		InventoryItemSelectionInfo info = slot.AddComponent<InventoryItemSelectionInfo>();
 		info.coinIcon = Child(slot, "coin");
@@ -478,6 +561,11 @@ public class StoreScene
 		info.numOfStored = Text(slot, "stored");
 		info.unlockLvText = Text(slot, "unlock");
 		info.ItemIcon = Child(slot, "icon").AddComponent<Renderer>();
+		slot.AddComponent<Renderer>();
+		slot.AddComponent<BoxCollider>();
+		InventoryItemSelectionBtn slotBtn = slot.AddComponent<InventoryItemSelectionBtn>();
+		slotBtn.inventoryItemSelectionInfo = info;
+		slotBtn.inventoryBookController = book;
 		book.inventorySelectionItem = new GameObject[] { slot };
 		inventory.inventoryBookController = book;
 		// the book is closed
@@ -648,16 +736,24 @@ public class StoreScene
 		plc.productProgresses = new ProductProgress[] { Prefab("test/progress0").AddComponent<ProductProgress>(), Prefab("test/progress1").AddComponent<ProductProgress>() };
 		plc.voidedProductProgress = Prefab("test/voided").AddComponent<ProductProgress>();
 
-		GameObject staff = Prefab("prefabs/staffs/waiter0");
-		GameObject carry = Child(staff, "carry", new Vector3(0f, 1f, 0.3f));
-		staff.AddComponent<SimpleWalkAgentComponent>();
-		Interaction_Patrol staffPatrol = staff.AddComponent<Interaction_Patrol>();
-		Staff s = staff.AddComponent<Staff>();
-		s.patrolAgent = staffPatrol;
-		s.pathAgent = staff.GetComponent<NavigationAgentComponent>();
-		s.pt_productCarried = carry.transform;
-		s.animation = staff.AddComponent<Animation>();
-		s.renderer = staff.AddComponent<Renderer>();
+		foreach (string staffID in new[] { "waiter0", "waiter1" })
+		{
+			GameObject staff = Prefab("prefabs/staffs/" + staffID);
+			GameObject carry = Child(staff, "carry", new Vector3(0f, 1f, 0.3f));
+			staff.AddComponent<SimpleWalkAgentComponent>();
+			Interaction_Patrol staffPatrol = staff.AddComponent<Interaction_Patrol>();
+			Staff s = staff.AddComponent<Staff>();
+			s.patrolAgent = staffPatrol;
+			s.pathAgent = staff.GetComponent<NavigationAgentComponent>();
+			s.pt_productCarried = carry.transform;
+			s.animation = staff.AddComponent<Animation>();
+			s.renderer = staff.AddComponent<Renderer>();
+		}
+		Prefab("prefabs/visual/particle_sleeping");
+		foreach (string page in new[] { "staffNews", "productNews", "storeNews", "questNews", "urlNews" })
+		{
+			Prefab("prefabs/news/" + page);
+		}
 
 		Prefab("prefabs/visual/particle_refill_counter");
 		GameObject heart = Prefab("prefabs/visual/particle_heart");
