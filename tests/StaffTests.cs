@@ -9,20 +9,84 @@ using Xunit;
 /// </summary>
 public class StaffTests : GameTest
 {
+	readonly StoreScene scene;
+	Store store;
+
 	public StaffTests()
 	{
-		GameData.Init(ShopOwnerType.Player);
+		scene = new StoreScene();
 	}
 
 	public override void Dispose()
 	{
+		if (store)
+		{
+			scene.Leave();
+		}
 		QuestSystem.Reset();
+		Initialization.IsFirstTimePlayer = false;
 		base.Dispose();
+	}
+
+	void Open()
+	{
+		store = scene.Open().store;
+		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
 	}
 
 	//============================================================================
 	//	Staff book
 	//============================================================================
+
+	[Fact]
+	public void StaffHiredPutOnDutyTrainedFallsAsleepAndIsWokenForPremiumCoins()
+	{
+		GameData.CurrentPlayerData.premiumCoins = 30;
+		Open();
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		StaffBookController book = StaffBookController.GetIntance();
+		StaffSelection card = book.selectionBtn[0].GetComponent<StaffSelection>();
+
+		// HUD staff button, then the second page: waiter1
+		Tap<GameViewBtn>("FingerEnd", b => { b.gameView = scene.gameView; b.gameViewBtnType = GameViewBtnType.StaffMenu; });
+		Tap<StaffBookBtn>("FingerBegin", b => { b.staffBookController = book; b.staffBookBtnType = StaffBookBtnType.NextPage; });
+		Assert.Equal("waiter1", book.selectionBtnID[0]);
+
+		Tap<StaffSelectionBtn>("FingerBegin", b => { b.staffSelection = card; b.staffSelectionBtnType = StaffSelectionBtnType.Hire; });
+		StaffSaveData ssd = StaffManager.StaffSaveDatas["waiter1"];
+		Assert.Equal(coins - 500, GameData.CurrentPlayerData.basicCoins);
+		Assert.True(ssd.isOnDuty);
+		Assert.Equal(StaffDutyState.Working, ssd.staffDutyState);
+		Assert.True(StaffManager.IsStaffOnDutyAndActive("waiter1"));
+		Assert.True(card.go_hiredSet.activeSelf);
+		// a shift of 3 hours and 1 health x 360 s
+		Assert.InRange(TimeManager.GetRemainingTime(ssd.workFinishTime), 10800 + 360 - 5, 10800 + 360);
+
+		Tap<StaffSelectionBtn>("FingerBegin", b => { b.staffSelection = card; b.staffSelectionBtnType = StaffSelectionBtnType.Train; });
+		Assert.Equal(1, ssd.currentLv);
+		Assert.Equal(coins - 700, GameData.CurrentPlayerData.basicCoins);
+		Assert.InRange(TimeManager.GetRemainingTime(ssd.workFinishTime), 10800 + 720 - 5, 10800 + 720);
+		Assert.Equal(1, ServerSyncController.GetInstanceFromVersionedSave<SerializableDictionary<string, StaffSaveData>>("StaffSaveDatas_versioned.xml")["waiter1"].currentLv);
+
+		// the book closes; the shift runs out
+		Tap<StaffBookBtn>("FingerBegin", b => { b.staffBookController = book; b.staffBookBtnType = StaffBookBtnType.Close; });
+		ssd.workFinishTime = DateTime.Now.AddSeconds(-1);
+		PlayerLoop.RunFrame();
+		Assert.Equal(StaffDutyState.Sleeping, ssd.staffDutyState);
+		Assert.True(StaffManager.IsStaffOnDutyAndInactive("waiter1"));
+
+		Tap<GameViewBtn>("FingerEnd", b => { b.gameView = scene.gameView; b.gameViewBtnType = GameViewBtnType.StaffMenu; });
+		Tap<StaffBookBtn>("FingerBegin", b => { b.staffBookController = book; b.staffBookBtnType = StaffBookBtnType.NextPage; });
+		Assert.True(card.go_recoverBtn.activeSelf);
+		int premium = GameData.CurrentPlayerData.premiumCoins;
+		Tap<StaffSelectionBtn>("FingerBegin", b => { b.staffSelection = card; b.staffSelectionBtnType = StaffSelectionBtnType.Recover; });
+
+		// the whole recovery price, as the shift is used up
+		Assert.Equal(premium - 20, GameData.CurrentPlayerData.premiumCoins);
+		Assert.Equal(StaffDutyState.Working, ssd.staffDutyState);
+		Assert.True(StaffManager.IsStaffOnDutyAndActive("waiter1"));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 
 	[Fact]
 	public void AbilityBarOfAReusedCardShowsNoPipsForAnAbilityOfZero()
@@ -60,6 +124,53 @@ public class StaffTests : GameTest
 	//============================================================================
 
 	[Fact]
+	public void CookedDishesCompleteACookingQuestThatPaysAndIsReplacedInItsGroup()
+	{
+		Open();
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		int exp = GameData.CurrentPlayerData.playerExp;
+		Assert.True(QuestSystem.IsQuestActive("COOK_DISH_1"));
+
+		// as ProductCreator reports each dish cooked
+		ProductSystem.FinishProduct("13", "1_0");
+		Assert.Equal(0.5f, QuestSystem.GetQuestProgress("COOK_DISH_1"));
+		Assert.False(Shown(GameDialogPanelType.QuestCompleteDialog));
+		ProductSystem.FinishProduct("13", "1_0");
+
+		Assert.True(Shown(GameDialogPanelType.QuestCompleteDialog));
+		Assert.Equal(coins + 100, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(exp + 10, GameData.CurrentPlayerData.playerExp);
+		Assert.False(QuestSystem.IsQuestActive("COOK_DISH_1"));
+		List<string> shop = new List<string>();
+		foreach (Quest q in QuestSystem.GetActiveQuests().Values)
+		{
+			if (QuestSystem.GetQuestGroupOrder(q.questInfo.type) == 0)
+			{
+				shop.Add(q.ID);
+			}
+		}
+		Assert.Single(shop);
+		Assert.Contains(shop[0], new[] { "COOK_DISH_2", "BUY_TABLE_1" });
+		SerializableDictionary<string, Quest> saved = ServerSyncController.GetInstanceFromVersionedSave<SerializableDictionary<string, Quest>>("QuestSaveData_versioned.xml");
+		Assert.Equal(1, saved["COOK_DISH_1"].numCompletedTimes);
+		Assert.True(saved[shop[0]].isActive);
+
+		// the completion popup's close button, touched through the UI finger manager
+		GameObject closeBtn = new GameObject("closeQuestComplete");
+		closeBtn.transform.position = new Vector3(3f, 10f, 4f);
+		closeBtn.AddComponent<BoxCollider>();
+		QuestBtn questBtn = closeBtn.AddComponent<QuestBtn>();
+		questBtn.questBtnType = QuestBtnType.CloseQuestCompleteDialog;
+		questBtn.questDialogViewController = (QuestDialogViewController)UnityEngine.Object.FindObjectOfType(typeof(QuestDialogViewController));
+		Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+		TouchFrame(TouchPhase.Began, centre);
+		Assert.False(Shown(GameDialogPanelType.QuestCompleteDialog));
+		TouchFrame(TouchPhase.Ended, centre);
+		Input.touches = new Touch[0];
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void QuestSystemReadsTheQuestInfosAtItsDefaultPath()
 	{
 		QuestSystem quests = Make<QuestSystem>("QuestSystem");
@@ -69,6 +180,61 @@ public class StaffTests : GameTest
 		Assert.Equal("COOK_DISH_1", QuestSystem.QuestInfos["COOK_DISH_1"].ID);
 		Assert.True(QuestSystem.GetActiveQuests().ContainsKey("COOK_DISH_1"));
 		Assert.True(File.Exists(CrossPlatformManager.DocumentRoot() + quests.saveFileName));
+	}
+
+	//============================================================================
+	//	News
+	//============================================================================
+
+	[Fact]
+	public void StaffNewsGoTargetOpensTheStaffBookAtItsStaff()
+	{
+		Open();
+
+		Tap<GameViewBtn>("FingerEnd", b => { b.gameView = scene.gameView; b.gameViewBtnType = GameViewBtnType.News; });
+		Assert.True(Shown(GameDialogPanelType.NewsDialog));
+		Assert.Equal(NewsType.StaffNews, NewsSystem.NewsDatas[NewsSystem._Instance.currentPage].newsType);
+		Assert.True(NewsSystem._Instance.goToTargetPageBtn.activeSelf);
+
+		Tap<NewsBtn>("FingerBegin", b => { b.newsSystem = NewsSystem._Instance; b.newsBtnType = NewsBtnType.GoTarget; });
+
+		Assert.False(Shown(GameDialogPanelType.NewsDialog));
+		Assert.True(StaffManager._isOnStaffBook);
+		Assert.Equal("waiter1", StaffBookController.GetIntance().selectionBtnID[0]);
+		Assert.True(StaffBookController.GetIntance().tweenElement.mainObject.activeSelf);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Tutorial
+	//============================================================================
+
+	[Fact]
+	public void TutorialStepFinishedInTheStaffBookIsSavedAndTheReloadStartsAtTheNext()
+	{
+		// a new player who has done the steps before the staff book
+		Initialization.IsFirstTimePlayer = true;
+		File.Delete(CrossPlatformManager.DocumentRoot() + "TutorSaveData_versioned.xml");
+		GameData.TutorFinishedDatas = new List<TutorSaveData>();
+		GameData.Init(ShopOwnerType.Player);
+		for (int i = 0; i < 7; i++)
+		{
+			GameData.TutorFinishedDatas[i].isFinished = true;
+		}
+		GameData.SaveTutorData();
+		Open();
+		Assert.Equal(7, TutorSystem.checkCurrentTutorStep());
+
+		Tap<GameViewBtn>("FingerEnd", b => { b.gameView = scene.gameView; b.gameViewBtnType = GameViewBtnType.StaffMenu; });
+		Assert.Equal(8, TutorSystem.checkCurrentTutorStep());
+
+		scene.Leave();
+		store = null;
+		GameData.TutorFinishedDatas = new List<TutorSaveData>();
+		GameData.Init(ShopOwnerType.Player);
+		Assert.Equal(8, TutorSystem.checkCurrentTutorStep());
+		Assert.False(TutorSystem.FinishedAllTutor());
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	//============================================================================
@@ -83,8 +249,36 @@ public class StaffTests : GameTest
 	}
 
 	//============================================================================
-	//	Scene pieces and data
+	//	Scene pieces, touches and data
 	//============================================================================
+
+	static bool Shown(GameDialogPanelType type)
+	{
+		return GameController.ManagePanelMaps[type].contentContainer.activeSelf;
+	}
+
+	/// <summary>
+	/// A button of the type, wired by the caller, receives the touch message the touch layer sends.
+	/// </summary>
+	static void Tap<T>(string message, Action<T> wire) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T btn = go.AddComponent<T>();
+		wire(btn);
+		go.SetActive(true);
+		go.SendMessage(message, new FingerTouch(), SendMessageOptions.DontRequireReceiver);
+		UnityEngine.Object.DestroyImmediate(go);
+	}
+
+	static void TouchFrame(TouchPhase phase, Vector2 position)
+	{
+		Touch t = new Touch();
+		t.phase = phase;
+		t.position = position;
+		Input.touches = new Touch[] { t };
+		PlayerLoop.RunFrame();
+	}
 
 	static StaffData StaffManagerData(string staffID)
 	{
