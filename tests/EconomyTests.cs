@@ -110,7 +110,7 @@ public class EconomyTests : GameTest
 
 		// the book's Special page, at the slot converting 100 premium coins
 		InventorySystem.PresetCategoryIndex = (int)InventoryPage.Special;
-		InventorySystem.PresetItemIndex = "2_1";
+		InventorySystem.PresetItemIndex = "31_0";
 		InventorySystem.OpenMarketInventoryWithSelectedCategory();
 		PlayerLoop.RunFrame();
 		GameObject slot = scene.inventory.inventoryBookController.inventorySelectionItem[0];

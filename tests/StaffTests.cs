@@ -47,17 +47,18 @@ public class StaffTests : GameTest
 		StaffBookController book = StaffBookController.GetIntance();
 		StaffSelection card = book.selectionBtn[0].GetComponent<StaffSelection>();
 
-		// HUD staff button, then the second page: waiter1
+		// HUD staff button, then the third page: waiter2
 		Tap<GameViewBtn>("FingerEnd", b => { b.gameView = scene.gameView; b.gameViewBtnType = GameViewBtnType.StaffMenu; });
 		Tap<StaffBookBtn>("FingerBegin", b => { b.staffBookController = book; b.staffBookBtnType = StaffBookBtnType.NextPage; });
-		Assert.Equal("waiter1", book.selectionBtnID[0]);
+		Tap<StaffBookBtn>("FingerBegin", b => { b.staffBookController = book; b.staffBookBtnType = StaffBookBtnType.NextPage; });
+		Assert.Equal("waiter2", book.selectionBtnID[0]);
 
 		Tap<StaffSelectionBtn>("FingerBegin", b => { b.staffSelection = card; b.staffSelectionBtnType = StaffSelectionBtnType.Hire; });
-		StaffSaveData ssd = StaffManager.StaffSaveDatas["waiter1"];
+		StaffSaveData ssd = StaffManager.StaffSaveDatas["waiter2"];
 		Assert.Equal(coins - 500, GameData.CurrentPlayerData.basicCoins);
 		Assert.True(ssd.isOnDuty);
 		Assert.Equal(StaffDutyState.Working, ssd.staffDutyState);
-		Assert.True(StaffManager.IsStaffOnDutyAndActive("waiter1"));
+		Assert.True(StaffManager.IsStaffOnDutyAndActive("waiter2"));
 		Assert.True(card.go_hiredSet.activeSelf);
 		// a shift of 3 hours and 1 health x 360 s
 		Assert.InRange(TimeManager.GetRemainingTime(ssd.workFinishTime), 10800 + 360 - 5, 10800 + 360);
@@ -66,16 +67,17 @@ public class StaffTests : GameTest
 		Assert.Equal(1, ssd.currentLv);
 		Assert.Equal(coins - 700, GameData.CurrentPlayerData.basicCoins);
 		Assert.InRange(TimeManager.GetRemainingTime(ssd.workFinishTime), 10800 + 720 - 5, 10800 + 720);
-		Assert.Equal(1, ServerSyncController.GetInstanceFromVersionedSave<SerializableDictionary<string, StaffSaveData>>("StaffSaveDatas_versioned.xml")["waiter1"].currentLv);
+		Assert.Equal(1, ServerSyncController.GetInstanceFromVersionedSave<SerializableDictionary<string, StaffSaveData>>("StaffSaveDatas_versioned.xml")["waiter2"].currentLv);
 
 		// the book closes; the shift runs out
 		Tap<StaffBookBtn>("FingerBegin", b => { b.staffBookController = book; b.staffBookBtnType = StaffBookBtnType.Close; });
 		ssd.workFinishTime = DateTime.Now.AddSeconds(-1);
 		PlayerLoop.RunFrame();
 		Assert.Equal(StaffDutyState.Sleeping, ssd.staffDutyState);
-		Assert.True(StaffManager.IsStaffOnDutyAndInactive("waiter1"));
+		Assert.True(StaffManager.IsStaffOnDutyAndInactive("waiter2"));
 
 		Tap<GameViewBtn>("FingerEnd", b => { b.gameView = scene.gameView; b.gameViewBtnType = GameViewBtnType.StaffMenu; });
+		Tap<StaffBookBtn>("FingerBegin", b => { b.staffBookController = book; b.staffBookBtnType = StaffBookBtnType.NextPage; });
 		Tap<StaffBookBtn>("FingerBegin", b => { b.staffBookController = book; b.staffBookBtnType = StaffBookBtnType.NextPage; });
 		Assert.True(card.go_recoverBtn.activeSelf);
 		int premium = GameData.CurrentPlayerData.premiumCoins;
@@ -84,19 +86,19 @@ public class StaffTests : GameTest
 		// the whole recovery price, as the shift is used up
 		Assert.Equal(premium - 20, GameData.CurrentPlayerData.premiumCoins);
 		Assert.Equal(StaffDutyState.Working, ssd.staffDutyState);
-		Assert.True(StaffManager.IsStaffOnDutyAndActive("waiter1"));
+		Assert.True(StaffManager.IsStaffOnDutyAndActive("waiter2"));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	[Fact]
 	public void AbilityBarOfAReusedCardShowsNoPipsForAnAbilityOfZero()
 	{
-		StaffData trained = StaffManagerData("waiter1");
-		StaffData fresh = StaffManagerData("waiter1");
+		StaffData trained = StaffManagerData("waiter2");
+		StaffData fresh = StaffManagerData("waiter2");
 		fresh.staffID = "fresh";
 		fresh.staffLvData = new StaffLvData[] { new StaffLvData() };
 		StaffManager.StaffSaveDatas_host = new SerializableDictionary<string, StaffSaveData>();
-		StaffManager.StaffSaveDatas_host["waiter1"] = new StaffSaveData { staffID = "waiter1", currentLv = 2 };
+		StaffManager.StaffSaveDatas_host["waiter2"] = new StaffSaveData { staffID = "waiter2", currentLv = 2 };
 		StaffManager.StaffSaveDatas_host["fresh"] = new StaffSaveData { staffID = "fresh" };
 		ChallengeStaffSelectionBtn card = Make<ChallengeStaffSelectionBtn>("card");
 		card.sab_Speed = AbilityBar(card.gameObject);
@@ -200,7 +202,7 @@ public class StaffTests : GameTest
 
 		Assert.False(Shown(GameDialogPanelType.NewsDialog));
 		Assert.True(StaffManager._isOnStaffBook);
-		Assert.Equal("waiter1", StaffBookController.GetIntance().selectionBtnID[0]);
+		Assert.Equal("waiter2", StaffBookController.GetIntance().selectionBtnID[0]);
 		Assert.True(StaffBookController.GetIntance().tweenElement.mainObject.activeSelf);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
