@@ -134,10 +134,10 @@ public class StaffTests : GameTest
 		Assert.True(QuestSystem.IsQuestActive("COOK_DISH_1"));
 
 		// as ProductCreator reports each dish cooked
-		ProductSystem.FinishProduct("13", "1_0");
+		ProductSystem.FinishProduct("9", "2_0");
 		Assert.Equal(0.5f, QuestSystem.GetQuestProgress("COOK_DISH_1"));
 		Assert.False(Shown(GameDialogPanelType.QuestCompleteDialog));
-		ProductSystem.FinishProduct("13", "1_0");
+		ProductSystem.FinishProduct("9", "2_0");
 
 		Assert.True(Shown(GameDialogPanelType.QuestCompleteDialog));
 		Assert.Equal(coins + 100, GameData.CurrentPlayerData.basicCoins);
