@@ -71,7 +71,6 @@ public class EconomyTests : GameTest
 	[Fact]
 	public void StoveSlotIsBoughtForPremiumCoinsWhenTheStovesFillTheOwnedSlots()
 	{
-		StovePrefab();
 		StoreData data = new StoreData();
 		data.parkingItemDatas.Add(Parking("6", "1_0", 6, 1));
 		data.parkingItemDatas.Add(Parking("6", "1_0", 6, 3));
@@ -282,33 +281,5 @@ public class EconomyTests : GameTest
 			list.Add((T)o);
 		}
 		return list;
-	}
-
-	/// <summary>
-	/// The stove (GenericItemData 6_1_0) as its prefab would hold it, unless the scene builder
-	/// registers one.
-	/// </summary>
-	static void StovePrefab()
-	{
-		if (Resources.Load("prefabs/furniture/stove_1"))
-		{
-			return;
-		}
-		GameObject go = StoreScene.Prefab("prefabs/furniture/stove_1");
-		BoxCollider bc = go.AddComponent<BoxCollider>();
-		bc.size = new Vector3(0.9f, 1f, 0.9f);
-		go.AddComponent<FootprintComponent>();
-		GameObject attach = StoreScene.Child(go, "attachPoint", new Vector3(0f, 1f, 0f));
-		attach.AddComponent<AttachPoint>();
-		GameObject selectable = StoreScene.Child(go, "selectable");
-		selectable.AddComponent<BoxCollider>();
-		ActionSelectableItem asi = selectable.AddComponent<ActionSelectableItem>();
-		asi.pt_normalNote = selectable.transform;
-		asi.pt_actionNote = selectable.transform;
-		ProductCreator pc = go.AddComponent<ProductCreator>();
-		pc.actionSelectableItem = asi;
-		pc.pt_attachProductLifeCycle = attach.transform;
-		pc.p_icon_productBook = StoreScene.Prefab("test/productBookIcon").transform;
-		pc.audioSource = go.AddComponent<AudioSource>();
 	}
 }
