@@ -72,7 +72,7 @@ public static class TimeUtils {
 	}
 
 	/// <summary>
-	/// Shows only the largest unit, e.g. 7300 seconds gives "2\nHours" and 90 gives "1\nMin".
+	/// Shows only the largest unit, e.g. 7300 seconds gives "3\nHours" and 90 gives "1\nMin".
 	/// </summary>
 	public static string GetTimeString (int seconds)
 	{
@@ -82,9 +82,7 @@ public static class TimeUtils {
 
 		if (seconds >= hourSeconds)
 		{
-			// Integer division has already truncated, so Ceil changes nothing: 5400 seconds gives
-			// 1 Hour.
-			originalTime = (int) Mathf.Ceil(seconds/ hourSeconds);
+			originalTime = (int) Mathf.Ceil(seconds/ (float)hourSeconds);
 
 			if (originalTime > 1)
 				unitText = "Hours";
