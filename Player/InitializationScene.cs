@@ -32,7 +32,15 @@ namespace Boot
 			toast.displayToastTran = new GameObject("ToastPosition").transform;
 			toast.displayToastTran.parent = toast.transform;
 			Inactive<TitleScreen>("TitleScreen", scene).gameObject.AddComponent<Renderer>();
-			Inactive<NPCShopController>("NPCShopController", scene).gameObject.AddComponent<DontDestroy>();
+			NPCShopController npcShops = Inactive<NPCShopController>("NPCShopController", scene);
+			npcShops.gameObject.AddComponent<DontDestroy>();
+			// The NPC shops' inspector text assets, shipped encrypted in Resources/NPCShopData.
+			NPCShopData npc0 = new NPCShopData();
+			npc0.ID = "npc0";
+			npc0.playerData = (TextAsset)Resources.Load("NPCShopData/npc0_playerData");
+			npc0.staffData = (TextAsset)Resources.Load("NPCShopData/npc0_staffData");
+			npc0.storeData = (TextAsset)Resources.Load("NPCShopData/npc0_storeData");
+			npcShops.npcShopData.Add(npc0);
 
 			// Initialization and what its fields name; StaffPathChecker finds the facility-check path
 			// manager by the name "PathManager_quick".

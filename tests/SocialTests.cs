@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,9 +12,86 @@ using Xunit;
 /// </summary>
 public class SocialTests : GameTest
 {
+	StoreScene scene;
+
 	public SocialTests()
 	{
 		GameData.Init(ShopOwnerType.Player);
+	}
+
+	public override void Dispose()
+	{
+		if (scene != null && scene.store)
+		{
+			scene.Leave();
+		}
+		SocialNetworkingController.Logout();
+		Screen.width = 1024;
+		Screen.height = 768;
+		base.Dispose();
+	}
+
+	/// <summary>The store opened, its props generated.</summary>
+	void Open()
+	{
+		scene.Open();
+		Assert.True(PlayerLoop.RunUntil(() => scene.store.areAllPropsGenerated, 100));
+	}
+
+	/// <summary>Runs frames until the store is loaded again, for this owner, its props generated.</summary>
+	bool Reopened(ShopOwnerType owner)
+	{
+		Store left = scene.store;
+		return PlayerLoop.RunUntil(() => scene.store != left && scene.store && GameData.StoreOwnerType == owner && scene.store.areAllPropsGenerated, 200);
+	}
+
+	static GameDialogPanel Panel(GameDialogPanelType type)
+	{
+		return GameController.ManagePanelMaps[type];
+	}
+
+	static void Wait(float seconds)
+	{
+		PlayerLoop.RunFrames((int)Math.Ceiling(seconds / PlayerLoop.frameTime));
+	}
+
+	/// <summary>What the game writes to the log (the device plug-ins' stand-ins log their calls) while a runs.</summary>
+	static string Log(Action a)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			a();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
+	static int Count(string text, string part)
+	{
+		return text.Split(new[] { part }, StringSplitOptions.None).Length - 1;
+	}
+
+	/// <summary>A button component on a new object under the scene's panel, fields set before Awake.</summary>
+	static T Button<T>(string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<Renderer>();
+		go.AddComponent<BoxCollider>();
+		return go.AddComponent<T>();
+	}
+
+	static GameObject OnOffButton(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<Renderer>();
+		new GameObject("text").AddComponent<TextMesh>().transform.parent = go.transform;
+		return go;
 	}
 
 	static void Tap(GameObject button)
@@ -87,22 +165,20 @@ public class SocialTests : GameTest
 	//============================================================================
 
 	[Fact]
-	public void StreetShowsTheBuildingOfThePlayersLevel()
+	public void StreetShowsTheBuildingOfThePlayersLevelAndGrowsWithIt()
 	{
-		Prefab("prefabs/enviroment/Building0_0").AddComponent<BuildingInfo>();
-		Prefab("prefabs/enviroment/Building0_1").AddComponent<BuildingInfo>();
-		EnviromentSystem street = Make<EnviromentSystem>("EnviromentSystem");
-		GameObject plot = new GameObject("GrowPlace0");
-		plot.transform.position = new Vector3(10f, 0f, 2f);
-		street.growPlace = new[] { plot };
-		street.gameObject.SetActive(true);
-
-		EnviromentSystem.InitEnvSystem(3);
+		scene = new StoreScene();
+		GameData.CurrentPlayerData.playerLevel = 4;
+		Open();
+		GameObject plot = GameObject.Find("GrowPlace0");
 		Assert.Equal("Building0_0(Clone)", plot.GetComponentInChildren<BuildingInfo>().name);
-		Assert.Equal(new Vector3(10f, 0f, 2f), plot.GetComponentInChildren<BuildingInfo>().transform.position);
-		EnviromentSystem.updateEnvByLv(5);
+		Assert.Equal(plot.transform.position, plot.GetComponentInChildren<BuildingInfo>().transform.position);
+
+		GameController.GainExp(GameData.LevelExpRequestDatas[5].expNeed - GameData.CurrentPlayerData.playerExp);
+		Assert.Equal(5, GameData.CurrentPlayerData.playerLevel);
 		Assert.Equal(1, plot.transform.childCount);
 		Assert.Equal("Building0_1(Clone)", plot.GetComponentInChildren<BuildingInfo>().name);
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	[Fact]
@@ -148,5 +224,332 @@ public class SocialTests : GameTest
 
 		Assert.Equal(135f, orbit.transform.eulerAngles.y, 3);
 		Assert.Equal(10f, Vector3.Distance(orbit.transform.position, orbit.cameraPanAgent.transform.position), 3);
+	}
+
+	//============================================================================
+	//	Store start, pause, resume and quit
+	//============================================================================
+
+	static void StaffOnDuty(string staffID)
+	{
+		SerializableDictionary<string, StaffSaveData> saves = new SerializableDictionary<string, StaffSaveData>();
+		StaffSaveData ssd = new StaffSaveData();
+		ssd.staffID = staffID;
+		ssd.isOnDuty = true;
+		ssd.staffDutyState = StaffDutyState.Working;
+		ssd.workFinishTime = DateTime.Now.AddHours(3);
+		ssd.restFinishTime = DateTime.Now;
+		saves[staffID] = ssd;
+		GameSerializer.SerializeObject(saves, CrossPlatformManager.DocumentRoot() + "StaffSaveDatas_versioned.xml", true);
+	}
+
+	[Fact]
+	public void PausedStoreSavesAndSchedulesTheRemindersTheOptionsAllowAndEveryResumeCountsALogin()
+	{
+		// an Android run: UtilsAndroid holds the plug-in it finds on first use in such a run
+		Application.platform = RuntimePlatform.Android;
+		typeof(UtilsAndroid).GetField("_plugin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new AndroidJavaClass("com.dratero.UtilsAndroid").CallStatic<AndroidJavaObject>("instance"));
+		scene = new StoreScene();
+		GameData.CurrentPlayerData.playerLevel = 8;
+		GameData.GameStatisticsDatas.isOpendLoginFBDialog = true;
+		GameData.OptionsDatas.foodNotification = false;
+		StaffOnDuty("waiter0");
+		string log = Log(Open);
+		Assert.Equal(1, Count(log, "review prompt"));
+
+		log = Log(() => PlayerLoop.SendApplicationPause(true));
+		Assert.True(log.Contains("showStatusBarNotification"), log);
+		Assert.Contains("StaffNotification", log);
+		Assert.Contains("StaffRechargedNotification", log);
+		Assert.DoesNotContain("ProductNotification", log);
+		Assert.True((DateTime.Now - ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").lastLogoutTime).TotalMinutes < 1);
+
+		// every third login asks for a rating again
+		log = "";
+		for (int i = 0; i < 3; i++)
+		{
+			log += Log(() =>
+			{
+				PlayerLoop.SendApplicationPause(false);
+				PlayerLoop.RunFrame();
+				PlayerLoop.SendApplicationPause(true);
+			});
+		}
+		Assert.Equal(3, Count(log, "stopAllStatusBarNotifications"));
+		Assert.Equal(1, Count(log, "review prompt"));
+		Assert.Equal(4, ServerSyncController.GetInstanceFromVersionedSave<GameStatistics>("GameStatisticsData_versioned.xml").loginTimes);
+
+		GameData.CurrentPlayerData.lastLogoutTime = DateTime.MinValue;
+		log = Log(PlayerLoop.SendApplicationQuit);
+		Assert.Contains("StaffNotification", log);
+		Assert.True((DateTime.Now - ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").lastLogoutTime).TotalMinutes < 1);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	HUD
+	//============================================================================
+
+	[Fact]
+	public void HudShowsThePlayersStatsAndKeepsTheLongChallengeCountdownOnceTheTutorialEnds()
+	{
+		scene = new StoreScene();
+		// the tutorial's last staff step is still to do; its pointer points at the staff button
+		GameData.TutorFinishedDatas[15].isFinished = false;
+		Open();
+		GameObject pointer = StoreScene.Prefab("test/tutorPointer");
+		new GameObject("icon").AddComponent<TutorIcon>().transform.parent = pointer.transform;
+		scene.gameView.tutorBtnD = pointer;
+		PlayerLoop.RunFrame();
+		PlayerData player = GameData.CurrentPlayerData;
+		Assert.Equal(player.basicCoins.ToString(), scene.gameView.tm_basicCoins.text);
+		Assert.Equal(player.premiumCoins.ToString(), scene.gameView.tm_premiumCoins.text);
+		Assert.True(scene.gameView.IsInvoking("updateLongTermChallengeExpireTime"));
+		Wait(1.1f);
+		Assert.True(scene.gameView.IsInvoking("createTutor"));
+
+		TutorSystem.FinishedTutorStep(15);
+		Wait(1.1f);
+		Assert.False(scene.gameView.IsInvoking("createTutor"));
+		Assert.True(scene.gameView.IsInvoking("updateLongTermChallengeExpireTime"));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void HudInTheEditorLeavesTheShopNameBlank()
+	{
+		scene = new StoreScene();
+		Open();
+		Assert.Equal("Cafe", scene.gameView.tm_shopName.text);
+		Application.platform = RuntimePlatform.WindowsEditor;
+		scene.gameView.updateShopName();
+		Assert.Equal("", scene.gameView.tm_shopName.text);
+	}
+
+	//============================================================================
+	//	NPC shop
+	//============================================================================
+
+	[Fact]
+	public void NpcShopIsVisitedByATapAndLeftForHomeWithNothingSaved()
+	{
+		scene = new StoreScene();
+		Open();
+		NPCShop shop = new GameObject("NPCShop").AddComponent<NPCShop>();
+		shop.ID = "npc0";
+		// a drag over the shop does not enter it
+		shop.SendMessage("FingerBegin");
+		shop.SendMessage("FingerMove");
+		shop.SendMessage("FingerEnd");
+		PlayerLoop.RunFrames(2);
+		Assert.True(GameData.IsCurrentPlayerShop());
+
+		shop.SendMessage("FingerBegin");
+		shop.SendMessage("FingerEnd");
+		Assert.True(Reopened(ShopOwnerType.NPC), "the NPC shop opens");
+		Assert.Equal("Corner Cafe", GameData.CurrentPlayerData.playerName);
+		Assert.Single(scene.store.hostTables);
+		Assert.Equal(1, Store.GetNumParkingItems("1", "1_0"));
+		string playerSave = File.ReadAllText(CrossPlatformManager.DocumentRoot() + "playerData_versioned.xml");
+		GameData.SavePlayerData();
+		Store.SaveCurrentStoreData(true, true, true);
+		Assert.Equal(playerSave, File.ReadAllText(CrossPlatformManager.DocumentRoot() + "playerData_versioned.xml"));
+
+		Tap(scene.gameView.homeBtn);
+		Assert.True(Reopened(ShopOwnerType.Player), "home again");
+		Assert.Equal("Cafe", GameData.CurrentPlayerData.playerName);
+		Assert.Equal(0, Store.GetNumParkingItems("1", "1_0"));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Facebook login reward
+	//============================================================================
+
+	[Fact]
+	public void FacebookLoginOfferedAtLevelSixPaysItsRewardOnce()
+	{
+		SocialNetworkingController.Init(CurrentPlatformSetting.facebookID);
+		scene = new StoreScene();
+		GameData.CurrentPlayerData.playerLevel = 5;
+		Open();
+		new GameObject("AskForLoginFB").AddComponent<AskForLoginFB>();
+		FacebookOptionsController options = new GameObject("FacebookOptions").AddComponent<FacebookOptionsController>();
+		options.container = Panel(GameDialogPanelType.FacebookOptionsPanel).contentContainer;
+		options.loginBtn = new GameObject("loginBtn");
+		options.logoutBtn = new GameObject("logoutBtn");
+		FacebookOptionsBtn login = Button<FacebookOptionsBtn>("login");
+		login.facebookOptionsBtnType = FacebookOptionsBtnType.Login;
+		login.facebookOptionsController = options;
+		FacebookOptionsBtn logout = Button<FacebookOptionsBtn>("logout");
+		logout.facebookOptionsBtnType = FacebookOptionsBtnType.Logout;
+		logout.facebookOptionsController = options;
+
+		GameController.GainExp(GameData.LevelExpRequestDatas[6].expNeed - GameData.CurrentPlayerData.playerExp);
+		Assert.Equal(6, GameData.CurrentPlayerData.playerLevel);
+		Assert.True(Panel(GameDialogPanelType.AskForLoginFacebook).contentContainer.activeSelf);
+		int premium = GameData.CurrentPlayerData.premiumCoins;
+
+		Tap(login.gameObject);
+		PlayerLoop.RunFrame();
+		Assert.True(SocialNetworkingController.IsLoggedIn());
+		Assert.Equal(premium + 30, GameData.CurrentPlayerData.premiumCoins);
+		Assert.True(ServerSyncController.GetInstanceFromVersionedSave<GameStatistics>("GameStatisticsData_versioned.xml").getLoginFBGetReward);
+		Assert.Equal(premium + 30, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").premiumCoins);
+
+		Tap(logout.gameObject);
+		Tap(login.gameObject);
+		PlayerLoop.RunFrames(30);
+		Assert.True(SocialNetworkingController.IsLoggedIn());
+		Assert.Equal(premium + 30, GameData.CurrentPlayerData.premiumCoins);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Photo mode
+	//============================================================================
+
+	[Fact]
+	public void PhotoIsTakenSavedAndSharedAdvancingThePhotoQuest()
+	{
+		SocialNetworkingController.Init(CurrentPlatformSetting.facebookID);
+		Screen.width = 2048;
+		Screen.height = 1024;
+		scene = new StoreScene();
+		Open();
+		Application.platform = RuntimePlatform.Android;
+		PhotoTakingAndUploadSystem photo = Make<PhotoTakingAndUploadSystem>("PhotoTakingAndUploadSystem");
+		photo.DialogDisplay = new GameObject("DialogDisplay").AddComponent<Renderer>();
+		photo.DialogDisplay.transform.localScale = new Vector3(4f, 2f, 1f);
+		photo.gameObject.SetActive(true);
+		Dictionary<TakePhotoModeBtnType, GameObject> buttons = new Dictionary<TakePhotoModeBtnType, GameObject>();
+		foreach (TakePhotoModeBtnType type in Enum.GetValues(typeof(TakePhotoModeBtnType)))
+		{
+			TakePhotoModeBtn b = Button<TakePhotoModeBtn>(type.ToString());
+			b.takePhotoModeBtnType = type;
+			b.photoTakingAndUploadSystem = photo;
+			buttons[type] = b.gameObject;
+		}
+		List<string> completed = new List<string>();
+		QuestSystem.OnQuestCompleted += q => completed.Add(q.ID);
+		bool shared = false;
+		PhotoTakingAndUploadSystem.OnFinishSharePhoto += () => shared = true;
+
+		Tap(scene.gameView.photoBtn);
+		Assert.True(GameController.IsInPhotoMode);
+		Tap(buttons[TakePhotoModeBtnType.TakePhoto]);
+		Assert.True(PlayerLoop.RunUntil(() => Panel(GameDialogPanelType.TookPhotoPanel).contentContainer.activeSelf, 100), "the photo is shown");
+		Assert.Single(Directory.GetFiles(dataPath, "*.JPG"));
+		// the photo is scaled to the screen's shape (2:1)
+		Assert.Equal(new Vector3(2f, 1f, 1f), photo.DialogDisplay.transform.localScale);
+
+		string log = Log(() => Tap(buttons[TakePhotoModeBtnType.SavePhoto]));
+		Assert.Contains("saved to gallery", log);
+		Assert.Contains("TAKE_PHOTO_1", completed);
+
+		// not signed in yet: the post follows the sign-in
+		log = Log(() =>
+		{
+			Tap(buttons[TakePhotoModeBtnType.PostFaceBook]);
+			PlayerLoop.RunFrames(3);
+		});
+		Assert.True(shared);
+		Assert.Contains("image posted", log);
+		Assert.Contains("feed posted", log);
+		Assert.True(Panel(GameDialogPanelType.MsgDialog).contentContainer.activeSelf);
+
+		Tap(buttons[TakePhotoModeBtnType.CloseDialog]);
+		Tap(buttons[TakePhotoModeBtnType.Close]);
+		Assert.False(GameController.IsInPhotoMode);
+		Assert.False(Panel(GameDialogPanelType.TookPhotoPanel).contentContainer.activeSelf);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Main menu and options
+	//============================================================================
+
+	[Fact]
+	public void SoundSwitchedOffInTheOptionsSilencesTheGameAndStaysOffAfterAReload()
+	{
+		scene = new StoreScene();
+		Open();
+		MainMenuController menu = new GameObject("MainMenu").AddComponent<MainMenuController>();
+		MainMenuBtn optionsItem = Button<MainMenuBtn>("options");
+		optionsItem.mainMenuBtnType = MainMenuBtnType.Options;
+		optionsItem.mainMenuController = menu;
+		OptionsController options = Make<OptionsController>("Options");
+		options.sfxBtn = OnOffButton("sfx");
+		options.bgmBtn = OnOffButton("bgm");
+		options.highResBtn = OnOffButton("highRes");
+		options.gameObject.SetActive(true);
+		OptionsBtn sfx = Button<OptionsBtn>("sfxBtn");
+		sfx.optionsBtnType = OptionsBtnType.SFX;
+		sfx.optionsController = options;
+		Assert.True(AudioController.IsSoundOn());
+
+		Tap(GameObject.Find("mainMenuBtn"));
+		Assert.True(Panel(GameDialogPanelType.MainMenuDialog).contentContainer.activeSelf);
+		Tap(optionsItem.gameObject);
+		Assert.True(Panel(GameDialogPanelType.OptionsDialog).contentContainer.activeSelf);
+		Assert.Equal("ON", options.sfxBtn.GetComponentInChildren<TextMesh>().text);
+		Tap(sfx.gameObject);
+
+		Assert.False(AudioController.IsSoundOn());
+		Assert.Equal("OFF", options.sfxBtn.GetComponentInChildren<TextMesh>().text);
+		Assert.False(ServerSyncController.GetInstanceFromVersionedSave<OptionsData>("OptionsData_versioned.xml").canSFX);
+
+		// a new run: the sound starts on, the saved option switches it off as the store starts
+		scene.Leave();
+		AudioController.ToggleSound();
+		scene = new StoreScene();
+		Open();
+		Assert.False(AudioController.IsSoundOn());
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	//============================================================================
+	//	Naming the café
+	//============================================================================
+
+	[Fact]
+	public void CafeRenamedThroughTheKeyboardIsShownOnTheHud()
+	{
+		Application.platform = RuntimePlatform.Android;
+		scene = new StoreScene();
+		Open();
+		InputCafeNameViewController naming = new GameObject("InputCafeName").AddComponent<InputCafeNameViewController>();
+		naming.nameLabel = new GameObject("nameLabel").AddComponent<TextMesh>();
+		InputCafeNameBtn confirm = Button<InputCafeNameBtn>("confirm");
+		confirm.inputCafeNameBtnType = InputCafeNameBtnType.Confirm;
+		confirm.inputCafeNameViewController = naming;
+		MainMenuController menu = new GameObject("MainMenu").AddComponent<MainMenuController>();
+		MainMenuBtn rename = Button<MainMenuBtn>("rename");
+		rename.mainMenuBtnType = MainMenuBtnType.RenameCafe;
+		rename.mainMenuController = menu;
+		PlayerLoop.RunFrame();
+
+		Tap(GameObject.Find("mainMenuBtn"));
+		Tap(rename.gameObject);
+		Assert.False(Panel(GameDialogPanelType.MainMenuDialog).contentContainer.activeSelf);
+		Assert.True(Panel(GameDialogPanelType.InputCafeName).contentContainer.activeSelf);
+		Wait(0.2f);
+		// the player types on the phone's keyboard; the name keeps its first 8 characters
+		TouchScreenKeyboard keyboard = (TouchScreenKeyboard)typeof(KeyboardController).GetField("iphoneKeyBoard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(KeyboardController.sharedInstance);
+		Assert.Equal("Cafe", keyboard.text);
+		keyboard.text = "";
+		PlayerLoop.RunFrame();
+		Tap(confirm.gameObject);
+		Assert.True(Panel(GameDialogPanelType.MsgDialog).contentContainer.activeSelf);
+		keyboard.text = "Blue Bistro";
+		PlayerLoop.RunFrame();
+		Assert.Equal("Blue Bis", naming.nameLabel.text);
+		Tap(confirm.gameObject);
+
+		Assert.False(Panel(GameDialogPanelType.InputCafeName).contentContainer.activeSelf);
+		Assert.Equal("Blue Bis", scene.gameView.tm_shopName.text);
+		Assert.Equal("Blue Bis", ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").playerName);
+		Assert.False(KeyboardController.sharedInstance.isGettingInput);
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 }

@@ -198,6 +198,19 @@ public class StoreScene
 		{
 			new GameObject("PurchaseManager").AddComponent<PurchaseManager>();
 		}
+		if (!NPCShopController.SharedInstance)
+		{
+			// the NPC shops' inspector text assets, shipped encrypted in Resources/NPCShopData
+			GameObject go = Inactive("NPCShopController");
+			NPCShopData npc0 = new NPCShopData();
+			npc0.ID = "npc0";
+			npc0.playerData = (TextAsset)Resources.Load("NPCShopData/npc0_playerData");
+			npc0.staffData = (TextAsset)Resources.Load("NPCShopData/npc0_staffData");
+			npc0.storeData = (TextAsset)Resources.Load("NPCShopData/npc0_storeData");
+			go.AddComponent<NPCShopController>().npcShopData.Add(npc0);
+			go.AddComponent<DontDestroy>();
+			go.SetActive(true);
+		}
 		if (!UnityEngine.Object.FindObjectOfType(typeof(ToastController)))
 		{
 			GameObject go = Inactive("ToastController");
@@ -363,7 +376,9 @@ public class StoreScene
 		foreach (GameDialogPanelType type in new[] { GameDialogPanelType.MsgDialog, GameDialogPanelType.YesNoPanel,
 			GameDialogPanelType.NoticeBoard, GameDialogPanelType.OfflineEarning, GameDialogPanelType.PurchaseLoadingDialog,
 			GameDialogPanelType.NotEnoughPremiumCoinsDialog, GameDialogPanelType.MsgDialog2, GameDialogPanelType.PurchaseDialog,
-			GameDialogPanelType.ConventCoinsDialog, GameDialogPanelType.PetCafeBonusDialog })
+			GameDialogPanelType.ConventCoinsDialog, GameDialogPanelType.PetCafeBonusDialog, GameDialogPanelType.AskForLoginFacebook,
+			GameDialogPanelType.FacebookOptionsPanel, GameDialogPanelType.TookPhotoPanel, GameDialogPanelType.InputCafeName,
+			GameDialogPanelType.MainMenuDialog, GameDialogPanelType.OptionsDialog, GameDialogPanelType.NotificationPanel })
 		{
 			Dialog(order, type);
 		}
@@ -586,6 +601,7 @@ public class StoreScene
 		HudButton(view, view.homeBtn, GameViewBtnType.BackHome);
 		HudButton(view, view.photoBtn, GameViewBtnType.ToTakePhotoMode);
 		HudButton(view, view.PetCafeBonusBtn, GameViewBtnType.GetPetCafeCoin);
+		HudButton(view, Button(hud, "mainMenuBtn"), GameViewBtnType.MainMenu);
 		HudButton(view, Button(view.tweenElement[2].mainObject, "VIP_OK"), GameViewBtnType.VIP_OK);
 	}
 

@@ -303,7 +303,7 @@ public class SyncTests : GameTest
 	/// The store scene, opened with the first scene's ServerSyncController pointed at the stand-in;
 	/// the sync scene is built when the game loads it.
 	/// </summary>
-	protected void OpenStore()
+	protected void OpenStore(bool waitForProps = true)
 	{
 		scene.Open();
 		Action<string> storeBuilder = Application.sceneBuilder;
@@ -318,13 +318,14 @@ public class SyncTests : GameTest
 				storeBuilder(name);
 			}
 		};
-		Assert.True(PlayerLoop.RunUntil(() => scene.store && scene.store.areAllPropsGenerated, 100));
+		Assert.True(!waitForProps || PlayerLoop.RunUntil(() => scene.store && scene.store.areAllPropsGenerated, 100));
 	}
 
-	/// <summary>The store is open again for this owner, its props generated.</summary>
-	protected bool StoreOpenFor(ShopOwnerType owner)
+	/// <summary>Runs frames until the store is loaded again, for this owner, its props generated.</summary>
+	protected bool Reopened(ShopOwnerType owner)
 	{
-		return GameData.StoreOwnerType == owner && Application.loadedLevelName == "store" && scene.store && scene.store.areAllPropsGenerated;
+		Store left = scene.store;
+		return PlayerLoop.RunUntil(() => scene.store != left && scene.store && GameData.StoreOwnerType == owner && scene.store.areAllPropsGenerated, 200);
 	}
 
 	[Fact]
@@ -342,8 +343,8 @@ public class SyncTests : GameTest
 		scene = new StoreScene();
 		Assert.True(GameData.IsCriticalDataCorrupted);
 
-		OpenStore();
-		Assert.True(PlayerLoop.RunUntil(() => StoreOpenFor(ShopOwnerType.Player), 100), "the store is loaded after the sync");
+		OpenStore(false);
+		Assert.True(Reopened(ShopOwnerType.Player), "the store is loaded after the sync");
 
 		Assert.False(GameData.IsCriticalDataCorrupted);
 		Assert.Equal(900, GameData.CurrentPlayerData.basicCoins);
@@ -404,7 +405,7 @@ public class SyncTests : GameTest
 		OpenStore();
 
 		Tap(scene.gameView.neighbourBtn);
-		Assert.True(PlayerLoop.RunUntil(() => StoreOpenFor(ShopOwnerType.Neighbour), 200), "the neighbour's store opens");
+		Assert.True(Reopened(ShopOwnerType.Neighbour), "the neighbour's store opens");
 		Assert.Equal("Bistro", GameData.CurrentPlayerData.playerName);
 		Assert.Single(scene.store.hostTables);
 
@@ -418,7 +419,7 @@ public class SyncTests : GameTest
 		Assert.False(like.collider.enabled);
 
 		Tap(scene.gameView.homeBtn);
-		Assert.True(PlayerLoop.RunUntil(() => StoreOpenFor(ShopOwnerType.Player), 200), "home again");
+		Assert.True(Reopened(ShopOwnerType.Player), "home again");
 		PlayerLoop.RunFrames(2);
 		Assert.Equal("Cafe", GameData.CurrentPlayerData.playerName);
 		Assert.Equal("5", server.Get(NeighbourUdid, AppID, "NumLikes"));

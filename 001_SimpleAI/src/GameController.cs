@@ -1027,10 +1027,9 @@ public class GameController : MonoBehaviour {
                         CurrentPlatformSetting.bundleID,
                         (CurrentPlatformSetting.currentPlatform == Platform.Android_Amazon));
                 }
-
-                GameData.GameStatisticsDatas.loginTimes++;
             }
 
+            GameData.GameStatisticsDatas.loginTimes++;
             GameData.SaveGameStatisticsData();
         }
     }

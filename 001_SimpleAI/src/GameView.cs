@@ -258,9 +258,7 @@ public class GameView : MonoBehaviour
             enableBtn(questBtn, true);
             enableBtn(neighbourBtn, true);
             enableBtn(photoBtn, true);
-            // CancelInvoke with no argument stops every Invoke on this component, not only the
-            // createTutor poll.
-            CancelInvoke();
+            CancelInvoke("createTutor");
         }
         else if (t == 7 || t == 15)
         {
@@ -463,7 +461,7 @@ public class GameView : MonoBehaviour
         if (!GameData.IsCurrentPlayerShop())
             return;
 
-        if (Application.platform != RuntimePlatform.OSXEditor || Application.platform != RuntimePlatform.WindowsEditor)
+        if (Application.platform != RuntimePlatform.OSXEditor && Application.platform != RuntimePlatform.WindowsEditor)
         {
             if (!TutorSystem.FinishedAllTutor())
             {

@@ -209,9 +209,7 @@ public class PhotoTakingAndUploadSystem : MonoBehaviour {
 	private IEnumerator showPhotoDialog()
 	{
 		yield return null;
-		// Screen.width/Screen.height is integer division, e.g. 1920/1080 gives 1, so ratio is 1 on
-		// landscape screens.
-		float ratio = 1/(Screen.width/Screen.height);
+		float ratio = 1/((float)Screen.width/Screen.height);
 		DialogDisplay.gameObject.transform.localScale = new Vector3(displayPicScale.x*ratio,displayPicScale.y*ratio,displayPicScale.z);
 		GameController.ShowManagePanel(GameDialogPanelType.TookPhotoPanel);
 		_isLoading = false;
