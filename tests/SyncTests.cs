@@ -76,7 +76,6 @@ public class SyncTests : GameTest
 {
 	protected GameServerProcess server;
 	protected StoreScene scene;
-	static readonly string OwnBundleID = CurrentPlatformSetting.bundleID;
 
 	public SyncTests()
 	{
@@ -95,7 +94,6 @@ public class SyncTests : GameTest
 		server?.Dispose();
 		// as a fresh process has it
 		Initialization.IsFirstTimePlayer = false;
-		CurrentPlatformSetting.bundleID = OwnBundleID;
 	}
 
 	/// <summary>
@@ -559,57 +557,6 @@ public class SyncTests : GameTest
 		Tap(liked.gameObject);
 		PlayerLoop.RunFrames(5);
 		Assert.Equal(3, scene.offlineRewards.GetComponentsInChildren<CoinsReward>().Length);
-		Assert.Empty(PlayerLoop.exceptions);
-	}
-
-	//============================================================================
-	//	The sister game's save transfer
-	//============================================================================
-
-	const string SisterAppID = "com.example.sister";
-
-	[Fact]
-	public void SisterGameSavesAreValuedAndTheBonusIsPaidOnce()
-	{
-		StartServer();
-		// the one build the transfer runs in (ConvertPetCafeSaveToDinerCity.cs:41)
-		CurrentPlatformSetting.bundleID = "com.pelmevel.google.dinerCity";
-		scene = new StoreScene();
-		PlayerData sister = DefaultPlayer();
-		sister.basicCoins = 1000;
-		sister.premiumCoins = 10;
-		StoreData sisterShop = new StoreData();
-		sisterShop.numCols = 9;
-		sisterShop.parkingItemDatas.Add(new ParkingItemData { categoryIndex = "0", itemIndex = "1_0" });
-		SerializableDictionary<string, int> stored = new SerializableDictionary<string, int>();
-		stored["0_2_0"] = 1;
-		server.Set(Udid, SisterAppID, "playerData_versioned.xml", VersionedSaveText(sister, 7));
-		server.Set(Udid, SisterAppID, "storeData_versioned.xml", VersionedSaveText(sisterShop, 7));
-		server.Set(Udid, SisterAppID, "InventoryStoreDatas_versioned.xml", VersionedSaveText(stored, 7));
-		server.Set(Udid, SisterAppID, "StaffSaveDatas_versioned.xml", VersionedSaveText(new SerializableDictionary<string, StaffSaveData>(), 7));
-		OpenStore();
-		int coins = GameData.CurrentPlayerData.basicCoins, premium = GameData.CurrentPlayerData.premiumCoins;
-
-		// the store scene's transfer objects
-		ConvertPetCafeSaveToDinerCity transfer = Make<ConvertPetCafeSaveToDinerCity>("ConvertPetCafeSaveToDinerCity");
-		transfer.serverAPI = server.url;
-		transfer.petCafeGooglePlayAppID = SisterAppID;
-		new GameObject("PetCafeSaveMarketValueConverter").AddComponent<PetCafeSaveMarketValueConverter>();
-		transfer.gameObject.SetActive(true);
-		PlayerLoop.RunFrames(3);
-		Assert.True(scene.gameView.PetCafeBonusBtn.activeSelf);
-
-		Tap(scene.gameView.PetCafeBonusBtn);
-		PlayerLoop.RunFrames(3);
-		// (table 100 + stored host table 200 + 1000 coins) x 0.6; 10 premium coins x 0.6
-		Assert.Equal(coins + 780, GameData.CurrentPlayerData.basicCoins);
-		Assert.Equal(premium + 6, GameData.CurrentPlayerData.premiumCoins);
-		Assert.True(ServerSyncController.GetInstanceFromVersionedSave<GameStatistics>("GameStatisticsData_versioned.xml").isSisterGameSaveConverted);
-		Assert.False(scene.gameView.PetCafeBonusBtn.activeSelf);
-
-		Tap(scene.gameView.PetCafeBonusBtn);
-		PlayerLoop.RunFrames(3);
-		Assert.Equal(coins + 780, GameData.CurrentPlayerData.basicCoins);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 

@@ -110,6 +110,7 @@ public class InputCafeNameViewController : MonoBehaviour
 	
 	private IEnumerator delayShowKeyboard()
 	{
+		StopCoroutine("delayShowKeyboard");
 		yield return new UnityEngine.WaitForSeconds(0.1f);
 		_isDisplayKeyboard = true;
 		Debug.Log("delayShowKeyboard");	

@@ -414,8 +414,9 @@ namespace UnityEngine
 				r.handle.done = true;
 				return r.handle;
 			}
-			routines.Add(r);
-			Step(r);
+			// It joins the running list only after its first step, so StopCoroutine in that step does not find it.
+			Step(r, true);
+			if (!r.handle.done) routines.Add(r);
 			return r.handle;
 		}
 
@@ -438,7 +439,7 @@ namespace UnityEngine
 			return Time.time < r.resumeTime;
 		}
 
-		static void Step(Routine r)
+		static void Step(Routine r, bool first = false)
 		{
 			r.lastStepFrame = Time.frameCount;
 			r.waitWWW = null;
@@ -458,7 +459,7 @@ namespace UnityEngine
 					Finish(r);
 					return;
 				}
-				if (!routines.Contains(r)) return;
+				if (!first && !routines.Contains(r)) return;
 				if (!more)
 				{
 					r.stack.Pop();
