@@ -126,7 +126,7 @@ namespace UnityEngine
 
 		/// <summary>The player starts in the first level of the build list.</summary>
 		public static string loadedLevelName { get; private set; } = levels[0];
-		public static int loadedLevel { get; private set; }
+		internal static int loadedLevel { get; private set; }
 
 		internal static void ResetState()
 		{

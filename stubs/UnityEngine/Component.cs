@@ -58,11 +58,6 @@ namespace UnityEngine
 		{
 			_gameObject.SendMessageUpwards(methodName, value, options);
 		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			_gameObject.BroadcastMessage(methodName, value, options);
-		}
 	}
 
 	public class Behaviour : Component
@@ -114,11 +109,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName)
 		{
 			Scheduler.Stop(this, methodName);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Scheduler.Stop(this, null);
 		}
 
 		// --- delayed calls ---

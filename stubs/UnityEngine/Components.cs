@@ -235,7 +235,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Holds the clip asked for; clips have no length here, so nothing stays playing.</summary>
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		internal string _current;
 
@@ -268,11 +268,6 @@ namespace UnityEngine
 			clipsAsked.Add(animation);
 			return new AnimationState { _name = animation };
 		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return new AnimationState[0].GetEnumerator();
-		}
 	}
 
 	/// <summary>Holds its clip and settings; plays nothing (looped sources report playing until stopped).</summary>
@@ -283,7 +278,6 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1;
 		public bool loop;
-		public bool mute;
 		public float minDistance = 1;
 		public float maxDistance = 500;
 
@@ -343,12 +337,6 @@ namespace UnityEngine
 		{
 			get { return _orthographic; }
 			set { _orthographic = value; }
-		}
-
-		public float fieldOfView
-		{
-			get { return _fieldOfView; }
-			set { _fieldOfView = value; }
 		}
 
 		/// <summary>The ray from the camera through a screen point (pixels, origin bottom left).</summary>
@@ -423,7 +411,6 @@ namespace UnityEngine
 
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool isDone { get { return true; } }
 	}
 
 	// --- attributes ---
@@ -449,7 +436,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0;
+		internal Type m_Type0;
 
 		public RequireComponent(Type requiredComponent)
 		{

@@ -37,7 +37,7 @@ namespace UnityEngine
 
 		public bool activeSelf { get { return _activeSelf; } }
 
-		public bool activeInHierarchy
+		internal bool activeInHierarchy
 		{
 			get { return _activeSelf && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy); }
 		}
@@ -200,17 +200,6 @@ namespace UnityEngine
 			bool received = activeInHierarchy && Messages.Send(this, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			foreach (Transform t in AllTransforms(_transform))
-			{
-				if (t.gameObject.activeInHierarchy) received |= Messages.Send(t.gameObject, methodName, value);
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)

@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine: Transform (hierarchy, local and world position, rotation, scale).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform _parent;
 		internal readonly List<Transform> _children = new List<Transform>();
@@ -79,23 +78,12 @@ namespace UnityEngine
 			return t;
 		}
 
-		public IEnumerator GetEnumerator()
-		{
-			return _children.ToArray().GetEnumerator();
-		}
-
 		// --- local values ---
 
 		public Vector3 localPosition
 		{
 			get { return _localPosition; }
 			set { _localPosition = value; }
-		}
-
-		public Quaternion localRotation
-		{
-			get { return _localRotation; }
-			set { _localRotation = value; }
 		}
 
 		public Vector3 localScale

@@ -74,7 +74,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return _task.IsCompleted; } }
+		internal bool isDone { get { return _task.IsCompleted; } }
 		public float progress { get { return isDone ? 1 : 0; } }
 		public string text { get { return isDone ? _text : ""; } }
 		public string error { get { return isDone ? _error : null; } }
