@@ -1,6 +1,7 @@
 // The engine's part for the first scene, "initialization" (its scene file is not here): the objects
 // Initialization's inspector fields name and the persistent singletons the scene keeps, their fields
 // set before Awake as the scene file would, then the player loop until the next level is loaded.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -18,29 +19,7 @@ namespace Boot
 		public static Initialization Build(string serverAPI)
 		{
 			List<GameObject> scene = new List<GameObject>();
-
-			// Persistent singletons (each keeps itself with DontDestroyOnLoad, NPCShopController through DontDestroy).
-			ServerSyncController serverSync = Inactive<ServerSyncController>("ServerSyncController", scene);
-			if (!string.IsNullOrEmpty(serverAPI))
-			{
-				serverSync.serverAPI = serverAPI;
-			}
-			SetChallengeFields(Inactive<ChallengeSystemController>("ChallengeSystemController", scene));
-			Inactive<PurchaseManager>("PurchaseManager", scene);
-			ToastController toast = Inactive<ToastController>("ToastController", scene);
-			toast.toastObject = ToastPrefab();
-			toast.displayToastTran = new GameObject("ToastPosition").transform;
-			toast.displayToastTran.parent = toast.transform;
-			Inactive<TitleScreen>("TitleScreen", scene).gameObject.AddComponent<Renderer>();
-			NPCShopController npcShops = Inactive<NPCShopController>("NPCShopController", scene);
-			npcShops.gameObject.AddComponent<DontDestroy>();
-			// The NPC shops' inspector text assets, shipped encrypted in Resources/NPCShopData.
-			NPCShopData npc0 = new NPCShopData();
-			npc0.ID = "npc0";
-			npc0.playerData = (TextAsset)Resources.Load("NPCShopData/npc0_playerData");
-			npc0.staffData = (TextAsset)Resources.Load("NPCShopData/npc0_staffData");
-			npc0.storeData = (TextAsset)Resources.Load("NPCShopData/npc0_storeData");
-			npcShops.npcShopData.Add(npc0);
+			ServerSyncController serverSync = BuildPersistent(serverAPI, SetChallengeFields, scene);
 
 			// Initialization and what its fields name; StaffPathChecker finds the facility-check path
 			// manager by the name "PathManager_quick".
@@ -70,6 +49,35 @@ namespace Boot
 				go.SetActive(true);
 			}
 			return initialization;
+		}
+
+		/// <summary>The persistent singletons the scene keeps (each keeps itself with DontDestroyOnLoad,
+		/// NPCShopController through DontDestroy), created inactive into scene; challengeFields sets the
+		/// challenge controller's inspector values. The store scene's tests build them here too.</summary>
+		public static ServerSyncController BuildPersistent(string serverAPI, Action<ChallengeSystemController> challengeFields, List<GameObject> scene)
+		{
+			ServerSyncController serverSync = Inactive<ServerSyncController>("ServerSyncController", scene);
+			if (!string.IsNullOrEmpty(serverAPI))
+			{
+				serverSync.serverAPI = serverAPI;
+			}
+			challengeFields(Inactive<ChallengeSystemController>("ChallengeSystemController", scene));
+			Inactive<PurchaseManager>("PurchaseManager", scene);
+			ToastController toast = Inactive<ToastController>("ToastController", scene);
+			toast.toastObject = ToastPrefab();
+			toast.displayToastTran = new GameObject("ToastPosition").transform;
+			toast.displayToastTran.parent = toast.transform;
+			Inactive<TitleScreen>("TitleScreen", scene).gameObject.AddComponent<Renderer>();
+			NPCShopController npcShops = Inactive<NPCShopController>("NPCShopController", scene);
+			npcShops.gameObject.AddComponent<DontDestroy>();
+			// The NPC shops' inspector text assets, shipped encrypted in Resources/NPCShopData.
+			NPCShopData npc0 = new NPCShopData();
+			npc0.ID = "npc0";
+			npc0.playerData = (TextAsset)Resources.Load("NPCShopData/npc0_playerData");
+			npc0.staffData = (TextAsset)Resources.Load("NPCShopData/npc0_staffData");
+			npc0.storeData = (TextAsset)Resources.Load("NPCShopData/npc0_storeData");
+			npcShops.npcShopData.Add(npc0);
+			return serverSync;
 		}
 
 		/// <summary>Runs frames until the game loads the next level, then FramesAfterLoad more; false if no level was loaded.</summary>

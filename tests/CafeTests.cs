@@ -8,25 +8,13 @@ using Xunit;
 /// coins and trash, functional items, offline earnings, levels, VIP guests and host events, driven
 /// with the player loop and the touch messages the touch layer sends.
 /// </summary>
-public class CafeTests : GameTest
+public class CafeTests : StoreSceneTest
 {
 	const string Table = "0", Chair = "1", HostTable = "0", Counter = "7", Appliance = "6", Robot = "3", Dish = "13";
-
-	readonly StoreScene scene;
-	Store store;
 
 	public CafeTests()
 	{
 		scene = new StoreScene();
-	}
-
-	public override void Dispose()
-	{
-		if (store)
-		{
-			scene.Leave();
-		}
-		base.Dispose();
 	}
 
 	//============================================================================
@@ -36,7 +24,7 @@ public class CafeTests : GameTest
 	[Fact]
 	public void DishChosenInTheBookIsPaidCookedServedOnACounterAndCounted()
 	{
-		Open(Item(Appliance, "1_0", 2, 2), Item(Counter, "1_0", 5, 5));
+		Open(Parking(Appliance, "1_0", 2, 2), Parking(Counter, "1_0", 5, 5));
 		ProductCreator stove = store.productCreators[0];
 		PlayerData player = GameData.CurrentPlayerData;
 		int coins = player.basicCoins, premium = player.premiumCoins, exp = player.playerExp;
@@ -46,7 +34,7 @@ public class CafeTests : GameTest
 		ProductBookController book = scene.productSystem.productBookController;
 		Assert.True(book.tweenElement.mainObject.activeSelf);
 		Wait(1f);
-		Click(book.productSelection[0]);
+		Tap(book.productSelection[0]);
 		Assert.False(book.tweenElement.mainObject.activeSelf);
 		Assert.Equal(coins - 10, player.basicCoins);
 		ProductLifeCycle dish = stove.productLifeCycle;
@@ -61,7 +49,7 @@ public class CafeTests : GameTest
 
 		// cooking takes a minute: finished at once for 5 premium coins on the appliance's panel
 		TapTwice(stove.actionSelectableItem);
-		Click(Button<ProductCreator_ManageAppliance_Button>(b => b.manageType == ProductCreator_ManageAppliance_Button.ManageType.InstantFinishProductCreation));
+		Tap(Button<ProductCreator_ManageAppliance_Button>(b => b.manageType == ProductCreator_ManageAppliance_Button.ManageType.InstantFinishProductCreation));
 		Assert.Equal(premium - 5, player.premiumCoins);
 		Assert.Equal(ProductLifeCycleState.WaitCompleted, dish.state);
 		TapTwice(stove.actionSelectableItem);
@@ -88,7 +76,7 @@ public class CafeTests : GameTest
 	public void ProgressBarFillsOverItsScaleTime()
 	{
 		// a dish left in its first stage when the shop was saved
-		Open(Cooking(Shop(Item(Appliance, "1_0", 2, 2)), 2, 2, 0));
+		Open(Cooking(Shop(Parking(Appliance, "1_0", 2, 2)), 2, 2, 0));
 		ProductCreator stove = store.productCreators[0];
 
 		TapTwice(stove.actionSelectableItem);
@@ -121,13 +109,13 @@ public class CafeTests : GameTest
 	[Fact]
 	public void VoidedDishIsRecoveredForPremiumCoinsAndACounterIsCleared()
 	{
-		Open(Cooking(Shop(Item(Appliance, "1_0", 2, 2), Item(Counter, "1_0", 5, 5)), 2, 2, -1));
+		Open(Cooking(Shop(Parking(Appliance, "1_0", 2, 2), Parking(Counter, "1_0", 5, 5)), 2, 2, -1));
 		ProductCreator stove = store.productCreators[0];
 		Assert.Equal(ProductLifeCycleState.Voided, stove.productLifeCycle.state);
 		int premium = GameData.CurrentPlayerData.premiumCoins;
 
 		TapTwice(stove.actionSelectableItem);
-		Click(Button<ProductCreator_ManageAppliance_Button>(b => b.manageType == ProductCreator_ManageAppliance_Button.ManageType.RecoverVoidedProduct));
+		Tap(Button<ProductCreator_ManageAppliance_Button>(b => b.manageType == ProductCreator_ManageAppliance_Button.ManageType.RecoverVoidedProduct));
 		Assert.Equal(premium - 5, GameData.CurrentPlayerData.premiumCoins);
 		Assert.Equal(ProductLifeCycleState.WaitCompleted, stove.productLifeCycle.state);
 
@@ -138,7 +126,7 @@ public class CafeTests : GameTest
 		Wait(2f);
 		ProductCounter counter = store.nonEmptyProductCounters[0];
 		TapTwice(counter.actionSelectableItem);
-		Click(Button<ProductCounterManagePanel_Button>(b => b.manageType == ProductCounterManagePanel_Button.ManageType.ClearCounter));
+		Tap(Button<ProductCounterManagePanel_Button>(b => b.manageType == ProductCounterManagePanel_Button.ManageType.ClearCounter));
 		PlayerLoop.RunFrame();
 		Assert.Empty(store.nonEmptyProductCounters);
 		Assert.True(counter.productPool == null);
@@ -152,7 +140,7 @@ public class CafeTests : GameTest
 	[Fact]
 	public void SelectedFacilitiesShowTheirNamesAndStockAndOneStaysSelected()
 	{
-		Open(Stock(Shop(Item(Table, "1_0", 2, 2), Item(Counter, "1_0", 5, 5)), 5, 5, 3));
+		Open(Stock(Shop(Parking(Table, "1_0", 2, 2), Parking(Counter, "1_0", 5, 5)), 5, 5, 3));
 		Table table = store.tables[0];
 		ProductCounter counter = store.nonEmptyProductCounters[0];
 
@@ -277,7 +265,7 @@ public class CafeTests : GameTest
 	[Fact]
 	public void CoinMagnetFromTheItemPanelCollectsTheCoinsOnTheFloor()
 	{
-		Open(Item(Robot, "52_0", 6, 5));
+		Open(Parking(Robot, "52_0", 6, 5));
 		PlayerLoop.RunFrames(30);
 		Transform floor = scene.gameController.container_coins;
 		foreach (Vector3 at in new[] { new Vector3(1f, 0f, 1f), new Vector3(3f, 0f, 7f), new Vector3(6f, 0f, 2f) })
@@ -293,9 +281,9 @@ public class CafeTests : GameTest
 		}
 
 		// the HUD's item panel, its coin button
-		Click(scene.gameView.functionalPanelBtn);
+		Tap(scene.gameView.functionalPanelBtn);
 		Assert.True(scene.gameView.functionalItemPanel.gameObject.activeSelf);
-		Click(Button<FunctionalItemBtn>(b => b.itemType == FunctionalItemType.PickAllCoins));
+		Tap(Button<FunctionalItemBtn>(b => b.itemType == FunctionalItemType.PickAllCoins));
 		Assert.False(scene.gameView.functionalItemPanel.gameObject.activeSelf);
 		Wait(2f);
 		Assert.Empty(floor.GetComponentsInChildren<CoinsReward>());
@@ -410,7 +398,7 @@ public class CafeTests : GameTest
 		Assert.True(VIPSystem.IsVIPViewOn);
 		Wait(8.5f);
 		Assert.Equal("VIP_1", scene.vipSystem.tm_vipNames[0].text);
-		Click(Button<GameViewBtn>(b => b.gameViewBtnType == GameViewBtnType.VIP_OK));
+		Tap(Button<GameViewBtn>(b => b.gameViewBtnType == GameViewBtnType.VIP_OK));
 		Assert.False(VIPSystem.IsVIPViewOn);
 
 		// served, he pays his fixed tips and exp, and his bonuses leave with him
@@ -466,23 +454,6 @@ public class CafeTests : GameTest
 	//	Scene, data and touches
 	//============================================================================
 
-	static ParkingItemData Item(string categoryIndex, string itemIndex, int row, int col)
-	{
-		ParkingItemData pid = new ParkingItemData();
-		pid.categoryIndex = categoryIndex;
-		pid.itemIndex = itemIndex;
-		pid.row = row;
-		pid.col = col;
-		return pid;
-	}
-
-	static StoreData Shop(params ParkingItemData[] items)
-	{
-		StoreData data = new StoreData();
-		data.parkingItemDatas.AddRange(items);
-		return data;
-	}
-
 	/// <summary>A counter at (row, col) stocked with plates of the omelette.</summary>
 	static StoreData Stock(StoreData data, int row, int col, int quantity)
 	{
@@ -511,33 +482,12 @@ public class CafeTests : GameTest
 		return data;
 	}
 
-	void Open(params ParkingItemData[] items)
-	{
-		Open(Shop(items));
-	}
-
-	/// <summary>
-	/// The shop saved with this data, opened, its items generated.
-	/// </summary>
-	void Open(StoreData data)
-	{
-		GameSerializer.SerializeObject<StoreData>(data, CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", true);
-		store = scene.Open().store;
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
-	}
-
-	void Leave()
-	{
-		scene.Leave();
-		store = null;
-	}
-
 	/// <summary>
 	/// Host table (guests queue at (1, 3)), a table with a chair facing it, a counter at (7, 5).
 	/// </summary>
 	static StoreData ServingShop()
 	{
-		return Shop(Item(HostTable, "2_0", 2, 3), Item(Table, "1_0", 5, 2), Item(Chair, "1_0", 4, 2), Item(Counter, "1_0", 7, 5));
+		return Shop(Parking(HostTable, "2_0", 2, 3), Parking(Table, "1_0", 5, 2), Parking(Chair, "1_0", 4, 2), Parking(Counter, "1_0", 7, 5));
 	}
 
 	/// <summary>With waiter0 on duty; the shop opened, a guest a second.</summary>
@@ -547,41 +497,6 @@ public class CafeTests : GameTest
 		Open(data);
 		store.customerGenerationPerMin = 60f;
 		Assert.True(PlayerLoop.RunUntil(() => store.state == StoreState.Running, 2000), "the shop opens");
-	}
-
-	static void StaffOnDuty(string staffID)
-	{
-		SerializableDictionary<string, StaffSaveData> saves = new SerializableDictionary<string, StaffSaveData>();
-		StaffSaveData ssd = new StaffSaveData();
-		ssd.staffID = staffID;
-		ssd.isOnDuty = true;
-		ssd.isFirstTimeOnDuty = true;
-		ssd.staffDutyState = StaffDutyState.Working;
-		ssd.workFinishTime = DateTime.Now.AddHours(3);
-		ssd.restFinishTime = DateTime.Now;
-		saves[staffID] = ssd;
-		GameSerializer.SerializeObject(saves, CrossPlatformManager.DocumentRoot() + "StaffSaveDatas_versioned.xml", true);
-	}
-
-	static void Wait(float seconds)
-	{
-		PlayerLoop.RunFrames((int)Math.Ceiling(seconds / PlayerLoop.frameTime));
-	}
-
-	/// <summary>
-	/// A finger put down on the object and lifted, as the touch layer reports it.
-	/// </summary>
-	static void Tap(Component c)
-	{
-		Input.touches = new Touch[] { new Touch() };
-		c.SendMessage("FingerBegin", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
-		Input.touches = new Touch[0];
-		c.SendMessage("FingerEnd", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
-	}
-
-	static void Click(GameObject go)
-	{
-		Tap(go.transform);
 	}
 
 	/// <summary>
@@ -605,10 +520,5 @@ public class CafeTests : GameTest
 			}
 		}
 		return null;
-	}
-
-	static GameDialogPanel Panel(GameDialogPanelType type)
-	{
-		return GameController.ManagePanelMaps[type];
 	}
 }

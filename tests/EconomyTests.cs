@@ -9,29 +9,11 @@ using Xunit;
 /// premium coins and the robot trial, in the store scene (StoreScene) with the data from
 /// Resources/XML.
 /// </summary>
-public class EconomyTests : GameTest
+public class EconomyTests : StoreSceneTest
 {
-	readonly StoreScene scene;
-	Store store;
-
 	public EconomyTests()
 	{
 		scene = new StoreScene();
-	}
-
-	public override void Dispose()
-	{
-		if (store)
-		{
-			scene.Leave();
-		}
-		base.Dispose();
-	}
-
-	void Open()
-	{
-		store = scene.Open().store;
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
 	}
 
 	//============================================================================
@@ -41,12 +23,9 @@ public class EconomyTests : GameTest
 	[Fact]
 	public void CatalogueOpensInDesignModeAndClosesWithTheShopSaved()
 	{
-		StoreData data = new StoreData();
-		data.parkingItemDatas.Add(Parking("0", "2_0", 2, 3));	// host table
-		data.parkingItemDatas.Add(Parking("0", "1_0", 5, 2));	// table
-		data.parkingItemDatas.Add(Parking("1", "1_0", 4, 2));	// chair
-		SaveStoreData(data);
-		Open();
+		Open(Parking("0", "2_0", 2, 3),	// host table
+			Parking("0", "1_0", 5, 2),	// table
+			Parking("1", "1_0", 4, 2));	// chair
 		store.customerGenerationPerMin = 60f;
 		Assert.True(PlayerLoop.RunUntil(() => store.customers.Count > 0, 400), "a guest comes in");
 		int version = SavedStoreVersion();
@@ -71,12 +50,8 @@ public class EconomyTests : GameTest
 	[Fact]
 	public void StoveSlotIsBoughtForPremiumCoinsWhenTheStovesFillTheOwnedSlots()
 	{
-		StoreData data = new StoreData();
-		data.parkingItemDatas.Add(Parking("6", "1_0", 6, 1));
-		data.parkingItemDatas.Add(Parking("6", "1_0", 6, 3));
-		SaveStoreData(data);
 		GameData.CurrentPlayerData.premiumCoins = 40;
-		Open();
+		Open(Parking("6", "1_0", 6, 1), Parking("6", "1_0", 6, 3));
 		Assert.Equal(2, Store.GetNumActiveProductCreators());
 		InventoryLimitedItemLock slotLock = scene.inventory.inventoryBookController.inventoryLimitedItemLock;
 
@@ -113,15 +88,13 @@ public class EconomyTests : GameTest
 		InventorySystem.OpenMarketInventoryWithSelectedCategory();
 		PlayerLoop.RunFrame();
 		GameObject slot = scene.inventory.inventoryBookController.inventorySelectionItem[0];
-		slot.SendMessage("FingerBegin", new FingerTouch());
-		slot.SendMessage("FingerEnd", new FingerTouch());
+		Tap(slot);
 
 		Assert.Equal(coins + 10000, GameData.CurrentPlayerData.basicCoins);
 		Assert.Equal(50, GameData.CurrentPlayerData.premiumCoins);
 		Assert.False(Shown(GameDialogPanelType.NotEnoughPremiumCoinsDialog));
 
-		slot.SendMessage("FingerBegin", new FingerTouch());
-		slot.SendMessage("FingerEnd", new FingerTouch());
+		Tap(slot);
 
 		Assert.True(Shown(GameDialogPanelType.NotEnoughPremiumCoinsDialog));
 		Assert.Equal(coins + 10000, GameData.CurrentPlayerData.basicCoins);
@@ -231,55 +204,11 @@ public class EconomyTests : GameTest
 	}
 
 	//============================================================================
-	//	Data, touches and prefabs
+	//	Saves
 	//============================================================================
-
-	static ParkingItemData Parking(string categoryIndex, string itemIndex, int row, int col)
-	{
-		ParkingItemData pid = new ParkingItemData();
-		pid.categoryIndex = categoryIndex;
-		pid.itemIndex = itemIndex;
-		pid.row = row;
-		pid.col = col;
-		return pid;
-	}
-
-	static void SaveStoreData(StoreData data)
-	{
-		GameSerializer.SerializeObject<StoreData>(data, CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", true);
-	}
 
 	static int SavedStoreVersion()
 	{
 		return GameSerializer.DeserializeObject<VersionedSave>(CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", false, true).version;
-	}
-
-	static bool Shown(GameDialogPanelType type)
-	{
-		return GameController.ManagePanelMaps[type].contentContainer.activeSelf;
-	}
-
-	/// <summary>
-	/// A button of the type, wired by the caller, receives the touch message the touch layer sends.
-	/// </summary>
-	static void Tap<T>(string message, Action<T> wire) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T btn = go.AddComponent<T>();
-		wire(btn);
-		go.SetActive(true);
-		go.SendMessage(message, new FingerTouch(), SendMessageOptions.DontRequireReceiver);
-		UnityEngine.Object.DestroyImmediate(go);
-	}
-
-	static List<T> ItemsOf<T>() where T : Component
-	{
-		List<T> list = new List<T>();
-		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(T)))
-		{
-			list.Add((T)o);
-		}
-		return list;
 	}
 }

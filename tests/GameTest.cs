@@ -39,4 +39,37 @@ public abstract class GameTest : IDisposable
 		go.SetActive(false);
 		return go.AddComponent<T>();
 	}
+
+	protected static void Wait(float seconds)
+	{
+		PlayerLoop.RunFrames((int)Math.Ceiling(seconds / PlayerLoop.frameTime));
+	}
+
+	/// <summary>A finger put down on the object and lifted, as the touch layer reports it.</summary>
+	protected static void Tap(GameObject go)
+	{
+		Input.touches = new Touch[] { new Touch() };
+		go.SendMessage("FingerBegin", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
+		Input.touches = new Touch[0];
+		go.SendMessage("FingerEnd", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
+	}
+
+	protected static void Tap(Component c)
+	{
+		Tap(c.gameObject);
+	}
+
+	/// <summary>
+	/// A button of the type, wired by the caller, receives the touch message the touch layer sends.
+	/// </summary>
+	protected static void Tap<T>(string message, Action<T> wire) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T btn = go.AddComponent<T>();
+		wire(btn);
+		go.SetActive(true);
+		go.SendMessage(message, new FingerTouch(), SendMessageOptions.DontRequireReceiver);
+		UnityEngine.Object.DestroyImmediate(go);
+	}
 }

@@ -212,25 +212,6 @@ public class InputAudioTests : GameTest
 	}
 
 	[Fact]
-	public void EmoticonShowsTheMoodsTextureAndHidesForNone()
-	{
-		// A customer's head icon, as Customer.setEmotion drives it.
-		EmoticonSwitcher switcher = new GameObject("emoticon").AddComponent<EmoticonSwitcher>();
-		switcher.r_icon = new GameObject("icon").AddComponent<Renderer>();
-		Texture happy = new Texture2D(1, 1, TextureFormat.RGB24, false), angry = new Texture2D(1, 1, TextureFormat.RGB24, false), wait = new Texture2D(1, 1, TextureFormat.RGB24, false);
-		switcher.t_emoticons = new Texture[] { null, happy, angry, wait };
-
-		switcher.setEmoticon(EmotionType.Wait);
-		Assert.Same(wait, switcher.r_icon.material.mainTexture);
-		switcher.setEmoticon(EmotionType.Angry);
-		Assert.Same(angry, switcher.r_icon.material.mainTexture);
-		Assert.True(switcher.r_icon.enabled);
-
-		switcher.setEmoticon(EmotionType.None);
-		Assert.False(switcher.r_icon.enabled);
-	}
-
-	[Fact]
 	public void MusicOffKeepsTheStoreMusicSilentUntilSwitchedBackOn()
 	{
 		// GameController.ApplyOptionChoicesToGame with canBGM false.

@@ -68,25 +68,6 @@ public class PluginTests : GameTest
 	}
 
 	[Fact]
-	public void RemindIcon_KeepsPulsing()
-	{
-		RemindIconInfo icon = new GameObject("icon").AddComponent<RemindIconInfo>();
-		icon.remindIconType = RemindIconType.ShortChallenge;
-		PlayerLoop.RunFrames(100);
-
-		// Between 1 and 1.5 times its size, 0.5 s each way, still going after 2 s.
-		float min = 10f, max = 0f;
-		for (int i = 0; i < 60; i++)
-		{
-			PlayerLoop.RunFrame();
-			min = Mathf.Min(min, icon.transform.localScale.x);
-			max = Mathf.Max(max, icon.transform.localScale.x);
-		}
-		Assert.InRange(min, 1f, 1.05f);
-		Assert.InRange(max, 1.45f, 1.5f);
-	}
-
-	[Fact]
 	public void LocalizationManager_SwitchesToDeviceLanguage_AndLinesComeFromItsTable()
 	{
 		// Set to Japanese on a previous run; the device is now in English.

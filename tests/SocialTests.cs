@@ -10,10 +10,8 @@ using Xunit;
 /// HUD, NPC shops, likes, the Facebook reward, photo mode, options, naming the café, the street and
 /// the camera.
 /// </summary>
-public class SocialTests : GameTest
+public class SocialTests : StoreSceneTest
 {
-	StoreScene scene;
-
 	public SocialTests()
 	{
 		GameData.Init(ShopOwnerType.Player);
@@ -21,21 +19,11 @@ public class SocialTests : GameTest
 
 	public override void Dispose()
 	{
-		if (scene != null && scene.store)
-		{
-			scene.Leave();
-		}
+		Leave();
 		SocialNetworkingController.Logout();
 		Screen.width = 1024;
 		Screen.height = 768;
 		base.Dispose();
-	}
-
-	/// <summary>The store opened, its props generated.</summary>
-	void Open()
-	{
-		scene.Open();
-		Assert.True(PlayerLoop.RunUntil(() => scene.store.areAllPropsGenerated, 100));
 	}
 
 	/// <summary>Runs frames until the store is loaded again, for this owner, its props generated.</summary>
@@ -43,16 +31,6 @@ public class SocialTests : GameTest
 	{
 		Store left = scene.store;
 		return PlayerLoop.RunUntil(() => scene.store != left && scene.store && GameData.StoreOwnerType == owner && scene.store.areAllPropsGenerated, 200);
-	}
-
-	static GameDialogPanel Panel(GameDialogPanelType type)
-	{
-		return GameController.ManagePanelMaps[type];
-	}
-
-	static void Wait(float seconds)
-	{
-		PlayerLoop.RunFrames((int)Math.Ceiling(seconds / PlayerLoop.frameTime));
 	}
 
 	/// <summary>What the game writes to the log (the device plug-ins' stand-ins log their calls) while a runs.</summary>
@@ -92,12 +70,6 @@ public class SocialTests : GameTest
 		go.AddComponent<Renderer>();
 		new GameObject("text").AddComponent<TextMesh>().transform.parent = go.transform;
 		return go;
-	}
-
-	static void Tap(GameObject button)
-	{
-		button.SendMessage("FingerBegin", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("FingerEnd", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
 	}
 
 	/// <summary>A prefab as Resources would hold it.</summary>
@@ -229,19 +201,6 @@ public class SocialTests : GameTest
 	//============================================================================
 	//	Store start, pause, resume and quit
 	//============================================================================
-
-	static void StaffOnDuty(string staffID)
-	{
-		SerializableDictionary<string, StaffSaveData> saves = new SerializableDictionary<string, StaffSaveData>();
-		StaffSaveData ssd = new StaffSaveData();
-		ssd.staffID = staffID;
-		ssd.isOnDuty = true;
-		ssd.staffDutyState = StaffDutyState.Working;
-		ssd.workFinishTime = DateTime.Now.AddHours(3);
-		ssd.restFinishTime = DateTime.Now;
-		saves[staffID] = ssd;
-		GameSerializer.SerializeObject(saves, CrossPlatformManager.DocumentRoot() + "StaffSaveDatas_versioned.xml", true);
-	}
 
 	[Fact]
 	public void PausedStoreSavesAndSchedulesTheRemindersTheOptionsAllowAndEveryResumeCountsALogin()

@@ -7,11 +7,8 @@ using Xunit;
 /// <summary>
 /// Staff book, quests, news and tutorial (JOBS.md 23-26), with the data from Resources/XML.
 /// </summary>
-public class StaffTests : GameTest
+public class StaffTests : StoreSceneTest
 {
-	readonly StoreScene scene;
-	Store store;
-
 	public StaffTests()
 	{
 		scene = new StoreScene();
@@ -19,19 +16,10 @@ public class StaffTests : GameTest
 
 	public override void Dispose()
 	{
-		if (store)
-		{
-			scene.Leave();
-		}
+		Leave();
 		QuestSystem.Reset();
 		Initialization.IsFirstTimePlayer = false;
 		base.Dispose();
-	}
-
-	void Open()
-	{
-		store = scene.Open().store;
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
 	}
 
 	//============================================================================
@@ -176,7 +164,7 @@ public class StaffTests : GameTest
 	public void QuestSystemReadsTheQuestInfosAtItsDefaultPath()
 	{
 		QuestSystem quests = Make<QuestSystem>("QuestSystem");
-		quests.activeQuestGroups = QuestGroups();
+		quests.activeQuestGroups = StoreScene.QuestGroups();
 		quests.gameObject.SetActive(true);
 
 		Assert.Equal("COOK_DISH_1", QuestSystem.QuestInfos["COOK_DISH_1"].ID);
@@ -254,25 +242,6 @@ public class StaffTests : GameTest
 	//	Scene pieces, touches and data
 	//============================================================================
 
-	static bool Shown(GameDialogPanelType type)
-	{
-		return GameController.ManagePanelMaps[type].contentContainer.activeSelf;
-	}
-
-	/// <summary>
-	/// A button of the type, wired by the caller, receives the touch message the touch layer sends.
-	/// </summary>
-	static void Tap<T>(string message, Action<T> wire) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T btn = go.AddComponent<T>();
-		wire(btn);
-		go.SetActive(true);
-		go.SendMessage(message, new FingerTouch(), SendMessageOptions.DontRequireReceiver);
-		UnityEngine.Object.DestroyImmediate(go);
-	}
-
 	static void TouchFrame(TouchPhase phase, Vector2 position)
 	{
 		Touch t = new Touch();
@@ -302,18 +271,5 @@ public class StaffTests : GameTest
 			bar.abilityDisplay[i] = new GameObject("pip" + i).AddComponent<Renderer>();
 		}
 		return bar;
-	}
-
-	/// <summary>
-	/// The quest dialog's three slots, as the scene sets QuestSystem.activeQuestGroups.
-	/// </summary>
-	static QuestGroup[] QuestGroups()
-	{
-		return new QuestGroup[]
-		{
-			new QuestGroup { ID = "Shop", questTypes = new List<string> { "Cooking", "Buying" } },
-			new QuestGroup { ID = "Staff", questTypes = new List<string> { "Staff", "Staff2", "Staff3" } },
-			new QuestGroup { ID = "Goal", questTypes = new List<string> { "Goal", "Misc" } },
-		};
 	}
 }

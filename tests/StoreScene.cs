@@ -181,44 +181,15 @@ public class StoreScene
 
 	static void FirstScene()
 	{
-		if (!UnityEngine.Object.FindObjectOfType(typeof(ServerSyncController)))
+		if (ChallengeSystemController.sharedInstance)
 		{
-			// the save server is out of reach
-			GameObject go = Inactive("ServerSyncController");
-			go.AddComponent<ServerSyncController>().serverAPI = "http://127.0.0.1:9/api.php";
-			go.SetActive(true);
+			return;
 		}
-		if (!ChallengeSystemController.sharedInstance)
+		// the save server is out of reach
+		List<GameObject> scene = new List<GameObject>();
+		Boot.InitializationScene.BuildPersistent("http://127.0.0.1:9/api.php", ChallengeSettings, scene);
+		foreach (GameObject go in scene)
 		{
-			GameObject go = Inactive("ChallengeSystemController");
-			ChallengeSettings(go.AddComponent<ChallengeSystemController>());
-			go.SetActive(true);
-		}
-		if (!PurchaseManager.GetInstance())
-		{
-			new GameObject("PurchaseManager").AddComponent<PurchaseManager>();
-		}
-		if (!NPCShopController.SharedInstance)
-		{
-			// the NPC shops' inspector text assets, shipped encrypted in Resources/NPCShopData
-			GameObject go = Inactive("NPCShopController");
-			NPCShopData npc0 = new NPCShopData();
-			npc0.ID = "npc0";
-			npc0.playerData = (TextAsset)Resources.Load("NPCShopData/npc0_playerData");
-			npc0.staffData = (TextAsset)Resources.Load("NPCShopData/npc0_staffData");
-			npc0.storeData = (TextAsset)Resources.Load("NPCShopData/npc0_storeData");
-			go.AddComponent<NPCShopController>().npcShopData.Add(npc0);
-			go.AddComponent<DontDestroy>();
-			go.SetActive(true);
-		}
-		if (!UnityEngine.Object.FindObjectOfType(typeof(ToastController)))
-		{
-			GameObject go = Inactive("ToastController");
-			ToastController tc = go.AddComponent<ToastController>();
-			GameObject toast = Prefab("test/toast");
-			Child(toast, "text").AddComponent<TextMesh>();
-			tc.toastObject = toast;
-			tc.displayToastTran = Child(go, "place").transform;
 			go.SetActive(true);
 		}
 	}
@@ -316,13 +287,7 @@ public class StoreScene
 		TutorSystem tutorSystem = Add<TutorSystem>(order, "TutorSystem");
 		QuestSystem quests = Add<QuestSystem>(order, "QuestSystem");
 		quests.defaultResDataPath = "XML/DefaultQuestInfoData";
-		// the quest dialog's three slots
-		quests.activeQuestGroups = new QuestGroup[]
-		{
-			new QuestGroup { ID = "Shop", questTypes = new List<string> { "Cooking", "Buying" } },
-			new QuestGroup { ID = "Staff", questTypes = new List<string> { "Staff", "Staff2", "Staff3" } },
-			new QuestGroup { ID = "Goal", questTypes = new List<string> { "Goal", "Misc" } },
-		};
+		quests.activeQuestGroups = QuestGroups();
 		Add<QuestCheckingManager>(order, "QuestCheckingManager");
 		QuestDialogViewController questDialog = Add<QuestDialogViewController>(order, "QuestDialogViewController");
 		GameDialogPanel questPanel = Dialog(order, GameDialogPanelType.QuestDialog);
@@ -385,8 +350,6 @@ public class StoreScene
 		GameDialogPanel notEnoughCoins = Dialog(order, GameDialogPanelType.NotEnoughCoinsDialog);
 		Child(notEnoughCoins.contentContainer, "convert").AddComponent<ConvertGameCoinsBtn>();
 		market.sellingBelongedPanel = Dialog(order, GameDialogPanelType.SellingDialog);
-		Dialog(order, GameDialogPanelType.MsgDialog2);
-		Dialog(order, GameDialogPanelType.PurchaseDialog);
 		GameDialogPanel productLevelUp = Dialog(order, GameDialogPanelType.ProductLevelUpDialog);
 		ProductLevelUpDialog plud = productLevelUp.gameObject.AddComponent<ProductLevelUpDialog>();
 		GameObject plc = productLevelUp.contentContainer;
@@ -499,6 +462,17 @@ public class StoreScene
 		{
 			go.SetActive(true);
 		}
+	}
+
+	/// <summary>The quest dialog's three slots.</summary>
+	public static QuestGroup[] QuestGroups()
+	{
+		return new QuestGroup[]
+		{
+			new QuestGroup { ID = "Shop", questTypes = new List<string> { "Cooking", "Buying" } },
+			new QuestGroup { ID = "Staff", questTypes = new List<string> { "Staff", "Staff2", "Staff3" } },
+			new QuestGroup { ID = "Goal", questTypes = new List<string> { "Goal", "Misc" } },
+		};
 	}
 
 	static GameObject StaffCard(GameObject card)
@@ -825,12 +799,7 @@ public class StoreScene
 		asi.pt_actionNote = counterSelectable.transform;
 		pc.actionSelectableItem = asi;
 
-		GameObject pool = Prefab("prefabs/products/dishPool_1");
-		GameObject dish = Child(pool, "dish");
-		ProductPool pp = pool.AddComponent<ProductPool>();
-		pp.product = dish.AddComponent<Product>();
-		pp.product.productData = dish.AddComponent<ProductData>();
-		pp.product.productData.name = "DISH_1";
+		PoolPrefab("prefabs/products/dishPool_1", "DISH_1");
 
 		GameObject lifeCycle = Prefab("prefabs/products/dish_1");
 		GameObject lifeCyclePool = Child(lifeCycle, "pool");

@@ -10,35 +10,13 @@ using Xunit;
 /// and the prefabs are built here as the store scene and the prefabs would hold them; the data comes
 /// from Resources/XML.
 /// </summary>
-public class StoreTests : GameTest
+public class StoreTests : StoreSceneTest
 {
 	const string Table = "0", Chair = "1", Counter = "7";
-
-	readonly StoreScene scene;
-	Store store;
 
 	public StoreTests()
 	{
 		scene = new StoreScene();
-	}
-
-	public override void Dispose()
-	{
-		if (store)
-		{
-			scene.Leave();
-		}
-		base.Dispose();
-	}
-
-	void BuildScene()
-	{
-		store = scene.Open().store;
-	}
-
-	void LeaveStore()
-	{
-		scene.Leave();
 	}
 
 	//============================================================================
@@ -48,15 +26,14 @@ public class StoreTests : GameTest
 	[Fact]
 	public void ShopServesAGeneratedCustomerWhoPaysAndLeaves()
 	{
-		StoreData data = new StoreData();
-		data.parkingItemDatas.Add(Parking(Table, "2_0", 2, 3));		// host table, guests queue at (1, 3)
-		data.parkingItemDatas.Add(Parking(Table, "1_0", 5, 2));		// table
-		data.parkingItemDatas.Add(Parking(Chair, "1_0", 4, 2));		// chair facing the table
-		data.parkingItemDatas.Add(Parking(Counter, "1_0", 7, 5));	// counter with 5 plates
+		StoreData data = Shop(
+			Parking(Table, "2_0", 2, 3),	// host table, guests queue at (1, 3)
+			Parking(Table, "1_0", 5, 2),	// table
+			Parking(Chair, "1_0", 4, 2),	// chair facing the table
+			Parking(Counter, "1_0", 7, 5));	// counter with 5 plates
 		data.productPoolDatas.Add(Pool(7, 5, 5));
-		SaveStoreData(data);
 		StaffOnDuty("waiter0");
-		BuildScene();
+		Open(data);
 		store.customerGenerationPerMin = 60f;
 
 		int coins = GameData.CurrentPlayerData.basicCoins;
@@ -87,24 +64,17 @@ public class StoreTests : GameTest
 	[Fact]
 	public void StoreDataSavedAndLoadedAgainHoldsTheSameItems()
 	{
-		StoreData data = new StoreData();
-		data.parkingItemDatas.Add(Parking(Table, "2_0", 2, 3));
-		data.parkingItemDatas.Add(Parking(Table, "1_0", 5, 2));
-		data.parkingItemDatas.Add(Parking(Chair, "1_0", 4, 2, 90f));
-		data.parkingItemDatas.Add(Parking(Counter, "1_0", 7, 5));
+		StoreData data = Shop(Parking(Table, "2_0", 2, 3), Parking(Table, "1_0", 5, 2), Parking(Chair, "1_0", 4, 2, 90f), Parking(Counter, "1_0", 7, 5));
 		data.productPoolDatas.Add(Pool(7, 5, 3));
 		data.popularity = 12f;
-		SaveStoreData(data);
-		BuildScene();
+		Open(data);
 
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
 		Assert.Equal(2, Store.GetNumParkingItems(Table, "1_0") + Store.GetNumParkingItems(Table, "2_0"));
 		Store.SaveCurrentStoreData(true, true, true);
 
-		LeaveStore();
+		Leave();
 		GameData.Init(ShopOwnerType.Player);
-		BuildScene();
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Open();
 
 		StoreData loaded = store.storeData;
 		Assert.Equal(12f, loaded.popularity);
@@ -118,8 +88,7 @@ public class StoreTests : GameTest
 	[Fact]
 	public void ItemBoughtInDesignModeIsPlacedRotatedStoredAndSoldBack()
 	{
-		BuildScene();
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Open();
 		int coins = GameData.CurrentPlayerData.basicCoins;
 		FurnishingSystem furnishing = store.furnishingSystem;
 		GridSystem floor = furnishing.gridSystems[0];
@@ -131,7 +100,7 @@ public class StoreTests : GameTest
 
 		// bought: put on the first free cells, paid on Buy
 		InventorySystem.SelectedMarketItem(Table, "1_0");
-		Table table = ItemsOfScene<Table>()[0];
+		Table table = ItemsOf<Table>()[0];
 		GridObject gridObject = table.GetComponent<GridObject>();
 		Assert.Same(gridObject, floor.getGrids()[0, 0].ownedGridObject);
 		Assert.Empty(store.tables);
@@ -160,7 +129,7 @@ public class StoreTests : GameTest
 
 		// placed again from storage
 		InventorySystem.SelectedMarketItem(Table, "1_0");
-		table = ItemsOfScene<Table>()[0];
+		table = ItemsOf<Table>()[0];
 		Click(FurishingItemPanel_ButtonType.Place);
 		Assert.Equal(0, InventorySystem.NumOfStoredItem("0_1_0"));
 		Assert.Equal(coins - 100, GameData.CurrentPlayerData.basicCoins);
@@ -183,11 +152,7 @@ public class StoreTests : GameTest
 	[Fact]
 	public void FloorExpandsWhenBought()
 	{
-		StoreData data = new StoreData();
-		data.parkingItemDatas.Add(Parking(Table, "1_0", 8, 6));
-		SaveStoreData(data);
-		BuildScene();
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Open(Parking(Table, "1_0", 8, 6));
 		int coins = GameData.CurrentPlayerData.basicCoins;
 		GridSystem floor = store.furnishingSystem.gridSystems[0];
 		Assert.Equal(9, floor.numRows);
@@ -211,13 +176,9 @@ public class StoreTests : GameTest
 	[Fact]
 	public void CountersTakeCookedDishesUntilFullAndOfflineSalesEmptyThemEvenly()
 	{
-		StoreData data = new StoreData();
-		data.parkingItemDatas.Add(Parking(Counter, "1_0", 7, 5));
-		data.parkingItemDatas.Add(Parking(Counter, "1_0", 7, 3));
+		StoreData data = Shop(Parking(Counter, "1_0", 7, 5), Parking(Counter, "1_0", 7, 3));
 		data.productPoolDatas.Add(Pool(7, 5, 4));
-		SaveStoreData(data);
-		BuildScene();
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Open(data);
 		Assert.Single(store.emptyProductCounters);
 
 		// as ProductCreator makes a dish
@@ -239,10 +200,7 @@ public class StoreTests : GameTest
 	[Fact]
 	public void NeighbourShopOpensFromTheFetchedSaveAndWritesNothing()
 	{
-		StoreData data = new StoreData();
-		data.parkingItemDatas.Add(Parking(Table, "2_0", 2, 3));
-		data.parkingItemDatas.Add(Parking(Chair, "1_0", 4, 2));
-		SaveStoreData(data);
+		SaveStoreData(Shop(Parking(Table, "2_0", 2, 3), Parking(Chair, "1_0", 4, 2)));
 		// the neighbour's files as ServerSyncController fetches them
 		string path = CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml";
 		ServerSyncController.NeighbourSaves["storeData_versioned.xml"] = GameSerializer.DeserializeObject<VersionedSave>(path, false, true);
@@ -250,9 +208,8 @@ public class StoreTests : GameTest
 		ServerSyncController.NeighbourSaves["StaffSaveDatas_versioned.xml"] = null;
 		File.Delete(path);
 		GameData.Init(ShopOwnerType.Neighbour);
-		BuildScene();
+		Open();
 
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
 		Assert.Single(store.hostTables);
 		Assert.Equal(1, Store.GetNumParkingItems(Chair, "1_0"));
 		Store.SaveCurrentStoreData(true, true, true);
@@ -264,9 +221,8 @@ public class StoreTests : GameTest
 	public void UnreadableStoreSaveOpensAnEmptyShopAndAsksForTheOnlineCopy()
 	{
 		File.WriteAllText(CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", "not a save");
-		BuildScene();
+		Open();
 
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
 		Assert.True(GameData.IsCriticalDataCorrupted);
 		Assert.Empty(store.storeData.parkingItemDatas);
 		Assert.Equal(9, store.storeData.numRow);
@@ -276,11 +232,7 @@ public class StoreTests : GameTest
 	[Fact]
 	public void DesignModeKeepsTheLastHostTableAndDropsAnItemNotBought()
 	{
-		StoreData data = new StoreData();
-		data.parkingItemDatas.Add(Parking(Table, "2_0", 2, 3));
-		SaveStoreData(data);
-		BuildScene();
-		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
+		Open(Parking(Table, "2_0", 2, 3));
 		int coins = GameData.CurrentPlayerData.basicCoins;
 		GridSystem floor = store.furnishingSystem.gridSystems[0];
 		SelectionSystem.DragToCancelSelection = false;
@@ -308,17 +260,6 @@ public class StoreTests : GameTest
 	//	Data
 	//============================================================================
 
-	static ParkingItemData Parking(string categoryIndex, string itemIndex, int row, int col, float angle = 0f)
-	{
-		ParkingItemData pid = new ParkingItemData();
-		pid.categoryIndex = categoryIndex;
-		pid.itemIndex = itemIndex;
-		pid.row = row;
-		pid.col = col;
-		pid.angle = new Vector3(0f, angle, 0f);
-		return pid;
-	}
-
 	static ProductPoolData Pool(int row, int col, int quantity)
 	{
 		ProductPoolData ppd = new ProductPoolData();
@@ -330,11 +271,6 @@ public class StoreTests : GameTest
 		ppd.row = row;
 		ppd.col = col;
 		return ppd;
-	}
-
-	static void SaveStoreData(StoreData data)
-	{
-		GameSerializer.SerializeObject<StoreData>(data, CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", true);
 	}
 
 	static StoreData LoadStoreData()
@@ -353,33 +289,13 @@ public class StoreTests : GameTest
 		return string.Join(" ", s);
 	}
 
-	static void StaffOnDuty(string staffID)
-	{
-		SerializableDictionary<string, StaffSaveData> saves = new SerializableDictionary<string, StaffSaveData>();
-		StaffSaveData ssd = new StaffSaveData();
-		ssd.staffID = staffID;
-		ssd.isOnDuty = true;
-		ssd.isFirstTimeOnDuty = true;
-		ssd.staffDutyState = StaffDutyState.Working;
-		ssd.workFinishTime = DateTime.Now.AddHours(3);
-		ssd.restFinishTime = DateTime.Now;
-		saves[staffID] = ssd;
-		GameSerializer.SerializeObject(saves, CrossPlatformManager.DocumentRoot() + "StaffSaveDatas_versioned.xml", true);
-	}
-
 	//============================================================================
 	//	Touches (what the touch layer and the panels send)
 	//============================================================================
 
 	static void Click(FurishingItemPanel_ButtonType type)
 	{
-		GameObject go = new GameObject("btn");
-		go.SetActive(false);
-		FurnishingItemPanel_Button btn = go.AddComponent<FurnishingItemPanel_Button>();
-		btn.furishingItemPanel_BtnType = type;
-		go.SetActive(true);
-		go.SendMessage("FingerBegin", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
-		UnityEngine.Object.DestroyImmediate(go);
+		Tap<FurnishingItemPanel_Button>("FingerBegin", b => b.furishingItemPanel_BtnType = type);
 	}
 
 	static void Select(GameObject item)
@@ -409,20 +325,5 @@ public class StoreTests : GameTest
 		Touch t = new Touch();
 		t.position = position;
 		return t;
-	}
-
-	static List<T> ItemsOf<T>() where T : Component
-	{
-		List<T> list = new List<T>();
-		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(T)))
-		{
-			list.Add((T)o);
-		}
-		return list;
-	}
-
-	static List<T> ItemsOfScene<T>() where T : Component
-	{
-		return ItemsOf<T>();
 	}
 }

@@ -385,12 +385,6 @@ public class SyncTests : GameTest
 		LoadScene.LoadLevel("syncWithServerSaving", false, false);
 	}
 
-	static void Tap(GameObject go)
-	{
-		go.SendMessage("FingerBegin", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
-		go.SendMessage("FingerEnd", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
-	}
-
 	[Fact]
 	public void NeighbourVisitedFromTheHudIsLikedAndTheLikeReachesItAfterGoingHome()
 	{
