@@ -11,9 +11,8 @@ using Status = ChallengeSystemController.ChallengeStartStatus;
 /// and the store's challenge pages), the "ChallengeGame" scene's objects built here as that scene
 /// would hold them, the data from Resources/XML.
 /// </summary>
-public class ChallengeTests : GameTest
+public class ChallengeTests : StoreSceneTest
 {
-	StoreScene scene;
 	ChallengeSystemController challenge;
 
 	// the "ChallengeGame" scene
@@ -92,7 +91,7 @@ public class ChallengeTests : GameTest
 
 		Assert.Equal(Status.StartTimeNotReached, challenge.canStartChallenge(Session.Long));
 		Assert.False(scene.longChallengePage.root_UI.activeSelf);
-		Assert.True(GameController.ManagePanelMaps[GameDialogPanelType.LongChallengeAvaiableTimeDialog].contentContainer.activeSelf);
+		Assert.True(Shown(GameDialogPanelType.LongChallengeAvaiableTimeDialog));
 		Assert.Equal(5000, GameData.CurrentPlayerData.basicCoins);
 		Assert.Equal("store", Application.loadedLevelName);
 		Assert.Empty(PlayerLoop.exceptions);
@@ -293,7 +292,7 @@ public class ChallengeTests : GameTest
 		GoHome();
 
 		ChallengeNewsViewController news = scene.challengeNews;
-		Assert.True(GameController.ManagePanelMaps[GameDialogPanelType.ChallengeNewsPaper].contentContainer.activeSelf);
+		Assert.True(Shown(GameDialogPanelType.ChallengeNewsPaper));
 		Assert.True(news.go_CategorySet.activeSelf);
 		Assert.False(news.go_MichelinSet.activeSelf);
 		Assert.Equal("NewProduct_1", news.tm_CategorySetTitle.text);
@@ -337,7 +336,50 @@ public class ChallengeTests : GameTest
 		List<GameObject> stars = scene.shopInfo.shopInfoStarBarController.go_Star;
 		Assert.Equal(new[] { true, true, false, false, false }, stars.ConvertAll(star => star.activeSelf).ToArray());
 		Assert.StartsWith("2", scene.shopInfo.product_TypeLvBarController.tm_NextLv.text);	// 0.75 to go at 0.5 a win
-		Assert.True(GameController.ManagePanelMaps[GameDialogPanelType.ShopStarInfo].contentContainer.activeSelf);
+		Assert.True(Shown(GameDialogPanelType.ShopStarInfo));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void VipBookShowsAMetGuestsBonusesAndTheKitchelinLevelThatUnlocksAnother()
+	{
+		SaveShortChallenge("staff_HP", new[] { 1, 1, 1 });
+		Boot();
+		OpenStore();
+		VIPSystem.VIPSave.numAppearances = new SerializableDictionary<string, int>();
+		VIPSystem.VIPSave.numAppearances["prefabs/customers/vip_1"] = 1;
+		VIPDialogController book = scene.vipBook;
+		VIPDialogSelectionBtn slot = book.vipSelectionBtn[0].GetComponent<VIPDialogSelectionBtn>();
+		scene.gameView.onGameViewBtnClicked(GameViewBtnType.CafeStarInfo);
+
+		// a guest a page: the first, met and unlocked at Kitchelin 1
+		Tap<ShopInfoBtn>("FingerBegin", b => { b.shopInfoViewController = scene.shopInfo; b.shopInfoBtnType = ShopInfoBtnType.VIPPage; });
+		Assert.False(Shown(GameDialogPanelType.ShopStarInfo));
+		Assert.True(Shown(GameDialogPanelType.VIPSelectionDialog));
+		Assert.Equal(Color.white, slot.btnIcon.material.color);
+		Assert.False(slot.go_Lock.activeSelf);
+		Tap(slot);
+		Assert.False(Shown(GameDialogPanelType.VIPSelectionDialog));
+		Assert.True(Shown(GameDialogPanelType.VIPInfoDialog));
+		VIPInfoController info = book.vipInfoController;
+		Assert.Equal("VIP_1", info.vipName.text);
+		Assert.Equal(new[] { "+30", "10", "+100%", "+50%", "+100%" }, Array.ConvertAll(new[] { info.tipsBar, info.expBar, info.customerFreqBar, info.eatingSpeedBar, info.refillFoodBar },
+			bar => bar.GetComponent<VIPInfoDisplay>().theDisplayValueText.text));
+		Assert.Equal(info.genInfoPos[4].transform.position, info.refillFoodBar.transform.position);
+
+		// back, and the next page: a guest never met, locked until Kitchelin 2
+		Tap<VIPDIalogBtn>("FingerBegin", b => { b.vipDialogController = book; b.vipDialogBtn = VIPDialogBtnType.InfoPageClose; });
+		Tap<VIPDIalogBtn>("FingerBegin", b => { b.vipDialogController = book; b.vipDialogBtn = VIPDialogBtnType.NextPage; });
+		Assert.False(Shown(GameDialogPanelType.VIPInfoDialog));
+		Assert.Equal("prefabs/customers/vip_2", slot.vipName);
+		Assert.Equal(Color.gray, slot.btnIcon.material.color);
+		Assert.True(slot.go_Lock.activeSelf);
+		Assert.Equal(new[] { true, true, false }, slot.star.ConvertAll(star => star.activeSelf).ToArray());
+		Assert.False(book.nextPageBtn.activeSelf);
+		Assert.True(book.prevPageBtn.activeSelf);
+		Tap(slot);
+		Assert.True(Shown(GameDialogPanelType.VIPSelectionDialog));
+		Assert.EndsWith("2", Panel(GameDialogPanelType.MsgDialog).contentContainer.GetComponent<GameDialogInfo>().description1.text);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 

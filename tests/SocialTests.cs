@@ -64,6 +64,15 @@ public class SocialTests : StoreSceneTest
 		return go.AddComponent<T>();
 	}
 
+	/// <summary>An item of the main menu, which the HUD's menu button opens.</summary>
+	static GameObject MenuItem(MainMenuBtnType type)
+	{
+		MainMenuBtn item = Button<MainMenuBtn>(type.ToString());
+		item.mainMenuBtnType = type;
+		item.mainMenuController = new GameObject("MainMenu").AddComponent<MainMenuController>();
+		return item.gameObject;
+	}
+
 	static GameObject OnOffButton(string name)
 	{
 		GameObject go = new GameObject(name);
@@ -154,6 +163,34 @@ public class SocialTests : StoreSceneTest
 	}
 
 	[Fact]
+	public void StreetGiftPaysThirtyPremiumCoinsOnceAndIsGoneAfterAReload()
+	{
+		scene = new StoreScene();
+		Open();
+		int premium = GameData.CurrentPlayerData.premiumCoins;
+		GameObject gift = scene.streetGift.giftObj;
+
+		Tap(gift);
+		Tap(gift);
+		PlayerLoop.RunFrame();
+
+		Assert.Equal(premium + 30, GameData.CurrentPlayerData.premiumCoins);
+		Assert.Equal(1, ServerSyncController.GetInstanceFromVersionedSave<GameStatistics>("GameStatisticsData_versioned.xml").numOfGetBonus);
+		Assert.True(gift == null);
+		GameObject particle = scene.streetGift.particleObj;
+		Assert.NotNull(particle);
+		Wait(2.1f);
+		Assert.True(particle == null);
+
+		// a new run: the saved count keeps the gift away
+		Leave();
+		scene = new StoreScene();
+		Open();
+		Assert.True(scene.streetGift.giftObj == null);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void StreetWithNoPathUnlockedYetSendsNobody()
 	{
 		EnviromentMovingObjSystem street = Make<EnviromentMovingObjSystem>("EnviromentMovingObjSystem");
@@ -202,12 +239,17 @@ public class SocialTests : StoreSceneTest
 	//	Store start, pause, resume and quit
 	//============================================================================
 
+	/// <summary>An Android run: UtilsAndroid holds the plug-in it finds on first use in such a run.</summary>
+	static void AndroidRun()
+	{
+		Application.platform = RuntimePlatform.Android;
+		typeof(UtilsAndroid).GetField("_plugin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new AndroidJavaClass("com.dratero.UtilsAndroid").CallStatic<AndroidJavaObject>("instance"));
+	}
+
 	[Fact]
 	public void PausedStoreSavesAndSchedulesTheRemindersTheOptionsAllowAndEveryResumeCountsALogin()
 	{
-		// an Android run: UtilsAndroid holds the plug-in it finds on first use in such a run
-		Application.platform = RuntimePlatform.Android;
-		typeof(UtilsAndroid).GetField("_plugin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new AndroidJavaClass("com.dratero.UtilsAndroid").CallStatic<AndroidJavaObject>("instance"));
+		AndroidRun();
 		scene = new StoreScene();
 		GameData.CurrentPlayerData.playerLevel = 8;
 		GameData.GameStatisticsDatas.isOpendLoginFBDialog = true;
@@ -433,10 +475,7 @@ public class SocialTests : StoreSceneTest
 	{
 		scene = new StoreScene();
 		Open();
-		MainMenuController menu = new GameObject("MainMenu").AddComponent<MainMenuController>();
-		MainMenuBtn optionsItem = Button<MainMenuBtn>("options");
-		optionsItem.mainMenuBtnType = MainMenuBtnType.Options;
-		optionsItem.mainMenuController = menu;
+		GameObject optionsItem = MenuItem(MainMenuBtnType.Options);
 		OptionsController options = Make<OptionsController>("Options");
 		options.sfxBtn = OnOffButton("sfx");
 		options.bgmBtn = OnOffButton("bgm");
@@ -449,7 +488,7 @@ public class SocialTests : StoreSceneTest
 
 		Tap(GameObject.Find("mainMenuBtn"));
 		Assert.True(Panel(GameDialogPanelType.MainMenuDialog).contentContainer.activeSelf);
-		Tap(optionsItem.gameObject);
+		Tap(optionsItem);
 		Assert.True(Panel(GameDialogPanelType.OptionsDialog).contentContainer.activeSelf);
 		Assert.Equal("ON", options.sfxBtn.GetComponentInChildren<TextMesh>().text);
 		Tap(sfx.gameObject);
@@ -464,6 +503,38 @@ public class SocialTests : StoreSceneTest
 		scene = new StoreScene();
 		Open();
 		Assert.False(AudioController.IsSoundOn());
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void StaffRemindersSwitchedOffOnTheNotificationPageAreNotScheduledOnPause()
+	{
+		AndroidRun();
+		scene = new StoreScene();
+		StaffOnDuty("waiter0");
+		Open();
+		GameObject notificationItem = MenuItem(MainMenuBtnType.Notification);
+		NotificationOptionsController options = Make<NotificationOptionsController>("NotificationOptions");
+		options.foodBtn = OnOffButton("food");
+		options.staffBtn = OnOffButton("staff");
+		options.gameObject.SetActive(true);
+		NotificationBtn staff = Button<NotificationBtn>("staffBtn");
+		staff.notificationBtnType = NotificationBtnType.Staff;
+		staff.notificationOptionsController = options;
+		Assert.Contains("StaffNotification", Log(() => PlayerLoop.SendApplicationPause(true)));
+		PlayerLoop.SendApplicationPause(false);
+
+		Tap(GameObject.Find("mainMenuBtn"));
+		Tap(notificationItem);
+		Assert.True(Shown(GameDialogPanelType.NotificationPanel));
+		Assert.Equal("ON", options.staffBtn.GetComponentInChildren<TextMesh>().text);
+		Tap(staff);
+
+		Assert.Equal("OFF", options.staffBtn.GetComponentInChildren<TextMesh>().text);
+		Assert.False(ServerSyncController.GetInstanceFromVersionedSave<OptionsData>("OptionsData_versioned.xml").staffNotification);
+		string log = Log(() => PlayerLoop.SendApplicationPause(true));
+		Assert.DoesNotContain("StaffNotification", log);
+		Assert.DoesNotContain("StaffRechargedNotification", log);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -482,14 +553,11 @@ public class SocialTests : StoreSceneTest
 		InputCafeNameBtn confirm = Button<InputCafeNameBtn>("confirm");
 		confirm.inputCafeNameBtnType = InputCafeNameBtnType.Confirm;
 		confirm.inputCafeNameViewController = naming;
-		MainMenuController menu = new GameObject("MainMenu").AddComponent<MainMenuController>();
-		MainMenuBtn rename = Button<MainMenuBtn>("rename");
-		rename.mainMenuBtnType = MainMenuBtnType.RenameCafe;
-		rename.mainMenuController = menu;
+		GameObject rename = MenuItem(MainMenuBtnType.RenameCafe);
 		PlayerLoop.RunFrame();
 
 		Tap(GameObject.Find("mainMenuBtn"));
-		Tap(rename.gameObject);
+		Tap(rename);
 		Assert.False(Panel(GameDialogPanelType.MainMenuDialog).contentContainer.activeSelf);
 		Assert.True(Panel(GameDialogPanelType.InputCafeName).contentContainer.activeSelf);
 		Wait(0.2f);

@@ -33,6 +33,8 @@ public class StoreScene
 	public ShortTermChallengeViewController shortChallengePage;
 	public LongTermChallengeViewController longChallengePage;
 	public ShopInfoViewController shopInfo;
+	public VIPDialogController vipBook;
+	public EnvironmentBonusSystem streetGift;
 	public ChallengeTutorialViewController challengeTutorial;
 	public ChallengeNewsViewController challengeNews;
 	/// <summary>
@@ -337,6 +339,10 @@ public class StoreScene
 		EnviromentSystem env = Add<EnviromentSystem>(order, "EnviromentSystem");
 		// the street's plot (XML/EnviromentData)
 		env.growPlace = new GameObject[] { Child(env.gameObject, "GrowPlace0", new Vector3(-4f, 0f, 10f)) };
+		streetGift = Add<EnvironmentBonusSystem>(order, "EnvironmentBonusSystem");
+		streetGift.giftObj = Child(streetGift.gameObject, "gift", new Vector3(-2f, 0f, 6f));
+		streetGift.giftObj.AddComponent<BoxCollider>();
+		streetGift.giftObj.AddComponent<EnvironmentBonusActiveBtn>().environmentBonusSystem = streetGift;
 
 		foreach (GameDialogPanelType type in new[] { GameDialogPanelType.MsgDialog, GameDialogPanelType.YesNoPanel,
 			GameDialogPanelType.NoticeBoard, GameDialogPanelType.OfflineEarning, GameDialogPanelType.PurchaseLoadingDialog,
@@ -478,16 +484,8 @@ public class StoreScene
 	static GameObject StaffCard(GameObject card)
 	{
 		StaffSelection ss = card.AddComponent<StaffSelection>();
-		ss.preparingBlockPage = Child(card, "preparing");
+		Wire(ss, 0);
 		ss.preparingBlockPage.SetActive(false);
-		ss.tm_staffName = Text(card, "name");
-		ss.tm_staffLv = Text(card, "lv");
-		ss.tm_hirePrice = Text(card, "hirePrice");
-		ss.ren_staffIcon = Child(card, "icon").AddComponent<Renderer>();
-		ss.go_hireSet = Child(card, "hireSet");
-		ss.go_hiredSet = Child(card, "hiredSet");
-		ss.go_recoverBtn = Child(card, "recover");
-		ss.go_wakeUpBtn = Child(card, "wakeUp");
 		return card;
 	}
 
@@ -495,21 +493,7 @@ public class StoreScene
 	{
 		GameObject go = Child(parent, name);
 		QuestViewController qvc = go.AddComponent<QuestViewController>();
-		qvc.descText = Text(go, "desc");
-		qvc.progressingText = Text(go, "progress");
-		qvc.coinText = Text(go, "coins");
-		qvc.pcoinText = Text(go, "pcoins");
-		qvc.expText = Text(go, "exp");
-		qvc.giftText = Text(go, "gift");
-		qvc.coinIcon = Child(go, "coinIcon");
-		qvc.pcoinIcon = Child(go, "pcoinIcon");
-		qvc.expIcon = Child(go, "expIcon");
-		qvc.giftIcon = Child(go, "giftIcon");
-		qvc.coinBgRen = qvc.coinIcon.AddComponent<Renderer>();
-		qvc.pcoinBgRen = qvc.pcoinIcon.AddComponent<Renderer>();
-		qvc.expBgRen = qvc.expIcon.AddComponent<Renderer>();
-		qvc.giftBgRen = qvc.giftIcon.AddComponent<Renderer>();
-		qvc.giftIconRen = Child(go, "giftImage").AddComponent<Renderer>();
+		Wire(qvc, 0);
 		return qvc;
 	}
 
@@ -626,15 +610,7 @@ public class StoreScene
 		slotLock.buyBtn.AddComponent<InventoryBuyLimitSlotBtn>().inventoryLimitedItemLock = slotLock;
 		GameObject slot = Child(bookGO, "slot");
 		InventoryItemSelectionInfo info = slot.AddComponent<InventoryItemSelectionInfo>();
-		info.coinIcon = Child(slot, "coin");
-		info.premiumCoinIcon = Child(slot, "premium");
-		info.storeIcon = Child(slot, "store");
-		info.lockLvBg = Child(slot, "lock");
-		info.itemname = Text(slot, "name");
-		info.itemPrice = Text(slot, "price");
-		info.numOfStored = Text(slot, "stored");
-		info.unlockLvText = Text(slot, "unlock");
-		info.ItemIcon = Child(slot, "icon").AddComponent<Renderer>();
+		Wire(info, 0);
 		slot.AddComponent<Renderer>();
 		slot.AddComponent<BoxCollider>();
 		InventoryItemSelectionBtn slotBtn = slot.AddComponent<InventoryItemSelectionBtn>();
@@ -689,19 +665,9 @@ public class StoreScene
 		{
 			GameObject slot = Button(page, "slot" + i);
 			ProductBookSelectionInfo info = slot.AddComponent<ProductBookSelectionInfo>();
-			info.productName = Text(slot, "name");
-			info.productionFee = Text(slot, "fee");
-			info.expGain = Text(slot, "exp");
-			info.coinsEarn = Text(slot, "coins");
-			info.preparationTime = Text(slot, "time");
-			info.numPlatesPerPreparation = Text(slot, "plates");
-			info.lvDisplay = Text(slot, "lv");
-			info.unlockLvDisplayText = Text(slot, "unlock");
-			info.productIcon = Child(slot, "icon").AddComponent<Renderer>();
-			info.lvBar = Child(slot, "lvBar");
-			info.lvLock = Child(slot, "lock");
-			info.lvLock.AddComponent<Renderer>();
 			info.productLvRating = new GameObject[3];
+			Wire(info, 0);
+			info.lvLock.AddComponent<Renderer>();
 			for (int j = 0; j < 3; j++)
 			{
 				info.productLvRating[j] = Child(slot, "star" + j);
@@ -830,6 +796,7 @@ public class StoreScene
 		}
 
 		Prefab("prefabs/visual/particle_refill_counter");
+		Prefab("particle/event/particle_gift");
 		GameObject heart = Prefab("prefabs/visual/particle_heart");
 		heart.AddComponent<ParticleEmitter>();
 
@@ -854,6 +821,7 @@ public class StoreScene
 		RobotPrefab("prefabs/furniture/coinRobot", FunctionalItemType.PickAllCoins, 9);
 		RobotPrefab("prefabs/furniture/trashRobot", FunctionalItemType.CleanGarbage, 10);
 		CustomerPrefab("prefabs/customers/vip_1");
+		CustomerPrefab("prefabs/customers/vip_2");
 
 		CoinsDisplayPrefab("prefabs/visual/coinsDisplay");
 		CoinsDisplayPrefab("prefabs/visual/premiumCoinsDisplay");
@@ -1138,6 +1106,8 @@ public class StoreScene
 			shopInfo.shopInfoStarBarController.go_Star.Add(Child(shopInfo.shopInfoStarBarController.gameObject, "star" + i));
 		}
 
+		BuildVIPBook(order);
+
 		challengeTutorial = Add<ChallengeTutorialViewController>(order, "ChallengeTutorial");
 		challengeTutorial.shortTermChallengeViewController = shortChallengePage;
 		challengeTutorial.longTermChallengeViewController = longChallengePage;
@@ -1172,6 +1142,43 @@ public class StoreScene
 		challengeNews.vipNewsInfo = new List<NewsValueInfo> { new NewsValueInfo { name = "VIP_NEWS", background = "news_vip" } };
 		Wire(challengeNews, 0);
 		Child(challengeNews.gameObject, "controller").AddComponent<ChallengeNewsController>().challengeNewsViewController = challengeNews;
+	}
+
+	/// <summary>
+	/// The VIP book: a guest a page (a slot with its icon, three stars and a lock), and the info page
+	/// with a bar per bonus.
+	/// </summary>
+	void BuildVIPBook(List<GameObject> order)
+	{
+		GameDialogPanel selection = Dialog(order, GameDialogPanelType.VIPSelectionDialog);
+		Dialog(order, GameDialogPanelType.VIPInfoDialog);
+		vipBook = Add<VIPDialogController>(order, "VIPDialog");
+		vipBook.enableColor = Color.white;
+		vipBook.disableColor = Color.gray;
+		vipBook.displayPageIcon = Prefab("test/vipPageIcon");
+		vipBook.displayPageIcon.AddComponent<DisplayPageIcon>();
+		vipBook.displaySelectPageIcon = Prefab("test/vipSelectedPageIcon");
+		vipBook.displaySelectPageIcon.AddComponent<DisplayPageIcon>();
+		VIPDialogSelectionBtn slot = Child(selection.contentContainer, "slot").AddComponent<VIPDialogSelectionBtn>();
+		slot.vipDialogController = vipBook;
+		slot.star = new List<GameObject> { Child(slot.gameObject, "star0"), Child(slot.gameObject, "star1"), Child(slot.gameObject, "star2") };
+		Wire(slot, 0);
+		vipBook.vipSelectionBtn = new GameObject[] { slot.gameObject };
+		VIPInfoController info = Child(vipBook.gameObject, "info").AddComponent<VIPInfoController>();
+		foreach (string bar in new[] { "expBar", "tipsBar", "customerFreqBar", "refillFoodBar", "eatingSpeedBar" })
+		{
+			GameObject go = Child(info.gameObject, bar);
+			go.AddComponent<VIPInfoDisplay>().theDisplayValueText = Text(go, "value");
+			typeof(VIPInfoController).GetField(bar).SetValue(info, go);
+		}
+		info.genInfoPos = new GameObject[5];
+		for (int i = 0; i < 5; i++)
+		{
+			info.genInfoPos[i] = Child(info.gameObject, "place" + i, new Vector3(0f, -i, 0f));
+		}
+		Wire(info, 0);
+		vipBook.vipInfoController = info;
+		Wire(vipBook, 0);
 	}
 
 	public static List<ChallengeRewardInfo> RewardSlots(GameObject parent, int n)
