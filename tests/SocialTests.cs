@@ -26,13 +26,6 @@ public class SocialTests : StoreSceneTest
 		base.Dispose();
 	}
 
-	/// <summary>Runs frames until the store is loaded again, for this owner, its props generated.</summary>
-	bool Reopened(ShopOwnerType owner)
-	{
-		Store left = scene.store;
-		return PlayerLoop.RunUntil(() => scene.store != left && scene.store && GameData.StoreOwnerType == owner && scene.store.areAllPropsGenerated, 200);
-	}
-
 	/// <summary>What the game writes to the log (the device plug-ins' stand-ins log their calls) while a runs.</summary>
 	static string Log(Action a)
 	{

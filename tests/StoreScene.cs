@@ -143,6 +143,14 @@ public class StoreScene
 		return go;
 	}
 
+	/// <summary>A dot of a book's page bar.</summary>
+	static GameObject PageIcon(string path)
+	{
+		GameObject icon = Prefab(path);
+		icon.AddComponent<DisplayPageIcon>();
+		return icon;
+	}
+
 	static TweenElement[] Tweens(GameObject parent, int n)
 	{
 		TweenElement[] te = new TweenElement[n];
@@ -178,7 +186,8 @@ public class StoreScene
 	}
 
 	//============================================================================
-	//	The first scene ("initialization") keeps these
+	//	The first scene ("initialization") keeps these: the Player's builder makes them, with the
+	//	challenge settings below
 	//============================================================================
 
 	static void FirstScene()
@@ -275,10 +284,8 @@ public class StoreScene
 		staffBook.selectionRd = new Renderer[0];
 		staffBook.selectionPrepareRd = new Renderer[0];
 		staffBook.displayBar = Child(staffBook.gameObject, "pageBar");
-		staffBook.displayPageIcon = Prefab("test/staffPageIcon");
-		staffBook.displayPageIcon.AddComponent<DisplayPageIcon>();
-		staffBook.displaySelectPageIcon = Prefab("test/staffSelectedPageIcon");
-		staffBook.displaySelectPageIcon.AddComponent<DisplayPageIcon>();
+		staffBook.displayPageIcon = PageIcon("test/staffPageIcon");
+		staffBook.displaySelectPageIcon = PageIcon("test/staffSelectedPageIcon");
 		staffBook.nextPageBtn = Child(staffBook.gameObject, "next");
 		staffBook.prevPageBtn = Child(staffBook.gameObject, "prev");
 		productSystem = Add<ProductSystem>(order, "ProductSystem");
@@ -641,10 +648,8 @@ public class StoreScene
 		book.previousPage = Child(page, "previous");
 		book.nextPage = Child(page, "next");
 		book.displayBar = Child(page, "pageBar");
-		book.displayPageIcon = Prefab("test/pageIcon");
-		book.displayPageIcon.AddComponent<DisplayPageIcon>();
-		book.displaySelectPageIcon = Prefab("test/selectedPageIcon");
-		book.displaySelectPageIcon.AddComponent<DisplayPageIcon>();
+		book.displayPageIcon = PageIcon("test/pageIcon");
+		book.displaySelectPageIcon = PageIcon("test/selectedPageIcon");
 		book.categorySelection = new GameObject[5];
 		book.selectedCategoryMat = new Material[5];
 		book.unselectedCategoryMat = new Material[5];
@@ -1155,10 +1160,8 @@ public class StoreScene
 		vipBook = Add<VIPDialogController>(order, "VIPDialog");
 		vipBook.enableColor = Color.white;
 		vipBook.disableColor = Color.gray;
-		vipBook.displayPageIcon = Prefab("test/vipPageIcon");
-		vipBook.displayPageIcon.AddComponent<DisplayPageIcon>();
-		vipBook.displaySelectPageIcon = Prefab("test/vipSelectedPageIcon");
-		vipBook.displaySelectPageIcon.AddComponent<DisplayPageIcon>();
+		vipBook.displayPageIcon = PageIcon("test/vipPageIcon");
+		vipBook.displaySelectPageIcon = PageIcon("test/vipSelectedPageIcon");
 		VIPDialogSelectionBtn slot = Child(selection.contentContainer, "slot").AddComponent<VIPDialogSelectionBtn>();
 		slot.vipDialogController = vipBook;
 		slot.star = new List<GameObject> { Child(slot.gameObject, "star0"), Child(slot.gameObject, "star1"), Child(slot.gameObject, "star2") };

@@ -35,6 +35,13 @@ public abstract class StoreSceneTest : GameTest
 		Assert.True(PlayerLoop.RunUntil(() => store.areAllPropsGenerated, 100));
 	}
 
+	/// <summary>Runs frames until the store is loaded again, for this owner, its props generated.</summary>
+	protected bool Reopened(ShopOwnerType owner)
+	{
+		Store left = scene.store;
+		return PlayerLoop.RunUntil(() => scene.store != left && scene.store && GameData.StoreOwnerType == owner && scene.store.areAllPropsGenerated, 200);
+	}
+
 	/// <summary>The shop saved with this data, opened, its items generated.</summary>
 	protected void Open(StoreData data)
 	{

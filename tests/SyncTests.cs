@@ -72,10 +72,9 @@ public sealed class GameServerProcess : IDisposable
 /// Saves and the jobs that sync through the game server: cloud save, neighbour visits, likes and the
 /// sister game's save transfer.
 /// </summary>
-public class SyncTests : GameTest
+public class SyncTests : StoreSceneTest
 {
 	protected GameServerProcess server;
-	protected StoreScene scene;
 
 	public SyncTests()
 	{
@@ -85,10 +84,6 @@ public class SyncTests : GameTest
 
 	public override void Dispose()
 	{
-		if (scene != null && scene.store)
-		{
-			scene.Leave();
-		}
 		base.Dispose();
 		ResetSyncStatics();
 		server?.Dispose();
@@ -317,13 +312,6 @@ public class SyncTests : GameTest
 			}
 		};
 		Assert.True(!waitForProps || PlayerLoop.RunUntil(() => scene.store && scene.store.areAllPropsGenerated, 100));
-	}
-
-	/// <summary>Runs frames until the store is loaded again, for this owner, its props generated.</summary>
-	protected bool Reopened(ShopOwnerType owner)
-	{
-		Store left = scene.store;
-		return PlayerLoop.RunUntil(() => scene.store != left && scene.store && GameData.StoreOwnerType == owner && scene.store.areAllPropsGenerated, 200);
 	}
 
 	[Fact]
