@@ -542,6 +542,47 @@ public class SyncTests : StoreSceneTest
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
+	//============================================================================
+	//	The sister game's save transfer
+	//============================================================================
+
+	/// <summary>
+	/// Fetching the sister game's saves runs only in one other store build (the bundle id in
+	/// ConvertPetCafeSaveToDinerCity); the saves that fetch leaves are handed over as it leaves them.
+	/// </summary>
+	[Fact]
+	public void SisterGameSavesAreValuedAndPaidAsABonus()
+	{
+		scene = new StoreScene();
+		PlayerData sister = DefaultPlayer();
+		sister.basicCoins = 1000;
+		sister.premiumCoins = 10;
+		StoreData sisterShop = new StoreData();
+		sisterShop.numCols = 9;
+		sisterShop.parkingItemDatas.Add(new ParkingItemData { categoryIndex = "0", itemIndex = "1_0" });
+		SerializableDictionary<string, int> stored = new SerializableDictionary<string, int>();
+		stored["0_2_0"] = 1;
+		Dictionary<string, VersionedSave> fetched = ConvertPetCafeSaveToDinerCity.PetCafeVersionedSaves;
+		fetched.Clear();
+		fetched["playerData_versioned.xml"] = GameSerializer.DeserializeObject2<VersionedSave>(VersionedSaveText(sister, 7));
+		fetched["storeData_versioned.xml"] = GameSerializer.DeserializeObject2<VersionedSave>(VersionedSaveText(sisterShop, 7));
+		fetched["InventoryStoreDatas_versioned.xml"] = GameSerializer.DeserializeObject2<VersionedSave>(VersionedSaveText(stored, 7));
+		fetched["StaffSaveDatas_versioned.xml"] = GameSerializer.DeserializeObject2<VersionedSave>(VersionedSaveText(new SerializableDictionary<string, StaffSaveData>(), 7));
+		OpenStore();
+		new GameObject("PetCafeSaveMarketValueConverter").AddComponent<PetCafeSaveMarketValueConverter>();
+		int coins = GameData.CurrentPlayerData.basicCoins, premium = GameData.CurrentPlayerData.premiumCoins;
+
+		PetCafeSaveMarketValueConverter.GetPetCafeBonus();
+		PlayerLoop.RunFrames(3);
+		// (table 100 + stored host table 200 + 1000 coins) x 0.6; 10 premium coins x 0.6
+		Assert.Equal(coins + 780, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(premium + 6, GameData.CurrentPlayerData.premiumCoins);
+		Assert.True(ServerSyncController.GetInstanceFromVersionedSave<GameStatistics>("GameStatisticsData_versioned.xml").isSisterGameSaveConverted);
+		Assert.True(Shown(GameDialogPanelType.PetCafeBonusDialog));
+		fetched.Clear();
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
 	[Fact]
 	public void NetworkIconShowsWhetherTheServerAnswers()
 	{
