@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class CafeTests : StoreSceneTest
 {
-	const string Table = "0", Chair = "1", HostTable = "0", Counter = "7", Appliance = "6", Robot = "3", Dish = "13";
+	const string Table = "0", Counter = "7", Appliance = "6", Robot = "3", Dish = "13";
 
 	public CafeTests()
 	{
@@ -272,6 +272,11 @@ public class CafeTests : StoreSceneTest
 		{
 			CoinsRewardCreator.CreateRewardCoin(at, RewardType.Online, floor);
 		}
+		// the magnet lies idle until its button is touched
+		CoinsReward far = floor.GetComponentsInChildren<CoinsReward>()[1];
+		Vector3 farAt = far.transform.position;
+		Wait(2f);
+		Assert.Equal(farAt, far.transform.position);
 		PlayerData player = GameData.CurrentPlayerData;
 		int before = player.basicCoins + 100 * player.premiumCoins;
 		int worth = 0;
@@ -454,21 +459,6 @@ public class CafeTests : StoreSceneTest
 	//	Scene, data and touches
 	//============================================================================
 
-	/// <summary>A counter at (row, col) stocked with plates of the omelette.</summary>
-	static StoreData Stock(StoreData data, int row, int col, int quantity)
-	{
-		ProductPoolData ppd = new ProductPoolData();
-		ppd.poolCategoryIndex = "10";
-		ppd.poolItemIndex = "2_0";
-		ppd.lifeCycleCategoryIndex = Dish;
-		ppd.lifeCycleItemIndex = "1_0";
-		ppd.quantity = quantity;
-		ppd.row = row;
-		ppd.col = col;
-		data.productPoolDatas.Add(ppd);
-		return data;
-	}
-
 	/// <summary>An omelette in the stage given, on the appliance at (row, col).</summary>
 	static StoreData Cooking(StoreData data, int row, int col, int cycleIndex)
 	{
@@ -480,23 +470,6 @@ public class CafeTests : StoreSceneTest
 		plcd.col = col;
 		data.productLifeCycleDatas.Add(plcd);
 		return data;
-	}
-
-	/// <summary>
-	/// Host table (guests queue at (1, 3)), a table with a chair facing it, a counter at (7, 5).
-	/// </summary>
-	static StoreData ServingShop()
-	{
-		return Shop(Parking(HostTable, "2_0", 2, 3), Parking(Table, "1_0", 5, 2), Parking(Chair, "1_0", 4, 2), Parking(Counter, "1_0", 7, 5));
-	}
-
-	/// <summary>With waiter0 on duty; the shop opened, a guest a second.</summary>
-	void OpenServingShop(StoreData data)
-	{
-		StaffOnDuty("waiter0");
-		Open(data);
-		store.customerGenerationPerMin = 60f;
-		Assert.True(PlayerLoop.RunUntil(() => store.state == StoreState.Running, 2000), "the shop opens");
 	}
 
 	/// <summary>
@@ -512,13 +485,7 @@ public class CafeTests : StoreSceneTest
 
 	static GameObject Button<T>(Predicate<T> which) where T : Component
 	{
-		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(T)))
-		{
-			if (which((T)o))
-			{
-				return ((T)o).gameObject;
-			}
-		}
-		return null;
+		T found = ItemsOf<T>().Find(which);
+		return found ? found.gameObject : null;
 	}
 }

@@ -419,13 +419,8 @@ public class ChallengeTests : StoreSceneTest
 	[Fact]
 	public void ShopMatchWeighsTheShopsPlacedItemsByTheirMarketValue()
 	{
-		StoreData data = new StoreData();
-		foreach (string item in new[] { "0_2_0", "0_1_0", "1_1_0", "7_1_0" })	// 200 + 100 + 50 + 150
-		{
-			SimpleItemData id = StoreScene.Item(item);
-			data.parkingItemDatas.Add(new ParkingItemData { categoryIndex = id.categoryIndex, itemIndex = id.itemIndex, row = 2 + data.parkingItemDatas.Count, col = 3 });
-		}
-		GameSerializer.SerializeObject(data, CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", true);
+		// 200 + 100 + 50 + 150
+		SaveStoreData(Shop(Parking("0", "2_0", 2, 3), Parking("0", "1_0", 3, 3), Parking("1", "1_0", 4, 3), Parking("7", "1_0", 5, 3)));
 		SaveShortChallenge("env_value");
 		Boot();
 		OpenStore();

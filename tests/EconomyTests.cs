@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -28,7 +26,6 @@ public class EconomyTests : StoreSceneTest
 			Parking("1", "1_0", 4, 2));	// chair
 		store.customerGenerationPerMin = 60f;
 		Assert.True(PlayerLoop.RunUntil(() => store.customers.Count > 0, 400), "a guest comes in");
-		int version = SavedStoreVersion();
 
 		Tap<GameViewBtn>("FingerEnd", b => { b.gameView = scene.gameView; b.gameViewBtnType = GameViewBtnType.DesignMenu; });
 		PlayerLoop.RunFrame();
@@ -37,7 +34,7 @@ public class EconomyTests : StoreSceneTest
 		Assert.Equal(InventoryDisplayMode.Open, InventorySystem.CurrentInventoryDisplayMode);
 		Assert.Empty(store.customers);
 		Assert.Empty(ItemsOf<Customer>());
-		version = SavedStoreVersion();
+		int version = SavedStoreVersion();
 
 		Tap<InventoryBtn>("FingerBegin", b => { b.inventoryBookController = scene.inventory.inventoryBookController; b.inventoryBtnType = InventoryBtnType.Close; });
 

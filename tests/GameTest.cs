@@ -54,6 +54,17 @@ public abstract class GameTest : IDisposable
 		go.SendMessage("FingerEnd", new FingerTouch(), SendMessageOptions.DontRequireReceiver);
 	}
 
+	/// <summary>One finger in the phase at the position, for a frame of the player loop.</summary>
+	protected static void TouchFrame(TouchPhase phase, Vector2 position, Vector2 delta = default(Vector2))
+	{
+		Touch t = new Touch();
+		t.phase = phase;
+		t.position = position;
+		t.deltaPosition = delta;
+		Input.touches = new Touch[] { t };
+		PlayerLoop.RunFrame();
+	}
+
 	protected static void Tap(Component c)
 	{
 		Tap(c.gameObject);

@@ -38,38 +38,12 @@ public class InputAudioTests : GameTest
 
 	static readonly Vector2 Centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
 
-	static void touch(TouchPhase phase, Vector2 pos, Vector2 delta)
-	{
-		Touch t = new Touch();
-		t.fingerId = 0;
-		t.phase = phase;
-		t.position = pos;
-		t.deltaPosition = delta;
-		Input.touches = new Touch[] { t };
-		PlayerLoop.RunFrame();
-	}
-
 	static void tap(Vector2 down, Vector2 up)
 	{
-		touch(TouchPhase.Began, down, new Vector2(0, 0));
-		touch(TouchPhase.Ended, up, new Vector2(0, 0));
+		TouchFrame(TouchPhase.Began, down);
+		TouchFrame(TouchPhase.Ended, up);
 		Input.touches = new Touch[0];
 		PlayerLoop.RunFrame();
-	}
-
-	[Fact]
-	public void TapOnCloseButtonClosesItsPanel()
-	{
-		makeFingerManager(makeCamera(), 0, -1);
-		GameObject panel = new GameObject("panel");
-		makeCloseBtn(panel, Vector3.zero, 0);
-
-		tap(Centre, Centre);
-
-		// GeneralCloseBtn declares FingerEnd() without the FingerTouch; GUI3D_Button's own
-		// FingerEnd(FingerTouch) must not take the message from it.
-		Assert.False(panel.activeSelf);
-		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	[Fact]
@@ -98,8 +72,11 @@ public class InputAudioTests : GameTest
 
 		tap(Centre, Centre);
 
+		// GeneralCloseBtn declares FingerEnd() without the FingerTouch; GUI3D_Button's own
+		// FingerEnd(FingerTouch) must not take the message from it.
 		Assert.False(dialog.activeSelf);
 		Assert.True(facilityPanel.activeSelf);
+		Assert.Empty(PlayerLoop.exceptions);
 
 		// A touch that misses the UI reaches the facility, unless the store switched it off.
 		dialog.SetActive(true);
@@ -128,9 +105,9 @@ public class InputAudioTests : GameTest
 
 	static void drag(Vector2 delta, int frames)
 	{
-		touch(TouchPhase.Began, new Vector2(100, 100), new Vector2(0, 0));
-		for (int i = 0; i < frames; i++) touch(TouchPhase.Moved, new Vector2(100, 100), delta);
-		touch(TouchPhase.Ended, new Vector2(100, 100), new Vector2(0, 0));
+		TouchFrame(TouchPhase.Began, new Vector2(100, 100));
+		for (int i = 0; i < frames; i++) TouchFrame(TouchPhase.Moved, new Vector2(100, 100), delta);
+		TouchFrame(TouchPhase.Ended, new Vector2(100, 100));
 		Input.touches = new Touch[0];
 		PlayerLoop.RunFrames(200);
 	}
@@ -185,30 +162,6 @@ public class InputAudioTests : GameTest
 		button.AddComponent<BoxCollider>().size = new Vector3(2000, 2000, 1);
 		drag(new Vector2(10, 10), 5);
 		Assert.Equal(Vector3.zero, orbit.cameraPanAgent.transform.position);
-	}
-
-	[Fact]
-	public void ActiveMagnetPullsCoinsInRangeOnly()
-	{
-		// RewardMagnet's magnet: coins sit on layer 9.
-		Magnetic magnetic = new GameObject("magnet").AddComponent<Magnetic>();
-		magnetic.layers = 1 << 9;
-		GameObject near = new GameObject("nearCoin");
-		near.layer = 9;
-		near.transform.position = new Vector3(3, 0, 0);
-		near.AddComponent<BoxCollider>();
-		GameObject far = new GameObject("farCoin");
-		far.layer = 9;
-		far.transform.position = new Vector3(20, 0, 0);
-		far.AddComponent<BoxCollider>();
-
-		PlayerLoop.RunFrames(10);
-		Assert.Equal(3f, near.transform.position.x);
-
-		magnetic.activate(true);
-		PlayerLoop.RunFrames(100);
-		Assert.Equal(Vector3.zero, near.transform.position);
-		Assert.Equal(20f, far.transform.position.x);
 	}
 
 	[Fact]

@@ -42,23 +42,6 @@ public class NavigationTests : GameTest
 		return go;
 	}
 
-	// The CheckPathHelper prefab that PathChecker and StaffPathChecker instantiate.
-	private static CheckPathHelper checkPathHelperPrefab()
-	{
-		GameObject go = new GameObject("CheckPathHelper");
-		Resources.Register("CheckPathHelper", go);
-		NavigationAgentComponent nav = go.AddComponent<NavigationAgentComponent>();
-		Interaction_RequestOnce once = go.AddComponent<Interaction_RequestOnce>();
-		// serialized arrays are empty, never null
-		once.m_patrolNodes = new GameObject[0];
-		once.m_plannerIDs = new string[0];
-		CheckPathHelper helper = go.AddComponent<CheckPathHelper>();
-		helper.navigationAgent = nav;
-		helper.pathAgent = nav;
-		helper.patrolAgent = once;
-		return helper;
-	}
-
 	[Fact]
 	public void PatrolAgentWalksAroundAWallToItsNodeAndArrives()
 	{
@@ -119,7 +102,7 @@ public class NavigationTests : GameTest
 
 		PathChecker checker = new GameObject("PathChecker").AddComponent<PathChecker>();
 		checker.transform.position = new Vector3(1f, 0f, 1f);
-		checker.p_checkPathHelp = checkPathHelperPrefab();
+		checker.p_checkPathHelp = StoreScene.CheckPathHelperPrefab();
 		checker.init(9f, 9f);
 		bool? checkedAll = null;
 		checker.onPathsChecked += delegate(bool anyPathIsChecked) { checkedAll = anyPathIsChecked; };
@@ -141,7 +124,7 @@ public class NavigationTests : GameTest
 		GameObject table = obstacle(6, 6, 6, 6);
 		PlayerLoop.RunFrame();
 		PathGridComponent grid = Object.FindObjectOfType(typeof(PathGridComponent)) as PathGridComponent;
-		CheckPathHelper helper = Object.Instantiate(checkPathHelperPrefab(), Vector3.zero, Quaternion.identity) as CheckPathHelper;
+		CheckPathHelper helper = Object.Instantiate(StoreScene.CheckPathHelperPrefab(), Vector3.zero, Quaternion.identity) as CheckPathHelper;
 		List<KeyValuePair<Vector3, bool>> results = new List<KeyValuePair<Vector3, bool>>();
 		List<Vector3> blocked = new List<Vector3>();
 		helper.OnPathRequestComplete += delegate(IPathRequestQuery request, bool succeed) { results.Add(new KeyValuePair<Vector3, bool>(request.GetGoalPos(), succeed)); };

@@ -74,14 +74,6 @@ public class SocialTests : StoreSceneTest
 		return go;
 	}
 
-	/// <summary>A prefab as Resources would hold it.</summary>
-	static GameObject Prefab(string path)
-	{
-		GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-		Resources.Register(path, go);
-		return go;
-	}
-
 	//============================================================================
 	//	Intro comic (scene "story")
 	//============================================================================
@@ -102,7 +94,7 @@ public class SocialTests : StoreSceneTest
 		comic.comicType = new ComicType[3];
 		for (int i = 0; i < 3; i++)
 		{
-			Prefab("comic/page" + i);
+			StoreScene.Prefab("comic/page" + i);
 			comic.comicType[i] = new ComicType();
 			comic.comicType[i].comicPath = "comic/page" + i;
 			comic.comicType[i].comicTypeAudio = new List<ComicTypeAudio>();
@@ -115,13 +107,13 @@ public class SocialTests : StoreSceneTest
 		PlayerLoop.RunFrame();
 
 		Assert.True(AudioController.IsSoundOn());
-		Assert.Equal("page0(Clone)", comic.comicObj.name);
+		Assert.Equal("comic/page0(Clone)", comic.comicObj.name);
 		Assert.False(previous.activeSelf);
 		Tap(next);
-		Assert.Equal("page1(Clone)", comic.comicObj.name);
+		Assert.Equal("comic/page1(Clone)", comic.comicObj.name);
 		Assert.True(previous.activeSelf);
 		Tap(previous);
-		Assert.Equal("page0(Clone)", comic.comicObj.name);
+		Assert.Equal("comic/page0(Clone)", comic.comicObj.name);
 		Tap(next);
 		Tap(next);
 		Assert.Equal(0, PlayerPrefs.GetInt("FinishStory", 0));
@@ -345,9 +337,11 @@ public class SocialTests : StoreSceneTest
 		Assert.Single(scene.store.hostTables);
 		Assert.Equal(1, Store.GetNumParkingItems("1", "1_0"));
 		string playerSave = File.ReadAllText(CrossPlatformManager.DocumentRoot() + "playerData_versioned.xml");
+		string storeSave = File.ReadAllText(CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml");
 		GameData.SavePlayerData();
 		Store.SaveCurrentStoreData(true, true, true);
 		Assert.Equal(playerSave, File.ReadAllText(CrossPlatformManager.DocumentRoot() + "playerData_versioned.xml"));
+		Assert.Equal(storeSave, File.ReadAllText(CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml"));
 
 		Tap(scene.gameView.homeBtn);
 		Assert.True(Reopened(ShopOwnerType.Player), "home again");

@@ -242,15 +242,6 @@ public class StaffTests : StoreSceneTest
 	//	Scene pieces, touches and data
 	//============================================================================
 
-	static void TouchFrame(TouchPhase phase, Vector2 position)
-	{
-		Touch t = new Touch();
-		t.phase = phase;
-		t.position = position;
-		Input.touches = new Touch[] { t };
-		PlayerLoop.RunFrame();
-	}
-
 	static StaffData StaffManagerData(string staffID)
 	{
 		StaffData[] all = GameSerializer.DeserializeObject2<StaffData[]>(((TextAsset)Resources.Load("XML/StaffData")).text);

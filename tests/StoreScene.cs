@@ -770,18 +770,7 @@ public class StoreScene
 		asi.pt_actionNote = counterSelectable.transform;
 		pc.actionSelectableItem = asi;
 
-		PoolPrefab("prefabs/products/dishPool_1", "DISH_1");
-
-		GameObject lifeCycle = Prefab("prefabs/products/dish_1");
-		GameObject lifeCyclePool = Child(lifeCycle, "pool");
-		ProductLifeCycle plc = lifeCycle.AddComponent<ProductLifeCycle>();
-		plc.productPool = lifeCyclePool.AddComponent<ProductPool>();
-		plc.productPool.product = Child(lifeCyclePool, "dish").AddComponent<Product>();
-		plc.productPool.product.productData = plc.productPool.product.gameObject.AddComponent<ProductData>();
-		plc.productProgresses = new ProductProgress[] { Prefab("test/progress0").AddComponent<ProductProgress>(), Prefab("test/progress1").AddComponent<ProductProgress>() };
-		plc.voidedProductProgress = Prefab("test/voided").AddComponent<ProductProgress>();
-
-		foreach (string staffID in new[] { "waiter0", "waiter1", "waiter2" })
+		foreach (string staffID in new[] { "waiter0", "waiter2" })
 		{
 			GameObject staff = Prefab("prefabs/staffs/" + staffID);
 			GameObject carry = Child(staff, "carry", new Vector3(0f, 1f, 0.3f));
@@ -795,38 +784,62 @@ public class StoreScene
 			s.renderer = staff.AddComponent<Renderer>();
 		}
 		Prefab("prefabs/visual/particle_sleeping");
-		foreach (string page in new[] { "staffNews", "productNews", "storeNews", "questNews", "urlNews" })
-		{
-			Prefab("prefabs/news/" + page);
-		}
+		Prefab("prefabs/news/staffNews");
 
 		Prefab("prefabs/visual/particle_refill_counter");
 		Prefab("particle/event/particle_gift");
 		GameObject heart = Prefab("prefabs/visual/particle_heart");
 		heart.AddComponent<ParticleEmitter>();
 
-		// the café: appliances, dishes and their pools, functional items
+		// the café: a stove, the omelette and its pool, the coin robot
 		GameObject bar = Prefab("test/progressBar");
 		ProductProgressBar progressBar = bar.AddComponent<ProductProgressBar>();
 		progressBar.midBar = Child(bar, "mid").transform;
 		progressBar.finalXScale = 1f;
-		Prefab("test/productBookIcon");
-		ProgressPrefab("test/stage");
-		ProgressPrefab("test/voidedStage");
-		Prefab("test/voidedIcon");
-		Prefab("test/serveIcon");
-		AppliancePrefab("prefabs/furniture/stove_1");
-		AppliancePrefab("prefabs/furniture/stove_2");
-		DishPrefab("prefabs/products/omelette", "OMELETTE");
-		DishPrefab("prefabs/products/pie", "PIE");
-		DishPrefab("prefabs/products/coffee", "COFFEE");
-		PoolPrefab("prefabs/products/omelettePool", "OMELETTE");
-		PoolPrefab("prefabs/products/piePool", "PIE");
-		PoolPrefab("prefabs/products/coffeePool", "COFFEE");
-		RobotPrefab("prefabs/furniture/coinRobot", FunctionalItemType.PickAllCoins, 9);
-		RobotPrefab("prefabs/furniture/trashRobot", FunctionalItemType.CleanGarbage, 10);
+		GameObject stove = Prefab("prefabs/furniture/stove_1");
+		Body(stove);
+		GameObject stoveAttach = Child(stove, "attachPoint", new Vector3(0f, 1f, 0f));
+		stoveAttach.AddComponent<AttachPoint>();
+		ProductCreator creator = stove.AddComponent<ProductCreator>();
+		creator.actionSelectableItem = ActionSelectable(stove);
+		creator.pt_attachProductLifeCycle = stoveAttach.transform;
+		creator.p_productProgressBar = progressBar;
+		creator.p_icon_productBook = Prefab("test/productBookIcon").transform;
+		creator.audioSource = stove.AddComponent<AudioSource>();
+
+		// a dish in the making: a preparation stage, the cooking wait, then cooked
+		GameObject omelette = Prefab("prefabs/products/omelette");
+		omelette.AddComponent<Renderer>();
+		ProductLifeCycle dish = omelette.AddComponent<ProductLifeCycle>();
+		ProductProgress stage = ProgressPrefab("test/stage");
+		dish.productProgresses = new ProductProgress[] { stage, stage, stage };
+		dish.voidedProductProgress = ProgressPrefab("test/voidedStage");
+		dish.p_voidedIcon = Prefab("test/voidedIcon").transform;
+		dish.p_serveIcon = Prefab("test/serveIcon").transform;
+		dish.productPool = Pool(Child(omelette, "pool"), "OMELETTE");
+		Pool(Prefab("prefabs/products/omelettePool"), "OMELETTE");
+
+		// the coin robot: its magnet pulls the pickups on layer 9
+		GameObject robot = Prefab("prefabs/furniture/coinRobot");
+		Body(robot);
+		robot.AddComponent<Animation>();
+		MagneticHelper helper = robot.AddComponent<MagneticHelper>();
+		helper.itemType = FunctionalItemType.PickAllCoins;
+		helper.functionalDuration = 5f;
+		GameObject magnet = Child(robot, "magnet");
+		magnet.AddComponent<BoxCollider>();
+		RewardMagnet rm = magnet.AddComponent<RewardMagnet>();
+		rm.layers = 1 << 9;
+		rm.magnetic = magnet.AddComponent<Magnetic>();
+		rm.magnetic.layers = 1 << 9;
+		rm.magnetic.range = 20f;
+		rm.magnetic.pullSpeed = 10f;
+		helper.rewardMagnet = rm;
+		FunctionalGameObject fgo = robot.AddComponent<FunctionalGameObject>();
+		fgo.actionSelectableItem = ActionSelectable(robot);
+		fgo.functionalItem = helper;
+
 		CustomerPrefab("prefabs/customers/vip_1");
-		CustomerPrefab("prefabs/customers/vip_2");
 
 		CoinsDisplayPrefab("prefabs/visual/coinsDisplay");
 		CoinsDisplayPrefab("prefabs/visual/premiumCoinsDisplay");
@@ -834,7 +847,7 @@ public class StoreScene
 		star.AddComponent<Rigidbody>();
 		star.AddComponent<ProductProgressCompleteRewardStar>();
 		Prefab("prefabs/visual/expStarParticle");
-		// coins and trash lie on layer 9, where the magnet pulls
+		// coins lie on layer 9, where the coin robot pulls; trash on layer 10
 		CoinPrefab(CoinsRewardCreator.coinsPath, 10);
 		CoinPrefab(CoinsRewardCreator.pcoinsPath, 1);
 		foreach (string garbage in CoinsRewardCreator.garbages)
@@ -896,44 +909,13 @@ public class StoreScene
 		return ssi;
 	}
 
-	static void AppliancePrefab(string path)
-	{
-		GameObject go = Prefab(path);
-		Body(go);
-		GameObject attach = Child(go, "attachPoint", new Vector3(0f, 1f, 0f));
-		attach.AddComponent<AttachPoint>();
-		ProductCreator pc = go.AddComponent<ProductCreator>();
-		pc.actionSelectableItem = ActionSelectable(go);
-		pc.pt_attachProductLifeCycle = attach.transform;
-		pc.p_productProgressBar = (ProductProgressBar)Resources.Load("test/progressBar", typeof(ProductProgressBar));
-		pc.p_icon_productBook = ((GameObject)Resources.Load("test/productBookIcon")).transform;
-		pc.audioSource = go.AddComponent<AudioSource>();
-	}
-
-	static void ProgressPrefab(string path)
+	static ProductProgress ProgressPrefab(string path)
 	{
 		GameObject go = Prefab(path);
 		go.AddComponent<Renderer>();
-		go.AddComponent<ProductProgress>().p_productProgressIcon = Prefab(path + "Icon").transform;
-	}
-
-	/// <summary>A dish in the making: a preparation stage, the cooking wait, then cooked.</summary>
-	static void DishPrefab(string path, string name)
-	{
-		GameObject go = Prefab(path);
-		go.AddComponent<Renderer>();
-		ProductLifeCycle plc = go.AddComponent<ProductLifeCycle>();
-		ProductProgress stage = (ProductProgress)Resources.Load("test/stage", typeof(ProductProgress));
-		plc.productProgresses = new ProductProgress[] { stage, stage, stage };
-		plc.voidedProductProgress = (ProductProgress)Resources.Load("test/voidedStage", typeof(ProductProgress));
-		plc.p_voidedIcon = ((GameObject)Resources.Load("test/voidedIcon")).transform;
-		plc.p_serveIcon = ((GameObject)Resources.Load("test/serveIcon")).transform;
-		plc.productPool = Pool(Child(go, "pool"), name);
-	}
-
-	static void PoolPrefab(string path, string name)
-	{
-		Pool(Prefab(path), name);
+		ProductProgress pp = go.AddComponent<ProductProgress>();
+		pp.p_productProgressIcon = Prefab(path + "Icon").transform;
+		return pp;
 	}
 
 	static ProductPool Pool(GameObject go, string name)
@@ -944,29 +926,6 @@ public class StoreScene
 		pp.product.productData = dish.AddComponent<ProductData>();
 		pp.product.productData.name = name;
 		return pp;
-	}
-
-	/// <summary>A robot whose magnet pulls the pickups on its layer.</summary>
-	static void RobotPrefab(string path, FunctionalItemType type, int layer)
-	{
-		GameObject go = Prefab(path);
-		Body(go);
-		go.AddComponent<Animation>();
-		MagneticHelper helper = go.AddComponent<MagneticHelper>();
-		helper.itemType = type;
-		helper.functionalDuration = 5f;
-		GameObject magnet = Child(go, "magnet");
-		magnet.AddComponent<BoxCollider>();
-		RewardMagnet rm = magnet.AddComponent<RewardMagnet>();
-		rm.layers = 1 << layer;
-		rm.magnetic = magnet.AddComponent<Magnetic>();
-		rm.magnetic.layers = 1 << layer;
-		rm.magnetic.range = 20f;
-		rm.magnetic.pullSpeed = 10f;
-		helper.rewardMagnet = rm;
-		FunctionalGameObject fgo = go.AddComponent<FunctionalGameObject>();
-		fgo.actionSelectableItem = ActionSelectable(go);
-		fgo.functionalItem = helper;
 	}
 
 	static void CustomerPrefab(string path)
@@ -985,7 +944,8 @@ public class StoreScene
 		c.emoticonSwitcher = emoticon;
 	}
 
-	static void CheckPathHelperPrefab()
+	/// <summary>The prefab PathChecker and StaffPathChecker instantiate for each path check.</summary>
+	public static CheckPathHelper CheckPathHelperPrefab()
 	{
 		GameObject helper = Prefab("test/checkPathHelper");
 		Interaction_RequestOnce requestOnce = helper.AddComponent<Interaction_RequestOnce>();
@@ -996,6 +956,7 @@ public class StoreScene
 		cph.patrolAgent = requestOnce;
 		cph.navigationAgent = helper.GetComponent<NavigationAgentComponent>();
 		cph.pathAgent = cph.navigationAgent;
+		return cph;
 	}
 
 	//============================================================================

@@ -72,6 +72,38 @@ public abstract class StoreSceneTest : GameTest
 		return pid;
 	}
 
+	/// <summary>A counter at (row, col) stocked with plates of the omelette.</summary>
+	protected static StoreData Stock(StoreData data, int row, int col, int quantity)
+	{
+		ProductPoolData ppd = new ProductPoolData();
+		ppd.poolCategoryIndex = "10";
+		ppd.poolItemIndex = "2_0";
+		ppd.lifeCycleCategoryIndex = "13";
+		ppd.lifeCycleItemIndex = "1_0";
+		ppd.quantity = quantity;
+		ppd.row = row;
+		ppd.col = col;
+		data.productPoolDatas.Add(ppd);
+		return data;
+	}
+
+	/// <summary>
+	/// Host table (guests queue at (1, 3)), a table with a chair facing it, a counter at (7, 5).
+	/// </summary>
+	protected static StoreData ServingShop()
+	{
+		return Shop(Parking("0", "2_0", 2, 3), Parking("0", "1_0", 5, 2), Parking("1", "1_0", 4, 2), Parking("7", "1_0", 7, 5));
+	}
+
+	/// <summary>With waiter0 on duty; the shop opened, a guest a second.</summary>
+	protected void OpenServingShop(StoreData data)
+	{
+		StaffOnDuty("waiter0");
+		Open(data);
+		store.customerGenerationPerMin = 60f;
+		Assert.True(PlayerLoop.RunUntil(() => store.state == StoreState.Running, 2000), "the shop opens");
+	}
+
 	protected static void SaveStoreData(StoreData data)
 	{
 		GameSerializer.SerializeObject<StoreData>(data, CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml", true);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -26,21 +25,11 @@ public class StoreTests : StoreSceneTest
 	[Fact]
 	public void ShopServesAGeneratedCustomerWhoPaysAndLeaves()
 	{
-		StoreData data = Shop(
-			Parking(Table, "2_0", 2, 3),	// host table, guests queue at (1, 3)
-			Parking(Table, "1_0", 5, 2),	// table
-			Parking(Chair, "1_0", 4, 2),	// chair facing the table
-			Parking(Counter, "1_0", 7, 5));	// counter with 5 plates
-		data.productPoolDatas.Add(Pool(7, 5, 5));
-		StaffOnDuty("waiter0");
-		Open(data);
-		store.customerGenerationPerMin = 60f;
-
+		// host table, a table with a chair facing it, a counter with 5 plates
+		OpenServingShop(Stock(ServingShop(), 7, 5, 5));
 		int coins = GameData.CurrentPlayerData.basicCoins;
 		bool paid = false;
 		Customer.OnCustomerPaid += c => paid = true;
-
-		Assert.True(PlayerLoop.RunUntil(() => store.state == StoreState.Running, 2000), "the shop opens");
 		Assert.Same(store.hostTables[0], store.activeHostTable);
 		Assert.Single(store.availableChairs);
 
@@ -64,8 +53,7 @@ public class StoreTests : StoreSceneTest
 	[Fact]
 	public void StoreDataSavedAndLoadedAgainHoldsTheSameItems()
 	{
-		StoreData data = Shop(Parking(Table, "2_0", 2, 3), Parking(Table, "1_0", 5, 2), Parking(Chair, "1_0", 4, 2, 90f), Parking(Counter, "1_0", 7, 5));
-		data.productPoolDatas.Add(Pool(7, 5, 3));
+		StoreData data = Stock(Shop(Parking(Table, "2_0", 2, 3), Parking(Table, "1_0", 5, 2), Parking(Chair, "1_0", 4, 2, 90f), Parking(Counter, "1_0", 7, 5)), 7, 5, 3);
 		data.popularity = 12f;
 		Open(data);
 
@@ -176,13 +164,11 @@ public class StoreTests : StoreSceneTest
 	[Fact]
 	public void CountersTakeCookedDishesUntilFullAndOfflineSalesEmptyThemEvenly()
 	{
-		StoreData data = Shop(Parking(Counter, "1_0", 7, 5), Parking(Counter, "1_0", 7, 3));
-		data.productPoolDatas.Add(Pool(7, 5, 4));
-		Open(data);
+		Open(Stock(Shop(Parking(Counter, "1_0", 7, 5), Parking(Counter, "1_0", 7, 3)), 7, 5, 5));
 		Assert.Single(store.emptyProductCounters);
 
 		// as ProductCreator makes a dish
-		ProductLifeCycle dish = GameController.Instantiate("9", "1_0").GetComponent<ProductLifeCycle>();
+		ProductLifeCycle dish = GameController.Instantiate("13", "1_0").GetComponent<ProductLifeCycle>();
 		dish.Start();
 		Assert.True(store.canServeProductPoolOnCounter(dish));
 		Assert.True(store.serveProductPoolOnCounter(dish));
@@ -190,30 +176,10 @@ public class StoreTests : StoreSceneTest
 		Assert.False(store.canServeProductPoolOnCounter(dish));
 		Assert.False(store.serveProductPoolOnCounter(dish));
 
-		// 4 + 5 plates; 6 sold while away leaves 3 in all, no counter below 1
+		// 5 + 4 plates; 6 sold while away leaves 3 in all, no counter below 1
 		store.consumeRandomProductsEvenly(6);
 		Assert.Equal(3, store.nonEmptyProductCounters[0].productPool.quantity + store.nonEmptyProductCounters[1].productPool.quantity);
 		Assert.Equal(2, LoadStoreData().productPoolDatas.Count);
-		Assert.Empty(PlayerLoop.exceptions);
-	}
-
-	[Fact]
-	public void NeighbourShopOpensFromTheFetchedSaveAndWritesNothing()
-	{
-		SaveStoreData(Shop(Parking(Table, "2_0", 2, 3), Parking(Chair, "1_0", 4, 2)));
-		// the neighbour's files as ServerSyncController fetches them
-		string path = CrossPlatformManager.DocumentRoot() + "storeData_versioned.xml";
-		ServerSyncController.NeighbourSaves["storeData_versioned.xml"] = GameSerializer.DeserializeObject<VersionedSave>(path, false, true);
-		ServerSyncController.NeighbourSaves["playerData_versioned.xml"] = null;
-		ServerSyncController.NeighbourSaves["StaffSaveDatas_versioned.xml"] = null;
-		File.Delete(path);
-		GameData.Init(ShopOwnerType.Neighbour);
-		Open();
-
-		Assert.Single(store.hostTables);
-		Assert.Equal(1, Store.GetNumParkingItems(Chair, "1_0"));
-		Store.SaveCurrentStoreData(true, true, true);
-		Assert.False(File.Exists(path));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -259,19 +225,6 @@ public class StoreTests : StoreSceneTest
 	//============================================================================
 	//	Data
 	//============================================================================
-
-	static ProductPoolData Pool(int row, int col, int quantity)
-	{
-		ProductPoolData ppd = new ProductPoolData();
-		ppd.poolCategoryIndex = "10";
-		ppd.poolItemIndex = "1_0";
-		ppd.lifeCycleCategoryIndex = "9";
-		ppd.lifeCycleItemIndex = "1_0";
-		ppd.quantity = quantity;
-		ppd.row = row;
-		ppd.col = col;
-		return ppd;
-	}
 
 	static StoreData LoadStoreData()
 	{

@@ -353,9 +353,7 @@ public class SyncTests : StoreSceneTest
 		player.numBeingLikes = likes;
 		server.Set(NeighbourUdid, AppID, "playerData_versioned.xml", VersionedSaveText(player, 3));
 		server.Set(NeighbourUdid, AppID, "StaffSaveDatas_versioned.xml", VersionedSaveText(new SerializableDictionary<string, StaffSaveData>(), 1));
-		StoreData shop = new StoreData();
-		shop.parkingItemDatas.Add(new ParkingItemData { categoryIndex = "0", itemIndex = "2_0", row = 2, col = 3 });
-		server.Set(NeighbourUdid, AppID, "storeData_versioned.xml", VersionedSaveText(shop, 1));
+		server.Set(NeighbourUdid, AppID, "storeData_versioned.xml", VersionedSaveText(Shop(Parking("0", "2_0", 2, 3)), 1));
 		server.Set(NeighbourUdid, AppID, "interactiveEvent_versioned.xml", VersionedSaveText(new InteractiveEventSaveData(), 1));
 		for (int i = 0; i <= 70; i++)
 		{
