@@ -277,7 +277,10 @@ public class StoreScene
 		staffManager.container_staffs = Child(staffManager.gameObject, "staffs").transform;
 		Add<StaffServiceManager>(order, "StaffServiceManager");
 		StaffBookController staffBook = Add<StaffBookController>(order, "StaffBook");
-		staffBook.selectionBtn = new GameObject[] { StaffCard(Child(staffBook.gameObject, "slot")) };
+		StaffSelection card = Child(staffBook.gameObject, "slot").AddComponent<StaffSelection>();
+		Wire(card, 0);
+		card.preparingBlockPage.SetActive(false);
+		staffBook.selectionBtn = new GameObject[] { card.gameObject };
 		staffBook.tweenElement = Tweens(staffBook.gameObject, 1)[0];
 		staffBook.loadingScreen = Child(staffBook.gameObject, "loading");
 		staffBook.bgRd = staffBook.gameObject.AddComponent<Renderer>();
@@ -486,14 +489,6 @@ public class StoreScene
 			new QuestGroup { ID = "Staff", questTypes = new List<string> { "Staff", "Staff2", "Staff3" } },
 			new QuestGroup { ID = "Goal", questTypes = new List<string> { "Goal", "Misc" } },
 		};
-	}
-
-	static GameObject StaffCard(GameObject card)
-	{
-		StaffSelection ss = card.AddComponent<StaffSelection>();
-		Wire(ss, 0);
-		ss.preparingBlockPage.SetActive(false);
-		return card;
 	}
 
 	static QuestViewController QuestBar(GameObject parent, string name)

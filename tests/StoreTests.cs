@@ -98,9 +98,14 @@ public class StoreTests : StoreSceneTest
 		Assert.Single(store.tables);
 		PlayerLoop.RunFrame();
 
-		// moved with the finger to the cell (3, 4), then turned
+		// moved with the finger to the cell (3, 4), then turned; the camera looks straight down on
+		// the floor, and SelectionSystem reports the drag in LateUpdate
 		Select(table.gameObject);
-		Drag(new Vector3(4f, 0f, 3f));
+		Camera cam = Camera.main;
+		float half = Screen.height * 0.5f;
+		TouchFrame(TouchPhase.Began, new Vector2((4f - cam.transform.position.x) / cam.orthographicSize * half + Screen.width * 0.5f,
+			(3f - cam.transform.position.z) / cam.orthographicSize * half + half));
+		Input.touches = new Touch[0];
 		Assert.Same(gridObject, floor.getGrids()[3, 4].ownedGridObject);
 		Assert.Null(floor.getGrids()[0, 0].ownedGridObject);
 		Click(FurishingItemPanel_ButtonType.Rotate);
@@ -253,30 +258,7 @@ public class StoreTests : StoreSceneTest
 
 	static void Select(GameObject item)
 	{
-		Input.touches = new Touch[] { TouchAt(new Vector2(0f, 0f)) };
+		Input.touches = new Touch[] { new Touch() };
 		item.GetComponentInChildren<SelectableItem>().SendMessage("FingerBegin");
-	}
-
-	/// <summary>
-	/// The finger moves over the floor point; SelectionSystem reports the drag in LateUpdate.
-	/// </summary>
-	static void Drag(Vector3 floorPoint)
-	{
-		// the camera looks straight down on the floor
-		Camera cam = Camera.main;
-		float half = Screen.height * 0.5f;
-		Vector2 screen = new Vector2(
-			(floorPoint.x - cam.transform.position.x) / cam.orthographicSize * half + Screen.width * 0.5f,
-			(floorPoint.z - cam.transform.position.z) / cam.orthographicSize * half + half);
-		Input.touches = new Touch[] { TouchAt(screen) };
-		PlayerLoop.RunFrame();
-		Input.touches = new Touch[0];
-	}
-
-	static Touch TouchAt(Vector2 position)
-	{
-		Touch t = new Touch();
-		t.position = position;
-		return t;
 	}
 }

@@ -361,16 +361,6 @@ public class SyncTests : StoreSceneTest
 		}
 	}
 
-	/// <summary>As GameController.VisitNeighbourStore(appID, udid) leaves the store.</summary>
-	static void LoadNeighbourSyncScene()
-	{
-		SyncWithServerAndLoadStore.LoadShopType = ShopOwnerType.Neighbour;
-		SyncWithServerAndLoadStore.NeighbourUDID = NeighbourUdid;
-		SyncWithServerAndLoadStore.NeighbourAPPID = AppID;
-		Application.sceneBuilder = name => { if (name == "syncWithServerSaving") SyncScene(); };
-		LoadScene.LoadLevel("syncWithServerSaving", false, false);
-	}
-
 	[Fact]
 	public void NeighbourVisitedFromTheHudIsLikedAndTheLikeReachesItAfterGoingHome()
 	{
@@ -414,7 +404,12 @@ public class SyncTests : StoreSceneTest
 		SyncOnce();
 		NeighbourOnline("Bistro", 4);
 
-		LoadNeighbourSyncScene();
+		// as GameController.VisitNeighbourStore(appID, udid) leaves the store
+		SyncWithServerAndLoadStore.LoadShopType = ShopOwnerType.Neighbour;
+		SyncWithServerAndLoadStore.NeighbourUDID = NeighbourUdid;
+		SyncWithServerAndLoadStore.NeighbourAPPID = AppID;
+		Application.sceneBuilder = name => { if (name == "syncWithServerSaving") SyncScene(); };
+		LoadScene.LoadLevel("syncWithServerSaving", false, false);
 		PlayerLoop.RunUntil(() => Application.loadedLevelName == "syncWithServerSaving", 2);
 		GameObject.Find("btn_quitLoadStore").SendMessage("FingerEnd", new FingerTouch());
 		PlayerLoop.RunFrames(5);
