@@ -3,7 +3,6 @@
 // is one static class holding the SDK's types; the delegates reach them with `using static Muneris;`.
 // It answers as a service that has nothing for this player: no messages, no credits, no takeover, and
 // every purchase unpaid. Only a test's own call to PayNextPurchase makes the next purchase succeed.
-using System;
 using UnityEngine;
 
 public static class Muneris
@@ -94,10 +93,9 @@ public static class Muneris
 		string handler = _payNextPurchase ? "onPurchaseSucceeded" : "onPurchaseFaileded";
 		_payNextPurchase = false;
 		Debug.Log("Muneris: purchase " + item + " answered by " + handler);
-		// The SDK answers by name, as UnitySendMessage does: the receiver is found by its class name.
 		ServiceAnswers.NextFrame(() =>
 		{
-			Component receiver = UnityEngine.Object.FindObjectOfType(Type.GetType("PurchaseManager")) as Component;
+			Component receiver = UnityEngine.Object.FindObjectOfType(typeof(PurchaseManager)) as Component;
 			if (receiver != null)
 			{
 				receiver.SendMessage(handler, item);

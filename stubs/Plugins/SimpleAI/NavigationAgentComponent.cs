@@ -11,13 +11,13 @@ public class NavigationAgentComponent : PathAgentComponent
     public event MoveRequestDoneDelegate OnMoveRequestDone;
 
     /// <summary>
-    /// plannerID selects the cells WorldPresetData forces open; replanInterval is kept in the
-    /// PathPlanParams (no replanning is done).
+    /// plannerID selects the cells WorldPresetData forces open; replanInterval is not used (no
+    /// replanning is done).
     /// </summary>
     public void MoveToPosition(Vector3 targetPos, float replanInterval, string plannerID)
     {
         Vector3 goalPos = PathManager.PathGrid.GetNearestOpenPosition(targetPos, plannerID);
-        PathPlanParams ppp = new PathPlanParams(transform.position, goalPos, replanInterval, plannerID);
+        PathPlanParams ppp = new PathPlanParams(transform.position, goalPos, plannerID);
         RequestPath(ppp);
         if (OnMoveRequestDone != null)
         {

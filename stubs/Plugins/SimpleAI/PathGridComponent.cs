@@ -9,7 +9,6 @@ public class PathGridComponent : PathTerrainComponent
     public int m_numberOfRows = 10;
     public int m_numberOfColumns = 10;
     public float m_cellSize = 1.0f;
-    public bool m_debugShow;
 
     private PathGrid m_grid;
 
@@ -21,7 +20,7 @@ public class PathGridComponent : PathTerrainComponent
     void Awake()
     {
         m_grid = new PathGrid();
-        m_grid.Awake(transform.position, m_numberOfRows, m_numberOfColumns, m_cellSize, m_debugShow);
+        m_grid.Awake(transform.position, m_numberOfRows, m_numberOfColumns, m_cellSize, false);
         m_pathTerrain = m_grid;
     }
 }
