@@ -64,14 +64,6 @@ public enum FurnishState{
 	DraggingObject,
 	ReleasedObject
 }
-/// <summary>
-/// Maps each book button to its action in clickedInventoryBtn.
-/// </summary>
-public enum InventoryBtnType{
-	Close,
-	NextPage,
-	PreviousPage
-}
 
 
 public enum GiftType{

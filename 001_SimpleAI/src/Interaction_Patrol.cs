@@ -1,46 +1,33 @@
 using UnityEngine;
-using SimpleAI.Navigation;
 
 /// <summary>
-/// Walks the agent to its patrol nodes in turn. Unlike Interaction_RequestOnce, which moves on as
-/// soon as a path is planned, the next node is requested once the steerable has arrived (or the
-/// path failed). setNode replaces the patrol and is requested at the next Update, even mid-walk.
+/// Walks the agent to the node last set. Unlike Interaction_RequestOnce, whose node list only grows
+/// and whose index is never reset, setNode replaces the target and is requested at the next Update,
+/// even mid-walk.
 /// </summary>
 [RequireComponent( typeof(NavigationAgentComponent) )]
 public class Interaction_Patrol : MonoBehaviour {
 
-	[HideInInspector]
-	public	GameObject[]		m_patrolNodes;
-
-	[HideInInspector]
-	public	string[]		m_plannerIDs;
-
-	public 	float 			m_replanInterval = float.MaxValue;
-
 	NavigationAgentComponent	m_navigationAgent;
 
-	private bool				m_bNodeDone;
-
-	private int					m_currentPatrolNodeGoalIndex;
+	// Waits for the next Update; null once requested.
+	private GameObject			_node;
+	private string				_plannerID;
 
 	void Awake()
 	{
-		m_currentPatrolNodeGoalIndex = -1;
-		m_bNodeDone = true;
-
 		m_navigationAgent = GetComponent<NavigationAgentComponent>();
 	}
 
-	public void Update ()
+	void Update ()
 	{
-		if(m_patrolNodes == null || !m_bNodeDone || m_currentPatrolNodeGoalIndex+1 >= m_patrolNodes.Length)
+		if(_node == null)
 		{
 			return;
 		}
 
-		m_currentPatrolNodeGoalIndex++;
-		m_navigationAgent.MoveToPosition(m_patrolNodes[m_currentPatrolNodeGoalIndex].transform.position, m_replanInterval, m_plannerIDs[m_currentPatrolNodeGoalIndex]);
-		m_bNodeDone = false;
+		m_navigationAgent.MoveToPosition(_node.transform.position, float.MaxValue, _plannerID);
+		_node = null;
 	}
 
 	public void setNode(GameObject node){
@@ -48,28 +35,12 @@ public class Interaction_Patrol : MonoBehaviour {
 	}
 
 	public void setNode(GameObject node, string plannerID){
-		m_patrolNodes = new GameObject[]{node};
-		m_plannerIDs = new string[]{plannerID};
-		m_currentPatrolNodeGoalIndex = -1;
-		m_bNodeDone = true;
+		_node = node;
+		_plannerID = plannerID;
 	}
 
-	// Drops the nodes; the caller stops the steering and the path request itself.
+	// Drops a node not yet requested; the caller stops the steering and the path request itself.
 	public void abandonPatrol(){
-		m_patrolNodes = null;
-		m_plannerIDs = null;
-		m_currentPatrolNodeGoalIndex = -1;
-		m_bNodeDone = true;
-	}
-
-	// Sent upwards by the steerable on reaching the end of its path.
-	private void OnSteeringRequestSucceeded()
-	{
-		m_bNodeDone = true;
-	}
-
-	private void OnPathRequestFailed(IPathRequestQuery request)
-	{
-		m_bNodeDone = true;
+		_node = null;
 	}
 }

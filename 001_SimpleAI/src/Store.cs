@@ -282,26 +282,10 @@ public class Store : MonoBehaviour
 		}
 		_itemsByCategory[categoryIndex].Add(go);
 		
-		HostTable h = go.GetComponent<HostTable>();
-		if (h)
-		{
-			hostTables.Add(h);
-		}
-		Table t = go.GetComponent<Table>();
-		if (t)
-		{
-			tables.Add(t);
-		}
-		Chair c = go.GetComponent<Chair>();
-		if (c)
-		{
-			_chairs.Add(c);
-		}
-		ProductCreator pcr = go.GetComponent<ProductCreator>();
-		if (pcr)
-		{
-			productCreators.Add(pcr);
-		}
+		addIfHas(go, hostTables);
+		addIfHas(go, tables);
+		addIfHas(go, _chairs);
+		addIfHas(go, productCreators);
 		ProductCounter pc = go.GetComponent<ProductCounter>();
 		if (pc)
 		{
@@ -313,6 +297,15 @@ public class Store : MonoBehaviour
 			{
 				emptyProductCounters.Add(pc);
 			}
+		}
+	}
+	
+	private static void addIfHas<T>(GameObject go, List<T> list) where T : Component
+	{
+		T t = go.GetComponent<T>();
+		if (t)
+		{
+			list.Add(t);
 		}
 	}
 	
