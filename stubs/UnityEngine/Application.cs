@@ -19,7 +19,6 @@ namespace UnityEngine
 	public enum NetworkReachability
 	{
 		NotReachable,
-		ReachableViaCarrierDataNetwork,
 		ReachableViaLocalAreaNetwork
 	}
 
@@ -44,32 +43,23 @@ namespace UnityEngine
 
 	public enum Space
 	{
-		World,
 		Self
 	}
 
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27
 	}
 
 	public enum DeviceOrientation
 	{
 		Unknown,
-		Portrait,
-		PortraitUpsideDown,
 		LandscapeLeft,
-		LandscapeRight,
-		FaceUp,
-		FaceDown
+		LandscapeRight
 	}
 
 	public enum ScreenOrientation
 	{
-		Unknown,
-		Portrait,
-		PortraitUpsideDown,
 		LandscapeLeft,
 		LandscapeRight
 	}
@@ -126,7 +116,6 @@ namespace UnityEngine
 
 		/// <summary>The player starts in the first level of the build list.</summary>
 		public static string loadedLevelName { get; private set; } = levels[0];
-		internal static int loadedLevel { get; private set; }
 
 		internal static void ResetState()
 		{
@@ -136,7 +125,6 @@ namespace UnityEngine
 			sceneBuilder = null;
 			_pendingLevel = null;
 			loadedLevelName = levels[0];
-			loadedLevel = 0;
 		}
 
 		/// <summary>Loads the level at the end of the frame.</summary>
@@ -154,7 +142,6 @@ namespace UnityEngine
 			Debug.Log("Loading level " + name);
 			Scene.UnloadScene();
 			loadedLevelName = index >= 0 ? levels[index] : name;
-			loadedLevel = index;
 			if (sceneBuilder != null) sceneBuilder(loadedLevelName);
 			foreach (MonoBehaviour b in Scene.LiveBehaviours().Concat(UnstartedBehaviours()))
 				Messages.Invoke(b, "OnLevelWasLoaded", index, false);
@@ -251,14 +238,8 @@ namespace UnityEngine
 			{
 				if (!string.Equals(Path.GetFileNameWithoutExtension(file), stem, StringComparison.OrdinalIgnoreCase)) continue;
 				string ext = Path.GetExtension(file).ToLowerInvariant();
-				if ((ext == ".xml" || ext == ".txt" || ext == ".bytes" || ext == ".json") && type.IsAssignableFrom(typeof(TextAsset)))
+				if ((ext == ".xml" || ext == ".txt") && type.IsAssignableFrom(typeof(TextAsset)))
 					return new TextAsset(File.ReadAllText(file));
-				if ((ext == ".png" || ext == ".jpg") && type.IsAssignableFrom(typeof(Texture2D)))
-				{
-					Texture2D t = new Texture2D(1, 1, TextureFormat.RGB24, false);
-					t.LoadImage(File.ReadAllBytes(file));
-					return t;
-				}
 			}
 			return null;
 		}
@@ -389,11 +370,8 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int _level;
-
 		public static void SetQualityLevel(int index)
 		{
-			_level = index;
 		}
 	}
 

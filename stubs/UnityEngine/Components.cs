@@ -8,15 +8,11 @@ namespace UnityEngine
 {
 	// --- assets ---
 
-	public class ScriptableObject : Object
-	{
-	}
-
 	public class Shader : Object
 	{
 	}
 
-	public class GUISkin : ScriptableObject
+	public class GUISkin : Object
 	{
 	}
 
@@ -29,16 +25,13 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		internal byte[] _data;
-
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 		}
 
-		/// <summary>Keeps the image bytes; true when there are some.</summary>
+		/// <summary>True when there are image bytes.</summary>
 		public bool LoadImage(byte[] data)
 		{
-			_data = data;
 			return data != null && data.Length > 0;
 		}
 	}
@@ -47,7 +40,6 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
 		private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
-		private readonly Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
 
 		internal Material()
 		{
@@ -59,7 +51,6 @@ namespace UnityEngine
 			name = source.name;
 			foreach (var kv in source._textures) _textures[kv.Key] = kv.Value;
 			foreach (var kv in source._colors) _colors[kv.Key] = kv.Value;
-			foreach (var kv in source._offsets) _offsets[kv.Key] = kv.Value;
 		}
 
 		public Texture mainTexture
@@ -90,7 +81,6 @@ namespace UnityEngine
 
 		public void SetTextureOffset(string propertyName, Vector2 offset)
 		{
-			_offsets[propertyName] = offset;
 		}
 	}
 
@@ -116,7 +106,6 @@ namespace UnityEngine
 	{
 		private Material _sharedMaterial;
 		private bool _instanced;
-		private bool _enabled = true;
 
 		/// <summary>This renderer's own copy of its material, made on first use.</summary>
 		public Material material
@@ -147,33 +136,17 @@ namespace UnityEngine
 			}
 		}
 
-		public bool enabled
-		{
-			get { return _enabled; }
-			set { _enabled = value; }
-		}
+		public bool enabled { get; set; } = true;
 	}
 
 	public class TextMesh : Component
 	{
-		private string _text = "";
-
-		public string text
-		{
-			get { return _text; }
-			set { _text = value; }
-		}
+		public string text { get; set; } = "";
 	}
 
 	public class Collider : Component
 	{
-		private bool _enabled = true;
-
-		public bool enabled
-		{
-			get { return _enabled; }
-			set { _enabled = value; }
-		}
+		public bool enabled { get; set; } = true;
 
 		/// <summary>World-space box around the collider.</summary>
 		public virtual Bounds bounds
@@ -184,31 +157,19 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		private Vector3 _center = Vector3.zero;
-		private Vector3 _size = Vector3.one;
-
-		public Vector3 size
-		{
-			get { return _size; }
-			set { _size = value; }
-		}
-
-		public Vector3 center
-		{
-			get { return _center; }
-			set { _center = value; }
-		}
+		public Vector3 size { get; set; } = Vector3.one;
+		public Vector3 center { get; set; } = Vector3.zero;
 
 		public override Bounds bounds
 		{
 			get
 			{
-				Vector3 h = _size * 0.5f;
+				Vector3 h = size * 0.5f;
 				Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
 				Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
 				for (int i = 0; i < 8; i++)
 				{
-					Vector3 corner = _center + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z);
+					Vector3 corner = center + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z);
 					Vector3 w = transform.TransformPoint(corner);
 					min = new Vector3(Math.Min(min.x, w.x), Math.Min(min.y, w.y), Math.Min(min.z, w.z));
 					max = new Vector3(Math.Max(max.x, w.x), Math.Max(max.y, w.y), Math.Max(max.z, w.z));
@@ -220,25 +181,19 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		private Vector3 _force;
-
-		/// <summary>Keeps the force given; nothing is simulated.</summary>
+		/// <summary>Nothing is simulated.</summary>
 		public void AddForce(Vector3 force)
 		{
-			_force = _force + force;
 		}
 	}
 
 	public class AnimationState
 	{
-		internal string _name;
 	}
 
 	/// <summary>Holds the clip asked for; clips have no length here, so nothing stays playing.</summary>
 	public class Animation : Behaviour
 	{
-		internal string _current;
-
 		/// <summary>Harness: every clip asked for (Play, CrossFade, CrossFadeQueued), in order.</summary>
 		public List<string> clipsAsked = new List<string>();
 
@@ -251,22 +206,19 @@ namespace UnityEngine
 
 		public bool Play(string animation)
 		{
-			_current = animation;
 			clipsAsked.Add(animation);
 			return true;
 		}
 
 		public void CrossFade(string animation)
 		{
-			_current = animation;
 			clipsAsked.Add(animation);
 		}
 
 		public AnimationState CrossFadeQueued(string animation)
 		{
-			_current = animation;
 			clipsAsked.Add(animation);
-			return new AnimationState { _name = animation };
+			return new AnimationState();
 		}
 	}
 
@@ -300,8 +252,6 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		private float _orthographicSize = 5;
-		private bool _orthographic;
 		private float _fieldOfView = 60;
 
 		public static Camera main
@@ -320,23 +270,14 @@ namespace UnityEngine
 			}
 		}
 
-		public float orthographicSize
-		{
-			get { return _orthographicSize; }
-			set { _orthographicSize = value; }
-		}
-
-		public bool orthographic
-		{
-			get { return _orthographic; }
-			set { _orthographic = value; }
-		}
+		public float orthographicSize { get; set; } = 5;
+		public bool orthographic { get; set; }
 
 		/// <summary>Legacy spelling of orthographic.</summary>
 		public bool isOrthoGraphic
 		{
-			get { return _orthographic; }
-			set { _orthographic = value; }
+			get { return orthographic; }
+			set { orthographic = value; }
 		}
 
 		/// <summary>The ray from the camera through a screen point (pixels, origin bottom left).</summary>
@@ -345,9 +286,9 @@ namespace UnityEngine
 			float nx = (position.x - Screen.width * 0.5f) / (Screen.height * 0.5f);
 			float ny = (position.y - Screen.height * 0.5f) / (Screen.height * 0.5f);
 			Transform t = transform;
-			if (_orthographic)
+			if (orthographic)
 			{
-				Vector3 origin = t.position + t.right * (nx * _orthographicSize) + t.up * (ny * _orthographicSize);
+				Vector3 origin = t.position + t.right * (nx * orthographicSize) + t.up * (ny * orthographicSize);
 				return new Ray(origin, t.forward);
 			}
 			float tan = (float)Math.Tan(_fieldOfView * Math.PI / 360.0);
@@ -357,35 +298,20 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		private bool _playing;
-		private float _startSize = 1;
-
-		public float startSize
-		{
-			get { return _startSize; }
-			set { _startSize = value; }
-		}
+		public float startSize { get; set; } = 1;
 
 		public void Play()
 		{
-			_playing = true;
 		}
 
 		public void Stop()
 		{
-			_playing = false;
 		}
 	}
 
 	public class ParticleEmitter : Component
 	{
-		private bool _emit;
-
-		public bool emit
-		{
-			get { return _emit; }
-			set { _emit = value; }
-		}
+		public bool emit { get; set; }
 	}
 
 	// --- yield instructions ---

@@ -159,16 +159,6 @@ namespace UnityEngine
 			foreach (Transform child in t._children.ToArray()) CollectInChildren(child, found);
 		}
 
-		public T[] GetComponents<T>()
-		{
-			List<T> found = new List<T>();
-			foreach (Component c in _components)
-			{
-				if (!c._destroyed && c is T) found.Add((T)(object)c);
-			}
-			return found.ToArray();
-		}
-
 		// --- legacy shortcuts ---
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -188,11 +178,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
 		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)

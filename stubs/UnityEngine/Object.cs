@@ -207,7 +207,7 @@ namespace UnityEngine
 				{
 					if (!engineType && !IsSerialized(f)) continue;
 					if (engineType && f.Name.StartsWith("_ls_")) continue;
-					object val = CloneValue(f.GetValue(src), map, f.FieldType);
+					object val = CloneValue(f.GetValue(src), map);
 					if (val != Skip) f.SetValue(dst, val);
 				}
 			}
@@ -222,7 +222,7 @@ namespace UnityEngine
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 
-		static object CloneValue(object v, Dictionary<object, object> map, Type declared)
+		static object CloneValue(object v, Dictionary<object, object> map)
 		{
 			if (v == null) return null;
 			Type t = v.GetType();
@@ -238,15 +238,14 @@ namespace UnityEngine
 				Array a = (Array)v;
 				if (a.Rank != 1) return a.Clone();
 				Array n = Array.CreateInstance(t.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) n.SetValue(Plain(CloneValue(a.GetValue(i), map, t.GetElementType())), i);
+				for (int i = 0; i < a.Length; i++) n.SetValue(Plain(CloneValue(a.GetValue(i), map)), i);
 				return n;
 			}
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList src = (IList)v;
 				IList n = (IList)Activator.CreateInstance(t);
-				Type et = t.GetGenericArguments()[0];
-				foreach (object e in src) n.Add(Plain(CloneValue(e, map, et)));
+				foreach (object e in src) n.Add(Plain(CloneValue(e, map)));
 				return n;
 			}
 			if (t.IsValueType) return v;
@@ -256,7 +255,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				{
 					if (!IsSerialized(f)) continue;
-					object val = CloneValue(f.GetValue(v), map, f.FieldType);
+					object val = CloneValue(f.GetValue(v), map);
 					if (val != Skip) f.SetValue(n, val);
 				}
 				return n;

@@ -179,25 +179,9 @@ namespace UnityEngine
 			rotation = Quaternion.LookRotation(dir, new Vector3(0, 1, 0));
 		}
 
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position);
-		}
-
 		public void Translate(float x, float y, float z, Space relativeTo)
 		{
-			Vector3 t = new Vector3(x, y, z);
-			position = position + (relativeTo == Space.Self ? Quaternion.Rotate(rotation, t) : t);
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation.x, translation.y, translation.z, Space.Self);
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle)
-		{
-			_localRotation = Quaternion.Multiply(_localRotation, Quaternion.Euler(new Vector3(xAngle, yAngle, zAngle)));
+			position = position + Quaternion.Rotate(rotation, new Vector3(x, y, z));
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>A GET, or a POST of form fields; the request is finished before the next frame runs.</summary>
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 		static readonly List<WWW> pending = new List<WWW>();
@@ -78,10 +78,6 @@ namespace UnityEngine
 		public float progress { get { return isDone ? 1 : 0; } }
 		public string text { get { return isDone ? _text : ""; } }
 		public string error { get { return isDone ? _error : null; } }
-
-		public void Dispose()
-		{
-		}
 	}
 
 	public class AndroidJavaObject : IDisposable
