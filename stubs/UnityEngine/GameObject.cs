@@ -159,24 +159,12 @@ namespace UnityEngine
 			foreach (Transform child in t._children.ToArray()) CollectInChildren(child, found);
 		}
 
-		public T[] GetComponents<T>()
-		{
-			List<T> found = new List<T>();
-			foreach (Component c in _components)
-			{
-				if (!c._destroyed && c is T) found.Add((T)(object)c);
-			}
-			return found.ToArray();
-		}
-
 		// --- legacy shortcuts ---
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		// --- messages ---
 
@@ -188,11 +176,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
 		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
