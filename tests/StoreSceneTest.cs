@@ -110,17 +110,20 @@ public abstract class StoreSceneTest : GameTest
 	}
 
 	/// <summary>The staff's save: on duty for three more hours.</summary>
-	protected static void StaffOnDuty(string staffID)
+	protected static void StaffOnDuty(params string[] staffIDs)
 	{
 		SerializableDictionary<string, StaffSaveData> saves = new SerializableDictionary<string, StaffSaveData>();
-		StaffSaveData ssd = new StaffSaveData();
-		ssd.staffID = staffID;
-		ssd.isOnDuty = true;
-		ssd.isFirstTimeOnDuty = true;
-		ssd.staffDutyState = StaffDutyState.Working;
-		ssd.workFinishTime = DateTime.Now.AddHours(3);
-		ssd.restFinishTime = DateTime.Now;
-		saves[staffID] = ssd;
+		foreach (string staffID in staffIDs)
+		{
+			StaffSaveData ssd = new StaffSaveData();
+			ssd.staffID = staffID;
+			ssd.isOnDuty = true;
+			ssd.isFirstTimeOnDuty = true;
+			ssd.staffDutyState = StaffDutyState.Working;
+			ssd.workFinishTime = DateTime.Now.AddHours(3);
+			ssd.restFinishTime = DateTime.Now;
+			saves[staffID] = ssd;
+		}
 		GameSerializer.SerializeObject(saves, CrossPlatformManager.DocumentRoot() + "StaffSaveDatas_versioned.xml", true);
 	}
 

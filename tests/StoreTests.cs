@@ -51,6 +51,26 @@ public class StoreTests : StoreSceneTest
 	}
 
 	[Fact]
+	public void WaiterWhoServedTheTableLastServesItAgain()
+	{
+		// two waiters: one receives the guests, the other carries the dishes to the one table
+		StaffOnDuty("waiter0", "waiter2");
+		Open(Stock(ServingShop(), 7, 5, 5));
+		store.customerGenerationPerMin = 60f;
+		int paid = 0;
+		Customer.OnCustomerPaid += c => paid++;
+		HashSet<Staff> carriers = new HashSet<Staff>();
+
+		Assert.True(PlayerLoop.RunUntil(() =>
+		{
+			carriers.UnionWith(ItemsOf<Staff>().FindAll(s => s.productBeingCarried));
+			return paid == 2;
+		}, 12000), "both guests are served and pay");
+		Assert.Single(carriers);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void StoreDataSavedAndLoadedAgainHoldsTheSameItems()
 	{
 		StoreData data = Stock(Shop(Parking(Table, "2_0", 2, 3), Parking(Table, "1_0", 5, 2), Parking(Chair, "1_0", 4, 2, 90f), Parking(Counter, "1_0", 7, 5)), 7, 5, 3);

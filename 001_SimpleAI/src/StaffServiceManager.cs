@@ -235,12 +235,12 @@ public class StaffServiceManager : MonoBehaviour {
 								}
 							}
 
-							t.setStaffOnDuty(staffCloset, false);	// Tell the table it's on use now
 							removingSt.Add(st);
 							// The task target moves from the table to the chosen counter, so the
 							// staff member fetches the product first.
 							st.target = pc.transform;
 							AssignTaskTo(staffCloset, st);
+							t.setStaffOnDuty(staffCloset, false);	// Tell the table it's on use now
 							break;
 						}
 
