@@ -61,7 +61,10 @@ namespace Boot
 			{
 				serverSync.serverAPI = serverAPI;
 			}
-			challengeFields(Inactive<ChallengeSystemController>("ChallengeSystemController", scene));
+			ChallengeSystemController challenge = Inactive<ChallengeSystemController>("ChallengeSystemController", scene);
+			challengeFields(challenge);
+			// MichelinController sits on the same object and is kept across levels with it.
+			SetTrophies(challenge.gameObject.AddComponent<MichelinController>());
 			Inactive<PurchaseManager>("PurchaseManager", scene);
 			ToastController toast = Inactive<ToastController>("ToastController", scene);
 			toast.toastObject = ToastPrefab();
@@ -128,6 +131,22 @@ namespace Boot
 				challenge.progressDecreasePerLose.Add(0.1f);
 				challenge.possibleRewardsInLevel.Add(Rewards(level, 1));
 				challenge.possibleRewardsInLevel_longChallenge.Add(Rewards(level, 3));
+			}
+		}
+
+		/// <summary>The trophies (shipped GenericItemData entries): the Kitchelin one for star 1, one per
+		/// category for level 1.</summary>
+		static void SetTrophies(MichelinController michelin)
+		{
+			michelin.trophyFullIDs = new List<string> { "", "3_20_0", "", "", "", "" };
+			michelin.challengeTrophyData = new List<ChallengeTrophyData>();
+			foreach (ChallengeCategory category in Enum.GetValues(typeof(ChallengeCategory)))
+			{
+				michelin.challengeTrophyData.Add(new ChallengeTrophyData
+				{
+					challengeCategory = category,
+					trophyFullIDs = new List<string> { "", "3_2" + (1 + (int)category) + "_0", "", "", "", "" }
+				});
 			}
 		}
 

@@ -128,7 +128,7 @@ public class ChallengeTests : StoreSceneTest
 	public void StaffMatchWonWithTheBoostBringsItsRewardsAndATrophyHome()
 	{
 		SaveStaffs("waiter1");
-		SaveShortChallenge("staff_HP", null, new[] { 0f, 0f, 0.6f });
+		SaveShortChallenge("staff_HP", new[] { 1, 1, 0 }, new[] { 0f, 0f, 0.6f });	// Staff is the lowest
 		Boot();
 		OpenStore();
 		EnterFromStore();
@@ -150,6 +150,7 @@ public class ChallengeTests : StoreSceneTest
 		Assert.Equal(401, GameData.CurrentPlayerData.premiumCoins);
 		Assert.Equal(1, challenge.getLevel(ChallengeCategory.Staff));
 		Assert.Equal("+100", view.challengeRewardIconList[0].tm_NumOfReward.text);
+		scene.withChallengeNewspaper = true;
 
 		GoHome();
 
@@ -158,6 +159,12 @@ public class ChallengeTests : StoreSceneTest
 		Assert.Equal(1, InventorySystem.InventoryItemStoreDatas["3_23_0"]);	// the staff trophy for level 1
 		Assert.Contains("3_23_0", GameData.CurrentPlayerData.trophiesGot);
 		Assert.Empty(challenge.redeemPendingGifts());
+		// the staff newspaper, then the Kitchelin one: the rating rose to 1
+		Assert.Equal("NewStaff_1", scene.challengeNews.tm_CategorySetTitle.text);
+		scene.challengeNews.clickedBtn(ChallengeNewsBtnType.Close);
+		Wait(0.2f);
+		Assert.True(Shown(GameDialogPanelType.ChallengeNewsPaper));
+		Assert.Equal("NewMichelin_1", scene.challengeNews.tm_MichelinSetTitle.text);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -297,6 +304,9 @@ public class ChallengeTests : StoreSceneTest
 		Assert.False(news.go_MichelinSet.activeSelf);
 		Assert.Equal("NewProduct_1", news.tm_CategorySetTitle.text);
 		Assert.True(GameData.ChallengeNewsRewardDatas.productNews[1]);
+		news.clickedBtn(ChallengeNewsBtnType.Close);
+		Wait(0.2f);
+		Assert.False(Shown(GameDialogPanelType.ChallengeNewsPaper));	// the rating stays 0: no Kitchelin paper
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -332,7 +342,7 @@ public class ChallengeTests : StoreSceneTest
 
 		scene.gameView.onGameViewBtnClicked(GameViewBtnType.CafeStarInfo);
 
-		Assert.Equal(2, scene.michelin.getLevel());
+		Assert.Equal(2, MichelinController.sharedInstance.getLevel());
 		List<GameObject> stars = scene.shopInfo.shopInfoStarBarController.go_Star;
 		Assert.Equal(new[] { true, true, false, false, false }, stars.ConvertAll(star => star.activeSelf).ToArray());
 		Assert.StartsWith("2", scene.shopInfo.product_TypeLvBarController.tm_NextLv.text);	// 0.75 to go at 0.5 a win
@@ -553,7 +563,7 @@ public class ChallengeTests : StoreSceneTest
 	/// <summary>
 	/// The scene's objects: the match view with its pages (hidden), reward slots, three staff cards
 	/// and a button of each kind; the match controller with a place per challenge type; the short
-	/// challenge page; the challenge tutorial; a MichelinController.
+	/// challenge page; the challenge tutorial.
 	/// </summary>
 	void BuildChallengeGame()
 	{
@@ -607,8 +617,6 @@ public class ChallengeTests : StoreSceneTest
 		ChallengeTutorialBtn next = Part<ChallengeTutorialBtn>(tutorial.tutorial_root, "next");
 		next.challengeTutorialViewController = tutorial;
 		next.challengeTutorBtnType = ChallengeTutorBtnType.NextPage;
-
-		StoreScene.Wire(Part<MichelinController>(root, "MichelinController"), 0);
 
 		// the pages start hidden
 		foreach (GameObject page in new[] { view.go_GamePlayUI, view.go_NotEnoughPremiumCoinsPage, view.go_NotEnoughCoinsPage,

@@ -7,9 +7,9 @@ using UnityEngine;
 /// The "store" scene as the code expects it (shared/JOBS.md (i) "Scene store"), for the tests: the
 /// persistent objects of the first scene, the prefabs the store's jobs instantiate, and the scene's
 /// objects with their inspector wiring, made inactive and then activated in the order the code needs
-/// (GameView before GameController, the Store's data before the Starts, MichelinController before
-/// GameView.Start). The data is the shipped Resources/XML. Art is blank: renderers, text meshes and
-/// colliders where the code reads or switches them.
+/// (GameView before GameController, the Store's data before the Starts). The data is the shipped
+/// Resources/XML. Art is blank: renderers, text meshes and colliders where the code reads or switches
+/// them.
 /// </summary>
 public class StoreScene
 {
@@ -29,7 +29,6 @@ public class StoreScene
 	public TouchOrbit touchOrbit;
 	public FingerManager fingerManager_facility;
 	public Camera cam;
-	public MichelinController michelin;
 	public ShortTermChallengeViewController shortChallengePage;
 	public LongTermChallengeViewController longChallengePage;
 	public ShopInfoViewController shopInfo;
@@ -186,8 +185,8 @@ public class StoreScene
 	}
 
 	//============================================================================
-	//	The first scene ("initialization") keeps these: the Player's builder makes them, with the
-	//	challenge settings below
+	//	The first scene ("initialization") keeps these: the Player's builder makes them (MichelinController
+	//	on the challenge controller's object), with the challenge settings below
 	//============================================================================
 
 	static void FirstScene()
@@ -329,8 +328,6 @@ public class StoreScene
 		GameFeatureTrialController trials = Add<GameFeatureTrialController>(order, "GameFeatureTrialController");
 		trials.defaultResDataPath = "XML/DefaultFeatureTrialData";
 		trials.saveFileName = "FeatureTrialData_versioned.xml";
-		michelin = Add<MichelinController>(order, "MichelinController");
-		Trophies(michelin);
 		RemindSystem remind = Add<RemindSystem>(order, "RemindSystem");
 		remind.remindIconPlace = new GameObject[] { Child(remind.gameObject, "place0"), Child(remind.gameObject, "place1"), Child(remind.gameObject, "place2") };
 		remind.interactiveEventRemindIcon = RemindIcon("test/remindEvent", RemindIconType.InteractiveEvent);
@@ -1023,21 +1020,6 @@ public class StoreScene
 	{
 		int i = fullID.IndexOf('_');
 		return new SimpleItemData { categoryIndex = fullID.Substring(0, i), itemIndex = fullID.Substring(i + 1) };
-	}
-
-	/// <summary>The trophies: the Kitchelin one for star 1, one per category for level 1.</summary>
-	static void Trophies(MichelinController michelin)
-	{
-		michelin.trophyFullIDs = new List<string> { "", "3_20_0", "", "", "", "" };
-		michelin.challengeTrophyData = new List<ChallengeTrophyData>();
-		foreach (ChallengeCategory category in Enum.GetValues(typeof(ChallengeCategory)))
-		{
-			michelin.challengeTrophyData.Add(new ChallengeTrophyData
-			{
-				challengeCategory = category,
-				trophyFullIDs = new List<string> { "", "3_2" + (1 + (int)category) + "_0", "", "", "", "" }
-			});
-		}
 	}
 
 	/// <summary>
