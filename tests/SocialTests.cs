@@ -232,7 +232,7 @@ public class SocialTests : StoreSceneTest
 	}
 
 	[Fact]
-	public void PausedStoreSavesAndSchedulesTheRemindersTheOptionsAllowAndEveryResumeCountsALogin()
+	public void PausedStoreSavesAndSchedulesTheRemindersTheOptionsAllowEveryResumeCountsALoginAndBackAsksBeforeQuitting()
 	{
 		AndroidRun();
 		scene = new StoreScene();
@@ -242,6 +242,20 @@ public class SocialTests : StoreSceneTest
 		StaffOnDuty("waiter0");
 		string log = Log(Open);
 		Assert.Equal(1, Count(log, "review prompt"));
+
+		// Back saves the shop and asks; Cancel reaches the game and it goes on
+		Input.keysUp.Add(KeyCode.Escape);
+		log = Log(PlayerLoop.RunFrame);
+		Assert.Contains("storeData_versioned.xml", log);
+		Assert.Contains("alert \"Quit\"", log);
+		string pressed = null;
+		Action<string> heard = b => pressed = b;
+		EtceteraAndroidManager.alertButtonClickedEvent += heard;
+		EtceteraAndroid.PressAlertButton(false);
+		log = Log(PlayerLoop.RunFrame);
+		EtceteraAndroidManager.alertButtonClickedEvent -= heard;
+		Assert.Equal("Cancel", pressed);
+		Assert.DoesNotContain("Quit", log);
 
 		log = Log(() => PlayerLoop.SendApplicationPause(true));
 		Assert.True(log.Contains("showStatusBarNotification"), log);

@@ -342,6 +342,8 @@ namespace UnityEngine
 	{
 		/// <summary>Touches of this frame; none unless a test sets them.</summary>
 		public static Touch[] touches = new Touch[0];
+		/// <summary>Keys released in this frame; none unless a test adds them (emptied after the frame).</summary>
+		public static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 		public static string inputString = "";
 		public static DeviceOrientation deviceOrientation = DeviceOrientation.Unknown;
 
@@ -349,7 +351,7 @@ namespace UnityEngine
 
 		public static bool GetKeyUp(KeyCode key)
 		{
-			return false;
+			return keysUp.Contains(key);
 		}
 	}
 

@@ -37,6 +37,7 @@ namespace UnityEngine
 				if (Scene.IsLive(b)) Messages.Invoke(b, "LateUpdate", null, false);
 			}
 			Scene.EndOfFrame();
+			Input.keysUp.Clear();
 		}
 
 		public static void RunFrames(int n)
@@ -70,6 +71,7 @@ namespace UnityEngine
 			Application.ResetState();
 			Input.touches = new Touch[0];
 			Input.inputString = "";
+			Input.keysUp.Clear();
 			Time.time = 0;
 			Time.deltaTime = 0;
 			Time.frameCount = 0;
