@@ -45,6 +45,23 @@ public abstract class GameTest : IDisposable
 		PlayerLoop.RunFrames((int)Math.Ceiling(seconds / PlayerLoop.frameTime));
 	}
 
+	/// <summary>What the game writes to the log (the device plug-ins' stand-ins log their calls) while a runs.</summary>
+	protected static string Log(Action a)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			a();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
 	/// <summary>A finger put down on the object and lifted, as the touch layer reports it.</summary>
 	protected static void Tap(GameObject go)
 	{

@@ -26,23 +26,6 @@ public class SocialTests : StoreSceneTest
 		base.Dispose();
 	}
 
-	/// <summary>What the game writes to the log (the device plug-ins' stand-ins log their calls) while a runs.</summary>
-	static string Log(Action a)
-	{
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try
-		{
-			a();
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return log.ToString();
-	}
-
 	static int Count(string text, string part)
 	{
 		return text.Split(new[] { part }, StringSplitOptions.None).Length - 1;

@@ -48,6 +48,9 @@ public class StaffTests : StoreSceneTest
 		Assert.Equal(StaffDutyState.Working, ssd.staffDutyState);
 		Assert.True(StaffManager.IsStaffOnDutyAndActive("waiter2"));
 		Assert.True(card.go_hiredSet.activeSelf);
+		// the Staff group's quest: the hire completes it, and it pays a premium coin
+		Assert.False(QuestSystem.IsQuestActive("HIRE_STAFF_1"));
+		Assert.Equal(31, GameData.CurrentPlayerData.premiumCoins);
 		// a shift of 3 hours and 1 health x 360 s
 		Assert.InRange(TimeManager.GetRemainingTime(ssd.workFinishTime), 10800 + 360 - 5, 10800 + 360);
 
@@ -177,21 +180,37 @@ public class StaffTests : StoreSceneTest
 	//============================================================================
 
 	[Fact]
-	public void StaffNewsGoTargetOpensTheStaffBookAtItsStaff()
+	public void NewsIsPagedThroughAndEachPageButtonOpensItsTarget()
 	{
-		Open();
+		// a stove, for the recipe page
+		Open(Parking("6", "1_0", 6, 1));
+		NewsSystem news = NewsSystem._Instance;
 
 		Tap<GameViewBtn>("FingerEnd", b => { b.gameView = scene.gameView; b.gameViewBtnType = GameViewBtnType.News; });
 		Assert.True(Shown(GameDialogPanelType.NewsDialog));
-		Assert.Equal(NewsType.StaffNews, NewsSystem.NewsDatas[NewsSystem._Instance.currentPage].newsType);
-		Assert.True(NewsSystem._Instance.goToTargetPageBtn.activeSelf);
+		Assert.Equal(NewsType.StaffNews, NewsSystem.NewsDatas[news.currentPage].newsType);
+		Assert.True(news.goToTargetPageBtn.activeSelf);
+		Assert.True(news.nextPageBtn.activeSelf);
 
-		Tap<NewsBtn>("FingerBegin", b => { b.newsSystem = NewsSystem._Instance; b.newsBtnType = NewsBtnType.GoTarget; });
+		Tap<NewsBtn>("FingerBegin", b => { b.newsSystem = news; b.newsBtnType = NewsBtnType.GoTarget; });
 
 		Assert.False(Shown(GameDialogPanelType.NewsDialog));
 		Assert.True(StaffManager._isOnStaffBook);
 		Assert.Equal("waiter2", StaffBookController.GetIntance().selectionBtnID[0]);
 		Assert.True(StaffBookController.GetIntance().tweenElement.mainObject.activeSelf);
+
+		// the next pages and their buttons
+		Page(news, NewsType.ProductNews);
+		Assert.Equal("13", ProductSystem.CurrentProductBookType);
+		Assert.True(scene.productSystem.productBookController.tweenElement.mainObject.activeSelf);
+		Page(news, NewsType.StoreNews);
+		Assert.Equal(InventoryDisplayMode.Open, InventorySystem.CurrentInventoryDisplayMode);
+		Assert.Same(scene.inventory.inventoryBookController.categoryPageSelectedMat, scene.inventory.inventoryBookController.inventoryCategoryPage[(int)InventoryPage.Assets].GetComponent<Renderer>().sharedMaterial);
+		Page(news, NewsType.QuestNews);
+		Assert.True(Shown(GameDialogPanelType.QuestDialog));
+		Tap<NewsBtn>("FingerBegin", b => { b.newsSystem = news; b.newsBtnType = NewsBtnType.NextPage; });
+		Assert.False(news.nextPageBtn.activeSelf);
+		Assert.Contains("Application.OpenURL: http://localhost/news", Log(() => Tap<NewsBtn>("FingerBegin", b => { b.newsSystem = news; b.newsBtnType = NewsBtnType.GoTarget; })));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -200,7 +219,7 @@ public class StaffTests : StoreSceneTest
 	//============================================================================
 
 	[Fact]
-	public void TutorialStepFinishedInTheStaffBookIsSavedAndTheReloadStartsAtTheNext()
+	public void TutorialStepsInTheStaffBookAreSavedAndTheTutorialEndsWithTheSleepingWaiterRecovered()
 	{
 		// a new player who has done the steps before the staff book
 		Initialization.IsFirstTimePlayer = true;
@@ -224,6 +243,28 @@ public class StaffTests : StoreSceneTest
 		GameData.Init(ShopOwnerType.Player);
 		Assert.Equal(8, TutorSystem.checkCurrentTutorStep());
 		Assert.False(TutorSystem.FinishedAllTutor());
+
+		// later, at step 14 with waiter0 hired: the step ends waiter0's shift
+		for (int i = 8; i < 14; i++)
+		{
+			GameData.TutorFinishedDatas[i].isFinished = true;
+		}
+		GameData.SaveTutorData();
+		StaffOnDuty("waiter0");
+		Open();
+		Assert.True(PlayerLoop.RunUntil(() => TutorSystem.checkCurrentTutorStep() == 15, 500));
+		// step 15 opens the staff book on the sleeping waiter0, 16 recovers it, closing the book ends the tutorial
+		Tap<GameViewBtn>("FingerEnd", b => { b.gameView = scene.gameView; b.gameViewBtnType = GameViewBtnType.StaffMenu; });
+		StaffBookController book = StaffBookController.GetIntance();
+		StaffSelection card = book.selectionBtn[0].GetComponent<StaffSelection>();
+		Assert.Equal("waiter0", book.selectionBtnID[0]);
+		Assert.True(card.go_recoverBtn.activeSelf);
+		int coins = GameData.CurrentPlayerData.basicCoins;
+		Tap<StaffSelectionBtn>("FingerBegin", b => { b.staffSelection = card; b.staffSelectionBtnType = StaffSelectionBtnType.Recover; });
+		Assert.Equal(coins - 20, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(StaffDutyState.Working, StaffManager.StaffSaveDatas["waiter0"].staffDutyState);
+		Tap<StaffBookBtn>("FingerBegin", b => { b.staffBookController = book; b.staffBookBtnType = StaffBookBtnType.Close; });
+		Assert.True(TutorSystem.FinishedAllTutor());
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -241,6 +282,15 @@ public class StaffTests : StoreSceneTest
 	//============================================================================
 	//	Scene pieces, touches and data
 	//============================================================================
+
+	/// <summary>The news dialog's next page, of this type, and its button.</summary>
+	static void Page(NewsSystem news, NewsType type)
+	{
+		Tap<NewsBtn>("FingerBegin", b => { b.newsSystem = news; b.newsBtnType = NewsBtnType.NextPage; });
+		Assert.Equal(type, NewsSystem.NewsDatas[news.currentPage].newsType);
+		Assert.True(news.prevPageBtn.activeSelf);
+		Tap<NewsBtn>("FingerBegin", b => { b.newsSystem = news; b.newsBtnType = NewsBtnType.GoTarget; });
+	}
 
 	static StaffData StaffManagerData(string staffID)
 	{

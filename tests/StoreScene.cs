@@ -366,6 +366,15 @@ public class StoreScene
 		GameDialogPanel notEnoughCoins = Dialog(order, GameDialogPanelType.NotEnoughCoinsDialog);
 		Child(notEnoughCoins.contentContainer, "convert").AddComponent<ConvertGameCoinsBtn>();
 		market.sellingBelongedPanel = Dialog(order, GameDialogPanelType.SellingDialog);
+		// the expansion dialog: both prices and a buy button for each
+		market.expandBelongedPanel = Dialog(order, GameDialogPanelType.ExpendAreaDialog);
+		ExpandAreaDialogController expand = market.expandBelongedPanel.gameObject.AddComponent<ExpandAreaDialogController>();
+		GameObject ec = market.expandBelongedPanel.contentContainer;
+		expand.title = Text(ec, "title");
+		expand.coinsDialog_Text = Text(ec, "coins");
+		expand.premiumCoinsDialo_Text = Text(ec, "premiumCoins");
+		expand.coinsBuyBtn = Button(ec, "buyByCoins");
+		expand.premiumCoinsBtn = Button(ec, "buyByPremiumCoins");
 		GameDialogPanel productLevelUp = Dialog(order, GameDialogPanelType.ProductLevelUpDialog);
 		ProductLevelUpDialog plud = productLevelUp.gameObject.AddComponent<ProductLevelUpDialog>();
 		GameObject plc = productLevelUp.contentContainer;
@@ -556,6 +565,10 @@ public class StoreScene
 		view.starBarController = Child(hud, "starBar").AddComponent<StarBarController>();
 		view.starBarController.go_Star = new List<GameObject> { Child(view.starBarController.gameObject, "star") };
 		view.gui3d_neighbourSandclock = Child(hud, "sandclock").AddComponent<RotateAuto>();
+		// the tutorial's pointer on the staff button
+		GameObject pointer = Prefab("test/tutorPointer");
+		pointer.AddComponent<TutorIcon>();
+		view.tutorBtnA = view.tutorBtnB = view.tutorBtnC = view.tutorBtnD = pointer;
 		HudButton(view, view.functionalPanelBtn, GameViewBtnType.ToggleFunctionalItemPanel);
 		HudButton(view, view.neighbourBtn, GameViewBtnType.VisitNeighbour);
 		HudButton(view, view.homeBtn, GameViewBtnType.BackHome);
@@ -779,7 +792,10 @@ public class StoreScene
 			s.renderer = staff.AddComponent<Renderer>();
 		}
 		Prefab("prefabs/visual/particle_sleeping");
-		Prefab("prefabs/news/staffNews");
+		foreach (string page in new[] { "staffNews", "productNews", "storeNews", "questNews", "urlNews" })
+		{
+			Prefab("prefabs/news/" + page);
+		}
 
 		Prefab("prefabs/visual/particle_refill_counter");
 		Prefab("particle/event/particle_gift");

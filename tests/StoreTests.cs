@@ -142,17 +142,34 @@ public class StoreTests : StoreSceneTest
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
-	[Fact]
-	public void FloorExpandsWhenBought()
+	[Theory]
+	[InlineData(ExpandAreaBuyBtnType.BuyByCoins, 500, 0)]
+	[InlineData(ExpandAreaBuyBtnType.BuyByPremiumCoins, 0, 20)]
+	public void FloorExpandsWhenBought(ExpandAreaBuyBtnType buyBtn, int coinPrice, int premiumPrice)
 	{
+		GameData.CurrentPlayerData.premiumCoins = 20;
 		Open(Parking(Table, "1_0", 8, 6));
 		int coins = GameData.CurrentPlayerData.basicCoins;
 		GridSystem floor = store.furnishingSystem.gridSystems[0];
 		Assert.Equal(9, floor.numRows);
 
-		MarketSystem.ConfirmExpandArea("8", "1_0");
+		// the book's Special page holds the premium-coin expansion too
+		InventorySystem.PresetCategoryIndex = (int)InventoryPage.Special;
+		InventorySystem.PresetItemIndex = "1_1";
+		InventorySystem.OpenMarketInventoryWithSelectedCategory();
+		Assert.Equal("1_1", scene.inventory.inventoryBookController.inventorySelectionItem[0].GetComponent<InventoryItemSelectionInfo>().inventoryItemInfo.itemIndex);
+		Tap<InventoryBtn>("FingerBegin", b => { b.inventoryBookController = scene.inventory.inventoryBookController; b.inventoryBtnType = InventoryBtnType.Close; });
 
-		Assert.Equal(coins - 500, GameData.CurrentPlayerData.basicCoins);
+		// the expand button's dialog offers 10 x 8 for coins and for premium coins
+		Tap<ExpandAreaBtn>("FingerBegin", b => { });
+		ExpandAreaDialogController dialog = Panel(GameDialogPanelType.ExpendAreaDialog).GetComponent<ExpandAreaDialogController>();
+		Assert.Contains("500", dialog.coinsDialog_Text.text);
+		Assert.Contains("20", dialog.premiumCoinsDialo_Text.text);
+		Tap<BuyExpandAreaBtn>("FingerBegin", b => { b.expandAreaDialogController = dialog; b.expandAreaBuyBtnType = buyBtn; });
+
+		Assert.False(Shown(GameDialogPanelType.ExpendAreaDialog));
+		Assert.Equal(coins - coinPrice, GameData.CurrentPlayerData.basicCoins);
+		Assert.Equal(20 - premiumPrice, GameData.CurrentPlayerData.premiumCoins);
 		Assert.Equal(10, store.storeData.numRow);
 		Assert.Equal(8, store.storeData.numCols);
 		Assert.Equal(10, floor.numRows);
