@@ -59,8 +59,10 @@ public class ChallengeTutorialViewController : MonoBehaviour {
 	private void OnDestroy(){
 		// Clearing the flag here keeps a destroyed controller from leaving IsInChallengeTutorial
 		// stuck at true.
-		_Instance = null;
-		IsInChallengeTutorial = false;
+		if (_Instance == this) {
+			_Instance = null;
+			IsInChallengeTutorial = false;
+		}
 	}
 
 
