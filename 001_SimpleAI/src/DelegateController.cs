@@ -40,8 +40,8 @@ public class DelegateController : MonoBehaviour
 	
 	
 	/// <summary>
-	/// Static, so entries persist across scenes. The dialog always shows entry 0, and no shown code
-	/// removes entries.
+	/// Static, so entries persist across scenes. The dialog always shows entry 0, and Open replaces
+	/// any earlier entry.
 	/// </summary>
 	public static List<Info> infoList = new List<Info>();
 	
@@ -61,6 +61,7 @@ public class DelegateController : MonoBehaviour
 	public static void Open(Info info)
 	{
 		Debug.Log("B");
+		infoList.Clear();
 		infoList.Add(info);
 		Debug.Log("C");
 		// Needs an instance whose Awake has already run.
