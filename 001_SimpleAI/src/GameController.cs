@@ -1500,7 +1500,7 @@ public class GameController : MonoBehaviour {
         }
 
         ManagePanelMaps[gdpt].dialogInfo.yesAction += yesAction;
-        ManagePanelMaps[gdpt].dialogInfo.yesAction += noAction;
+        ManagePanelMaps[gdpt].dialogInfo.noAction += noAction;
 
         ShowManagePanel(gdpt, 0, msg, msg2, TweeningType.Hide);
     }
