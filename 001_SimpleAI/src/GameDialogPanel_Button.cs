@@ -43,22 +43,24 @@ public class GameDialogPanel_Button : MonoBehaviour
             case ManageType.Yes:
                 AudioController.PlayOneShot(AUDIO_ID.CLOSE_PAGE);
                 belongedPanel.enable(false);
-                if (belongedPanel.dialogInfo.yesAction != null)
-                {
-                    belongedPanel.dialogInfo.yesAction.Invoke();
-                }
-                // Listeners are cleared after the invoke, so a callback that sets new listeners on
-                // this panel loses them.
+                // Listeners are cleared before the invoke, so a callback that sets new listeners on
+                // this panel keeps them.
+                var yesAction = belongedPanel.dialogInfo.yesAction;
                 belongedPanel.removeListener();
+                if (yesAction != null)
+                {
+                    yesAction.Invoke();
+                }
                 break;
             case ManageType.No:
                 AudioController.PlayOneShot(AUDIO_ID.CLOSE_PAGE);
                 belongedPanel.enable(false);
-                if (belongedPanel.dialogInfo.noAction != null)
-                {
-                    belongedPanel.dialogInfo.noAction.Invoke();
-                }
+                var noAction = belongedPanel.dialogInfo.noAction;
                 belongedPanel.removeListener();
+                if (noAction != null)
+                {
+                    noAction.Invoke();
+                }
                 
                 break;
         }
