@@ -295,6 +295,8 @@ public class SocialTests : StoreSceneTest
 		Wait(1.1f);
 		Assert.False(scene.gameView.IsInvoking("createTutor"));
 		Assert.True(scene.gameView.IsInvoking("updateLongTermChallengeExpireTime"));
+		// the neighbour button, greyed during the tutorial, can be tapped again
+		Assert.True(scene.gameView.neighbourBtn.GetComponent<BoxCollider>().enabled);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 

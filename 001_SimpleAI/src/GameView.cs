@@ -326,12 +326,12 @@ public class GameView : MonoBehaviour
         }
 
         // This runs on every poll, so the neighbour button's enabled state follows whether the
-        // shop being shown is a neighbour's.
+        // shop being shown is a neighbour's. After step 15 the button is left enabled.
         if (GameData.IsNeighbourShop())
         {
             enableBtn(neighbourBtn, true);
         }
-        else
+        else if (t <= 15)
         {
             enableBtn(neighbourBtn, false);
         }
