@@ -94,6 +94,16 @@ public class StoreTests : StoreSceneTest
 	}
 
 	[Fact]
+	public void ItemSavedAtAlmostAFullTurnIsPlacedUnturnedOnItsCells()
+	{
+		Open(Parking(Table, "1_0", 5, 2, 359.99f));
+		GridObject gridObject = ItemsOf<Table>()[0].GetComponent<GridObject>();
+		Assert.Equal(0, gridObject.rotationState);
+		Assert.Same(gridObject, store.furnishingSystem.gridSystems[0].getGrids()[5, 2].ownedGridObject);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void ItemBoughtInDesignModeIsPlacedRotatedStoredAndSoldBack()
 	{
 		Open();

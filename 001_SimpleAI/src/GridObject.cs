@@ -43,7 +43,7 @@ public class GridObject : MonoBehaviour {
 	 */ 
 	public void computeRotationState() {
 		// round it as y is sometimes 1.200846E-06 instead of 0
-		rotationState = (int)Mathf.Round(transform.eulerAngles.y / 90f);
+		rotationState = (int)Mathf.Round(transform.eulerAngles.y / 90f) % 4;
 	}
 	
 	/**
@@ -73,15 +73,15 @@ public class GridObject : MonoBehaviour {
 			numColOccupied = (int)Mathf.Ceil(w);
 		}
 		else {
-			// The cast truncates, so a w of 1.995 gives 1 rather than 2.
-			numColOccupied = (int)w;
+			// Rounded to the nearest whole number, so a w of 1.995 gives 2.
+			numColOccupied = (int)Mathf.Round(w);
 		}
 		
 		if(!MathUtils.Equals(h, Mathf.Round(h), 0.01f)) {
 			numRowOccupied = (int)Mathf.Ceil(h);
 		}
 		else {
-			numRowOccupied = (int)h;
+			numRowOccupied = (int)Mathf.Round(h);
 		}
 	}
 	
