@@ -566,7 +566,7 @@ public class GridSystem : MonoBehaviour {
 					_gridHolders[i, j].active = false;
 				}
 				else {
-					_gridHolders[i, j].renderer.material.color = defaultGridColor;
+					_gridHolders[i, j].renderer.material.SetColor ("_TintColor", defaultGridColor);
 				}
 			}
 		}
