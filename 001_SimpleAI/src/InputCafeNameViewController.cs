@@ -37,9 +37,9 @@ public class InputCafeNameViewController : MonoBehaviour
 	
 	void Start()
 	{
-		if(FindObjectsOfType(typeof(InventorySystem )).Length > 1)
+		if(FindObjectsOfType(typeof(InputCafeNameViewController )).Length > 1)
 		{
-			Debug.LogWarning("More than 1 Inventory system");
+			Debug.LogWarning("More than 1 InputCafeNameViewController");
 			DestroyImmediate(this.gameObject );
 			return;
 		}
