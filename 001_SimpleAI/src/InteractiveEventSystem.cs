@@ -38,17 +38,16 @@ public class InteractiveEventSystem : MonoBehaviour {
 
     #region Main Methods
     private void Awake() {
-        // This counts InventorySystem objects, not InteractiveEventSystem ones.
-        if (FindObjectsOfType(typeof(InventorySystem)).Length > 1)
+        if (FindObjectsOfType(typeof(InteractiveEventSystem)).Length > 1)
         {
-            Debug.LogWarning("More than 1 Inventory system");
+            Debug.LogWarning("More than 1 InteractiveEventSystem");
             DestroyImmediate(gameObject);
             return;
         }
         _Instance = this;
         initXML();
         // Set after initXML, so the _IsInited check inside it is false on the first load.
-        _IsInited = true;
+        _IsInited = InteractiveEventDatas != null;
     }
 
 	private void Start () {
