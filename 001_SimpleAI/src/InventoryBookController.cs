@@ -85,7 +85,7 @@ public class InventoryBookController : MonoBehaviour
     public void updateMarketItemBookPage() {
 
         //update page number
-        currentCategoryOwnPage = (int)Mathf.Ceil(currentCategoryMarketItemList.Count / (float)inventorySelectionItem.Length);
+        currentCategoryOwnPage = Mathf.Max(1, (int)Mathf.Ceil(currentCategoryMarketItemList.Count / (float)inventorySelectionItem.Length));
         currentPage = Mathf.Clamp(currentPage, 0, currentCategoryOwnPage - 1);
 
         for (int i = 0; i < inventorySelectionItem.Length; i++) {
