@@ -499,12 +499,15 @@ public class SyncTests : StoreSceneTest
 	//	Likes and the network status icon
 	//============================================================================
 
-	[Fact]
-	public void LikesGivenByOthersAreFetchedAndClaimedAsPremiumCoinsOnTheFloor()
+	[Theory]
+	[InlineData(0)]
+	[InlineData(1)]	// one like from an earlier sync not claimed yet
+	public void LikesGivenByOthersAreFetchedAndClaimedAsPremiumCoinsOnTheFloor(int unclaimed)
 	{
 		StartServer();
 		scene = new StoreScene();
 		GameData.CurrentPlayerData.numBeingLikes = 2;
+		GameData.CurrentPlayerData.numLikesToClaim = unclaimed;
 		server.Set(Udid, AppID, "NumLikes", "5");
 		bool firstTime = false;
 		LikedButton.OnFirstTimeLiked += () => firstTime = true;
@@ -521,17 +524,17 @@ public class SyncTests : StoreSceneTest
 		PlayerLoop.RunFrame();
 		Assert.Equal("5", liked.tm_numLikes.text);
 		Assert.False(firstTime);
-		Assert.Equal(3, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").numLikesToClaim);
+		Assert.Equal(3 + unclaimed, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").numLikesToClaim);
 
 		Tap(liked.gameObject);
 		PlayerLoop.RunFrames(5);
 		CoinsReward[] coins = scene.offlineRewards.GetComponentsInChildren<CoinsReward>();
-		Assert.Equal(3, coins.Length);
+		Assert.Equal(3 + unclaimed, coins.Length);
 		Assert.All(coins, c => Assert.Equal(CurrencyType.PremiumCoin, c.currencyType));
 		Assert.Equal(0, ServerSyncController.GetInstanceFromVersionedSave<PlayerData>("playerData_versioned.xml").numLikesToClaim);
 		Tap(liked.gameObject);
 		PlayerLoop.RunFrames(5);
-		Assert.Equal(3, scene.offlineRewards.GetComponentsInChildren<CoinsReward>().Length);
+		Assert.Equal(3 + unclaimed, scene.offlineRewards.GetComponentsInChildren<CoinsReward>().Length);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 

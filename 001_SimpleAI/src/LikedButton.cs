@@ -101,7 +101,7 @@ public class LikedButton : MonoBehaviour
 								}
 								
 								//Overwrite offline like data by online data
-								GameData.CurrentPlayerData.numLikesToClaim = pendingExtraLikes;
+								GameData.CurrentPlayerData.numLikesToClaim += pendingExtraLikes;
 								GameData.CurrentPlayerData.numBeingLikes = numLikes;
 								GameData.SavePlayerData();
 								
