@@ -99,6 +99,10 @@ public class OfflineEarningController : MonoBehaviour
             numCustomerAtOnceAvailable += Mathf.Clamp(LastWorkRemaingTimes[staffData.staffID] / timeSpan, 0f, 1f) * (NumTablesCapableToServeAtMinSpeedLv + (NumTablesCapableToServeAtMaxSpeedLv - NumTablesCapableToServeAtMinSpeedLv) * staffLvData.speed / maxSpeed.maxLv);
             numStaffs++;
         }
+        if (numStaffs == 0)
+        {
+            return 0;
+        }
         float avgStaffTipsRatio = avgTipsRatio / numStaffs;
         coinsPerPeople = avgCoinsPerDish / numProductCategories * (1.0f + avgStaffTipsRatio);
         float maxCustomerServedPercentage = Mathf.Min(numCustomerAtOnceAvailable / store.initialNumAvailableChairs, 1f);
