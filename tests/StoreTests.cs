@@ -51,6 +51,20 @@ public class StoreTests : StoreSceneTest
 	}
 
 	[Fact]
+	public void HostTableFacingTheFrontWallEndsThePathChecksAndPutsTheStaffOnDuty()
+	{
+		// the host table's entrance, one cell in front of it, lies outside the floor
+		StaffOnDuty("waiter0");
+		Open(Parking(Table, "2_0", 0, 5));
+
+		Assert.True(PlayerLoop.RunUntil(() => StaffManager.OnDutyActiveStaffs.Count == 1, 200), "the staff come on duty");
+		Assert.True(store.hostTables[0].getEntrancePoints()[0].isBlocked);
+		Assert.Null(store.activeHostTable);
+		Assert.NotEqual(StoreState.Running, store.state);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(CheckPathHelper)));
+	}
+
+	[Fact]
 	public void WaiterWhoServedTheTableLastServesItAgain()
 	{
 		// two waiters: one receives the guests, the other carries the dishes to the one table

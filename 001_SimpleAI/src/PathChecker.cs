@@ -85,9 +85,10 @@ public class PathChecker : MonoBehaviour {
                                                            Mathf.Round( point.transform.position.y ),
                                                            Mathf.Round( point.transform.position.z ) );
 
-                        // Every unresolved point stays in the entrance list, but only the first
-                        // point per rounded cell becomes a request target.
-                        if ( !_toBePathCheckedPosition.Contains( modPosition ) ) {
+                        // Every unresolved point stays in the entrance list, but only points in a new
+                        // rounded cell, or not near an existing target, become request targets.
+                        if ( !_toBePathCheckedPosition.Contains( modPosition ) ||
+                             !isNearAnyTarget( targets, point.transform.position ) ) {
                             _toBePathCheckedPosition.Add( modPosition );
                             targets.Add( point.gameObject );
                         }
@@ -104,6 +105,12 @@ public class PathChecker : MonoBehaviour {
 
                 // Start the checking process if there are vali targets.
                 _checkPathHelper.checkIsPathClearTo( hitTargets );
+            }
+            else {
+                removeAllCheckPathHelpers();
+                if ( onPathsChecked != null ) {
+                    onPathsChecked( true );
+                }
             }
 
         }
@@ -168,6 +175,18 @@ public class PathChecker : MonoBehaviour {
                 onPathsChecked( true );
             }
         }
+    }
+
+    private static bool isNearAnyTarget( List<GameObject> targets, Vector3 pos ) {
+        foreach ( GameObject t in targets ) {
+            Vector3 tp = t.transform.position;
+            if ( MathUtils.Equals( tp.x, pos.x, 0.09f ) &&
+                 MathUtils.Equals( tp.y, pos.y, 0.09f ) &&
+                 MathUtils.Equals( tp.z, pos.z, 0.09f ) ) {
+                return true;
+            }
+        }
+        return false;
     }
 
     private void removeAllCheckPathHelpers() {
