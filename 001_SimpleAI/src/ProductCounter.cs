@@ -19,8 +19,11 @@ public class ProductCounter : ActionFacility {
 	
 	GameObject _p_refillEffect;
 	
+	bool _started=false;
+	
 	void Start (){
 		base.Start();
+		_started=true;
 		// Only OnSetSelected is removed in OnDisable; OnActionWillTake stays subscribed.
 		actionSelectableItem.OnSetSelected += new SelectableItem.BoolDelegate(onSetSelected);
 		actionSelectableItem.OnActionWillTake += new ActionSelectableItem.EmptyDelegate(onActionWillTake);
@@ -48,6 +51,12 @@ public class ProductCounter : ActionFacility {
 			}else{
 				showNameOnNote();
 			}
+		}
+	}
+	
+	void OnEnable(){
+		if(_started){
+			actionSelectableItem.OnSetSelected += new SelectableItem.BoolDelegate(onSetSelected);
 		}
 	}
 	
