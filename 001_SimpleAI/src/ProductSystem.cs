@@ -83,7 +83,7 @@ public class ProductSystem : MonoBehaviour
 	
 		_Instance = this;
 		initXML();
-		prepareProductBook();	
+		if (!_IsInitedOnce) { prepareProductBook(); }
 		_IsInitedOnce = true;
 	}
 	/// <summary>
