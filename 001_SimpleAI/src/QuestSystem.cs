@@ -358,12 +358,16 @@ public class QuestSystem : MonoBehaviour
 		if (_UncompletedQuests.Count < _ActiveQuests.Count)
 		{
 			Debug.LogWarning("Error: no. of uncompleted quests < no. of active quests");
+			if (OnActiveQuestsUpdated != null)
+				OnActiveQuestsUpdated(_ActiveQuests);
 			return;
 		}
 
 		if (_UncompletedQuests.Count == _ActiveQuests.Count)
 		{
 			Debug.Log("All uncompleted quests are in active, no new entry is updated to active list");
+			if (OnActiveQuestsUpdated != null)
+				OnActiveQuestsUpdated(_ActiveQuests);
 			return;
 		}
 
