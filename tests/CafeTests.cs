@@ -446,6 +446,37 @@ public class CafeTests : StoreSceneTest
 	}
 
 	[Fact]
+	public void RemindIconsCloseUpPastTheHostEventTutorPointer()
+	{
+		Open();
+		RemindSystem remind = RemindSystem._Instance;
+		remind.onFinishInteractiveEvent(null, Vector3.zero);	// no icon left from the start
+		remind.tutorBtnA = StoreScene.Prefab("test/remindTutorA");
+		remind.tutorBtnB = StoreScene.Prefab("test/remindTutorB");
+		// a VIP's icon, a step before the host event tutorial (step 10)
+		for (int i = 0; i < GameData.TutorFinishedDatas.Count; i++)
+		{
+			GameData.TutorFinishedDatas[i].isFinished = i < 9;
+		}
+		remind.onVIPAppeared();
+		TutorSystem.FinishedTutorStep(9);
+
+		// the event's icon with the tutor pointer beside it, which becomes step 11's pointer
+		remind.onCreatedInteractiveEvent();
+		Assert.Equal(2, remind.remindIconPlace[1].transform.childCount);
+		TutorSystem.FinishedTutorStep(10);
+		Wait(1.1f);
+		remind.onFinishInteractiveEvent(null, Vector3.zero);
+		Assert.Equal(1, remind.remindIconPlace[1].transform.childCount);
+
+		// the VIP leaves: the slot below the pointer empties
+		remind.onVIPDisappeared();
+		Assert.Equal(0, remind.remindIconPlace[0].transform.childCount);
+		Assert.Null(Button<RemindIconInfo>(r => r.remindIconType == RemindIconType.VIP));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void NoChanceOfPremiumCoinsNeverPaysThem()
 	{
 		for (int i = 0; i < 1000; i++)

@@ -252,8 +252,11 @@ public class RemindSystem : MonoBehaviour
 			if(remindIconPlace[i].transform.childCount == 0 && remindIconPlace[nextLocationNum].transform.childCount > 0)
 			{
 				RemindIconInfo target = remindIconPlace[nextLocationNum].GetComponentInChildren<RemindIconInfo>();
-				target.gameObject.transform.position = remindIconPlace[i].transform.position;
-				target.gameObject.transform.parent = remindIconPlace[i].transform;								
+				if(target)
+				{
+					target.gameObject.transform.position = remindIconPlace[i].transform.position;
+					target.gameObject.transform.parent = remindIconPlace[i].transform;
+				}
 			}
 			
 			if(!_canShowIcon)
