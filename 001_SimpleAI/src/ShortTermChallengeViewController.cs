@@ -105,7 +105,7 @@ public class ShortTermChallengeViewController : MonoBehaviour
 		}
 		
 		// Outside the ChallengeGame scene the page opens without any tutorial.
-		if(Application.loadedLevelName != "ChallengeGame") 
+		if(!b || Application.loadedLevelName != "ChallengeGame") 
 			return;
 		
 		// The else-if chain starts at most one tutorial per call, in this fixed order, and only up
