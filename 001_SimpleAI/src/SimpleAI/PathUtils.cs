@@ -39,7 +39,7 @@ namespace SimpleAI
 
 
             float angle = 0.0f;
-            float dot = Vector3.Dot(dir1, dir2);
+            float dot = Mathf.Clamp(Vector3.Dot(dir1, dir2), -1f, 1f);
             if (sidewaysFactor > 0f)
             {
                 angle = (Mathf.PI * 2f) - (Mathf.Acos(dot));
