@@ -169,4 +169,95 @@ public class NavigationTests : GameTest
 		Assert.False(right.isBlocked);
 	}
 
+	[Fact]
+	public void StaffPathCheckerClearsTheCellsOfAFailedCheckBeforeTheNext()
+	{
+		// table A walled in at (8, 8); table B walled in at (5, 5), the wall's cell (5, 4) being the
+		// host table that A's check excludes
+		obstacle(7, 7, 9, 7);
+		obstacle(7, 9, 9, 9);
+		obstacle(7, 8, 7, 8);
+		obstacle(9, 8, 9, 8);
+		GameObject a = obstacle(8, 8, 8, 8);
+		obstacle(4, 6, 6, 6);
+		obstacle(4, 5, 4, 5);
+		obstacle(6, 5, 6, 5);
+		obstacle(4, 4, 4, 4);
+		obstacle(6, 4, 6, 4);
+		GameObject host = obstacle(5, 4, 5, 4);
+		GameObject b = obstacle(5, 5, 5, 5);
+		Table tableA = a.AddComponent<Table>();
+		Table tableB = b.AddComponent<Table>();
+		tableA.enabled = false;
+		tableB.enabled = false;
+		GameObject staffGO = new GameObject("Staff");
+		staffGO.SetActive(false);
+		staffGO.transform.position = new Vector3(1f, 0f, 1f);
+		Staff staff = staffGO.AddComponent<Staff>();
+		staff.ID = "7";
+		PlayerLoop.RunFrame();
+
+		StaffPathChecker spc = new GameObject("StaffPathChecker").AddComponent<StaffPathChecker>();
+		spc.terrainComponent = Object.FindObjectOfType(typeof(PathGridComponent)) as PathGridComponent;
+		spc.p_checkPathHelper = StoreScene.CheckPathHelperPrefab();
+		PlayerLoop.RunFrame();
+		bool done = false;
+		StaffPathChecker.StaffPathCheckerDelegate onDone = delegate(StaffPathChecker c) { done = true; };
+		StaffPathChecker.OnPathsChecked += onDone;
+		try
+		{
+			spc.addPathCheck(staff, a, host);
+			spc.addPathCheck(staff, b);
+			spc.initAndRun();
+			Assert.True(PlayerLoop.RunUntil(delegate { return done; }, 100));
+		}
+		finally
+		{
+			StaffPathChecker.OnPathsChecked -= onDone;
+		}
+
+		// neither table can be reached
+		Assert.False(StaffManager.TableReachableIdleStaffs.ContainsKey(tableA) || StaffManager.TableReachableNonIdleStaffs.ContainsKey(tableA));
+		Assert.False(StaffManager.TableReachableIdleStaffs.ContainsKey(tableB) || StaffManager.TableReachableNonIdleStaffs.ContainsKey(tableB));
+	}
+
+	[Fact]
+	public void StaffPathCheckerRunsAChecksStartedInTheFrameItsLastRunEnded()
+	{
+		GameObject t = obstacle(6, 6, 6, 6);
+		Table table = t.AddComponent<Table>();
+		table.enabled = false;
+		GameObject staffGO = new GameObject("Staff");
+		staffGO.SetActive(false);
+		staffGO.transform.position = new Vector3(1f, 0f, 1f);
+		Staff staff = staffGO.AddComponent<Staff>();
+		staff.ID = "7";
+		StaffPathChecker spc = new GameObject("StaffPathChecker").AddComponent<StaffPathChecker>();
+		spc.terrainComponent = Object.FindObjectOfType(typeof(PathGridComponent)) as PathGridComponent;
+		spc.p_checkPathHelper = StoreScene.CheckPathHelperPrefab();
+		PlayerLoop.RunFrame();
+
+		int runsEnded = 0;
+		// a staff member put on duty in the frame the last run ends (StaffManager.CheckPath)
+		StaffPathChecker.StaffPathCheckerDelegate onDone = delegate(StaffPathChecker c)
+		{
+			if (++runsEnded == 1)
+			{
+				spc.addPathCheck(staff, t);
+				spc.initAndRun();
+			}
+		};
+		StaffPathChecker.OnPathsChecked += onDone;
+		try
+		{
+			spc.initAndRun();
+			Assert.True(PlayerLoop.RunUntil(delegate { return runsEnded == 2; }, 100));
+		}
+		finally
+		{
+			StaffPathChecker.OnPathsChecked -= onDone;
+		}
+		// reachable (the staff, never initialised, is in no idle state)
+		Assert.Contains(staff, StaffManager.TableReachableNonIdleStaffs[table]);
+	}
 }

@@ -85,15 +85,14 @@ public class StaffPathChecker : MonoBehaviour {
 	/// </summary>
 	private void manipulateCheckedPathInfo(StaffCheckInfo sci, bool succeed)
 	{
+		// Clears the cells forced open for this staff before the next check reopens its own
+		// set, whether the check succeeded or failed.
+		WorldPresetData.RemoveForcedOpenNodes(sci.staff.ID);
 
 		if(succeed)
 		{
 			Staff 		staff 		= sci.staff;
 			GameObject 	endPoint 	= sci.endPoint;
-
-			// Clears the cells forced open for this staff before the next check reopens its own
-			// set. A failed check skips this, so its forced nodes remain.
-			WorldPresetData.RemoveForcedOpenNodes(staff.ID);
 
 			ProductCounter pCounter = endPoint.GetComponent<ProductCounter>();
 			if(pCounter != null)	
@@ -203,9 +202,9 @@ public class StaffPathChecker : MonoBehaviour {
 		}
 		else
 		{
+			stopRunningAction();
 			// Tell everybody that the paths have been all checked
 			if(OnPathsChecked != null) OnPathsChecked(this);
-			stopRunningAction();
 		}
 	}
 
@@ -219,6 +218,7 @@ public class StaffPathChecker : MonoBehaviour {
 
 		_pc.destroy();
 		removeListeners();
+		_pc = null;
 	}
 
 	/// <summary>
