@@ -61,9 +61,10 @@ public class TweenController : MonoBehaviour {
 
 			te.mainObject.SetActiveRecursively(false);
 
-			// Decrements even when there is no blocker, while showing only increments when there
+			// Decrements only when there is a blocker, matching showing, which only increments when there
 			// is one.
-			BlockerCounter.DecreaseCountBlocker();
+			if (te.backgroundBlocker != null)
+				BlockerCounter.DecreaseCountBlocker();
 		}
 	}
 	
