@@ -56,7 +56,7 @@ public class FreeCamController : MonoBehaviour
 	private void OnDestroy()
 	{
 		removeListeners();
-		IsInFreeMode = false;
+		if(_Instance == this) IsInFreeMode = false;
 	}
 	
 	/// <summary>
