@@ -51,6 +51,20 @@ public class StoreTests : StoreSceneTest
 	}
 
 	[Fact]
+	public void HostTableFacingTheFrontWallEndsThePathChecksAndPutsTheStaffOnDuty()
+	{
+		// the host table's entrance, one cell in front of it, lies outside the floor
+		StaffOnDuty("waiter0");
+		Open(Parking(Table, "2_0", 0, 5));
+
+		Assert.True(PlayerLoop.RunUntil(() => StaffManager.OnDutyActiveStaffs.Count == 1, 200), "the staff come on duty");
+		Assert.True(store.hostTables[0].getEntrancePoints()[0].isBlocked);
+		Assert.Null(store.activeHostTable);
+		Assert.NotEqual(StoreState.Running, store.state);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(CheckPathHelper)));
+	}
+
+	[Fact]
 	public void WaiterWhoServedTheTableLastServesItAgain()
 	{
 		// two waiters: one receives the guests, the other carries the dishes to the one table
@@ -90,6 +104,16 @@ public class StoreTests : StoreSceneTest
 		Assert.Equal(3, store.nonEmptyProductCounters[0].productPool.quantity);
 		Assert.Equal(1, Store.GetNumParkingItems(Chair, "1_0"));
 		Assert.Equal(90f, Mathf.Round(ItemsOf<Chair>()[0].transform.eulerAngles.y));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void ItemSavedAtAlmostAFullTurnIsPlacedUnturnedOnItsCells()
+	{
+		Open(Parking(Table, "1_0", 5, 2, 359.99f));
+		GridObject gridObject = ItemsOf<Table>()[0].GetComponent<GridObject>();
+		Assert.Equal(0, gridObject.rotationState);
+		Assert.Same(gridObject, store.furnishingSystem.gridSystems[0].getGrids()[5, 2].ownedGridObject);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
