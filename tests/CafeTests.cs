@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The café's jobs in the store scene (shared/JOBS.md (ii) 8-15): selecting facilities, cooking,
+/// The café's jobs in the store scene: selecting facilities, cooking,
 /// coins and trash, functional items, offline earnings, levels, VIP guests and host events, driven
 /// with the player loop and the touch messages the touch layer sends.
 /// </summary>

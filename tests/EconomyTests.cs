@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Design mode and the economy (JOBS.md 16-22): the catalogue, stove slots, currency conversion,
+/// Design mode and the economy: the catalogue, stove slots, currency conversion,
 /// premium coins and the robot trial, in the store scene (StoreScene) with the data from
 /// Resources/XML.
 /// </summary>

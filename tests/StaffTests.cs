@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Staff book, quests, news and tutorial (JOBS.md 23-26), with the data from Resources/XML.
+/// Staff book, quests, news and tutorial, with the data from Resources/XML.
 /// </summary>
 public class StaffTests : StoreSceneTest
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The start (job 1) as the Player runs it: the first scene's objects, the player loop until the next
+/// The start as the Player runs it: the first scene's objects, the player loop until the next
 /// level loads, GameData read from the shipped Resources/XML and the first saves in the data folder.
 /// No server address is set, so the code's own one does not answer and the game enters offline.
 /// </summary>

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// The "store" scene as the code expects it (shared/JOBS.md (i) "Scene store"), for the tests: the
+/// The "store" scene as the code expects it, for the tests: the
 /// persistent objects of the first scene, the prefabs the store's jobs instantiate, and the scene's
 /// objects with their inspector wiring, made inactive and then activated in the order the code needs
 /// (GameView before GameController, the Store's data before the Starts). The data is the shipped
