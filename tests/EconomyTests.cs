@@ -171,7 +171,7 @@ public class EconomyTests : StoreSceneTest
 	}
 
 	//============================================================================
-	//	Slip 25: the editor script that wires wall decorations
+	//	The editor script that wires wall decorations
 	//============================================================================
 
 	[Fact]

@@ -269,7 +269,7 @@ public class StaffTests : StoreSceneTest
 	}
 
 	//============================================================================
-	//	Slip 19: the recipe book's preparation time
+	//	The recipe book's preparation time
 	//============================================================================
 
 	[Fact]
