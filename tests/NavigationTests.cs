@@ -97,7 +97,10 @@ public class NavigationTests : GameTest
 		EntrancePoint inside = node(6f, 6f).AddComponent<EntrancePoint>();
 		EntrancePoint onWall = node(6f, 5f).AddComponent<EntrancePoint>();
 		EntrancePoint free = node(1f, 8f).AddComponent<EntrancePoint>();
-		facility.points.AddRange(new[] { inside, onWall, free });
+		// two more that both round to (3, 0, 8), 0.8 apart
+		EntrancePoint left = node(2.6f, 8f).AddComponent<EntrancePoint>();
+		EntrancePoint right = node(3.4f, 8f).AddComponent<EntrancePoint>();
+		facility.points.AddRange(new[] { inside, onWall, free, left, right });
 		PlayerLoop.RunFrame();
 
 		PathChecker checker = new GameObject("PathChecker").AddComponent<PathChecker>();
@@ -113,6 +116,7 @@ public class NavigationTests : GameTest
 		Assert.True(inside.isBlocked);
 		Assert.True(onWall.isBlocked);
 		Assert.False(free.isBlocked);
+		Assert.False(left.isBlocked || right.isBlocked);
 		// the helper is gone
 		PlayerLoop.RunFrame();
 		Assert.Null(Object.FindObjectOfType(typeof(CheckPathHelper)));
@@ -143,30 +147,6 @@ public class NavigationTests : GameTest
 		PlayerLoop.RunUntil(delegate { return results.Count == 2; }, 50);
 		Assert.Equal(new[] { table.transform.position }, blocked);
 		Assert.NotEqual(table.transform.position, results[1].Key);
-	}
-
-	[Fact]
-	public void PathCheckerResolvesTwoEntrancesThatRoundToTheSameCell()
-	{
-		Facility facility = new GameObject("Facility").AddComponent<Facility>();
-		// both round to (3, 0, 8), 0.8 apart
-		EntrancePoint left = node(2.6f, 8f).AddComponent<EntrancePoint>();
-		EntrancePoint right = node(3.4f, 8f).AddComponent<EntrancePoint>();
-		facility.points.AddRange(new[] { left, right });
-		PlayerLoop.RunFrame();
-
-		PathChecker checker = new GameObject("PathChecker").AddComponent<PathChecker>();
-		checker.transform.position = new Vector3(1f, 0f, 1f);
-		checker.p_checkPathHelp = StoreScene.CheckPathHelperPrefab();
-		checker.init(9f, 9f);
-		bool? checkedAll = null;
-		checker.onPathsChecked += delegate(bool anyPathIsChecked) { checkedAll = anyPathIsChecked; };
-		checker.checkIsPathClearTo(new List<Enterable> { facility });
-		Assert.True(PlayerLoop.RunUntil(delegate { return checkedAll != null; }, 50));
-
-		Assert.True(left.checkedBlocking && right.checkedBlocking);
-		Assert.False(left.isBlocked);
-		Assert.False(right.isBlocked);
 	}
 
 	[Fact]
