@@ -150,10 +150,10 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void StaffPathCheckerClearsTheCellsOfAFailedCheckBeforeTheNext()
+	public void StaffPathCheckerClearsTheCellsOfAFailedCheckAndRunsChecksStartedAsItEnds()
 	{
 		// table A walled in at (8, 8); table B walled in at (5, 5), the wall's cell (5, 4) being the
-		// host table that A's check excludes
+		// host table that A's check excludes; table C free at (2, 8)
 		obstacle(7, 7, 9, 7);
 		obstacle(7, 9, 9, 9);
 		obstacle(7, 8, 7, 8);
@@ -166,10 +166,13 @@ public class NavigationTests : GameTest
 		obstacle(6, 4, 6, 4);
 		GameObject host = obstacle(5, 4, 5, 4);
 		GameObject b = obstacle(5, 5, 5, 5);
+		GameObject c = obstacle(2, 8, 2, 8);
 		Table tableA = a.AddComponent<Table>();
 		Table tableB = b.AddComponent<Table>();
+		Table tableC = c.AddComponent<Table>();
 		tableA.enabled = false;
 		tableB.enabled = false;
+		tableC.enabled = false;
 		GameObject staffGO = new GameObject("Staff");
 		staffGO.SetActive(false);
 		staffGO.transform.position = new Vector3(1f, 0f, 1f);
@@ -181,55 +184,22 @@ public class NavigationTests : GameTest
 		spc.terrainComponent = Object.FindObjectOfType(typeof(PathGridComponent)) as PathGridComponent;
 		spc.p_checkPathHelper = StoreScene.CheckPathHelperPrefab();
 		PlayerLoop.RunFrame();
-		bool done = false;
-		StaffPathChecker.StaffPathCheckerDelegate onDone = delegate(StaffPathChecker c) { done = true; };
-		StaffPathChecker.OnPathsChecked += onDone;
-		try
-		{
-			spc.addPathCheck(staff, a, host);
-			spc.addPathCheck(staff, b);
-			spc.initAndRun();
-			Assert.True(PlayerLoop.RunUntil(delegate { return done; }, 100));
-		}
-		finally
-		{
-			StaffPathChecker.OnPathsChecked -= onDone;
-		}
-
-		// neither table can be reached
-		Assert.False(StaffManager.TableReachableIdleStaffs.ContainsKey(tableA) || StaffManager.TableReachableNonIdleStaffs.ContainsKey(tableA));
-		Assert.False(StaffManager.TableReachableIdleStaffs.ContainsKey(tableB) || StaffManager.TableReachableNonIdleStaffs.ContainsKey(tableB));
-	}
-
-	[Fact]
-	public void StaffPathCheckerRunsAChecksStartedInTheFrameItsLastRunEnded()
-	{
-		GameObject t = obstacle(6, 6, 6, 6);
-		Table table = t.AddComponent<Table>();
-		table.enabled = false;
-		GameObject staffGO = new GameObject("Staff");
-		staffGO.SetActive(false);
-		staffGO.transform.position = new Vector3(1f, 0f, 1f);
-		Staff staff = staffGO.AddComponent<Staff>();
-		staff.ID = "7";
-		StaffPathChecker spc = new GameObject("StaffPathChecker").AddComponent<StaffPathChecker>();
-		spc.terrainComponent = Object.FindObjectOfType(typeof(PathGridComponent)) as PathGridComponent;
-		spc.p_checkPathHelper = StoreScene.CheckPathHelperPrefab();
-		PlayerLoop.RunFrame();
-
 		int runsEnded = 0;
-		// a staff member put on duty in the frame the last run ends (StaffManager.CheckPath)
-		StaffPathChecker.StaffPathCheckerDelegate onDone = delegate(StaffPathChecker c)
+		// table C's check is started in the frame the first run ends, as StaffManager.CheckPath
+		// does for a staff member put on duty then
+		StaffPathChecker.StaffPathCheckerDelegate onDone = delegate(StaffPathChecker checker)
 		{
 			if (++runsEnded == 1)
 			{
-				spc.addPathCheck(staff, t);
+				spc.addPathCheck(staff, c);
 				spc.initAndRun();
 			}
 		};
 		StaffPathChecker.OnPathsChecked += onDone;
 		try
 		{
+			spc.addPathCheck(staff, a, host);
+			spc.addPathCheck(staff, b);
 			spc.initAndRun();
 			Assert.True(PlayerLoop.RunUntil(delegate { return runsEnded == 2; }, 100));
 		}
@@ -237,7 +207,11 @@ public class NavigationTests : GameTest
 		{
 			StaffPathChecker.OnPathsChecked -= onDone;
 		}
-		// reachable (the staff, never initialised, is in no idle state)
-		Assert.Contains(staff, StaffManager.TableReachableNonIdleStaffs[table]);
+
+		// neither walled-in table can be reached; table C can (the staff, never initialised, is in
+		// no idle state)
+		Assert.False(StaffManager.TableReachableIdleStaffs.ContainsKey(tableA) || StaffManager.TableReachableNonIdleStaffs.ContainsKey(tableA));
+		Assert.False(StaffManager.TableReachableIdleStaffs.ContainsKey(tableB) || StaffManager.TableReachableNonIdleStaffs.ContainsKey(tableB));
+		Assert.Contains(staff, StaffManager.TableReachableNonIdleStaffs[tableC]);
 	}
 }
