@@ -445,7 +445,7 @@ public class GameData
     /// </summary>
     private static void RetrievePickupDatasNeighbourTime(){
         //retrieve preset time
-        if (GenOfflineRewardSystem.DidGenNeighbourRewards) {
+        if (GenOfflineRewardSystem.DidGenNeighbourRewards && PickableDatas != null) {
             PickableDatas.lastTimeVisitNeighbour = GenOfflineRewardSystem.GenNeighbourRewardsTime;
             SavePickableData();
         }

@@ -107,13 +107,12 @@ public class MarketSystem : MonoBehaviour {
 		
 		// 取消
 		case MarketSellingItemBtnType.No:
-			// Cleared before the event is raised, so OnItemSellingDenied always receives null.
-			ToBeSoldItem = null;
 			AudioController.PlayOneShot( (int) ChefLoveAudioController.audio_id.click );
 			
 			if( OnItemSellingDenied != null ) {
 				OnItemSellingDenied( ToBeSoldItem );	
 			}
+			ToBeSoldItem = null;
 			break;
 		}
 		

@@ -98,6 +98,12 @@ public class PhotoTakingAndUploadSystem : MonoBehaviour {
 	void onImagePostSucceed(string key, object val){
 		Debug.Log(key);
 		Debug.Log(val);
+		// The plug-in hands an error first; a failed upload is shown as failed.
+		if(key != null)
+		{
+			onImagePostFail();
+			return;
+		}
 		// The flag is set only on Android, so on iPhone this callback does nothing.
 		if(_isPostingImage)
 		{

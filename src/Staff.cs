@@ -413,13 +413,12 @@ public class Staff : MonoBehaviour
 
     public void setServiceTask(ServiceTask st)
     {
-        _previousServiceTask = _currentServiceTask;
-        _currentServiceTask = st;
         // A staff doing reception may be reassigned directly. In any other state the task is
-        // refused and only a warning is logged, even though the current task has already been
-        // replaced.
+        // refused, only a warning is logged, and the current task is kept.
         if (state == StaffState.Idle || state == StaffState.DoingReception)    //for reception
         {
+            _previousServiceTask = _currentServiceTask;
+            _currentServiceTask = st;
             switch (_currentServiceTask.type)
             {
                 case ServiceType.Reception:

@@ -445,6 +445,14 @@ public class SocialTests : StoreSceneTest
 		Assert.Contains("feed posted", log);
 		Assert.True(Panel(GameDialogPanelType.MsgDialog).contentContainer.activeSelf);
 
+		// an upload that fails is shown as failed
+		Prime31.Facebook.instance.postImageError = "network error";
+		Tap(buttons[TakePhotoModeBtnType.PostFaceBook]);
+		PlayerLoop.RunFrames(3);
+		Prime31.Facebook.instance.postImageError = null;
+		Assert.True(Panel(GameDialogPanelType.MsgDialog2).contentContainer.activeSelf);
+		Assert.False(Panel(GameDialogPanelType.PurchaseLoadingDialog).contentContainer.activeSelf);
+
 		Tap(buttons[TakePhotoModeBtnType.CloseDialog]);
 		Tap(buttons[TakePhotoModeBtnType.Close]);
 		Assert.False(GameController.IsInPhotoMode);

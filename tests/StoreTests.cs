@@ -173,8 +173,14 @@ public class StoreTests : StoreSceneTest
 		Assert.Same(table, store.tables[0]);
 		PlayerLoop.RunFrame();
 
-		// sold back
+		// the sale refused, then sold back
 		Select(table.gameObject);
+		Click(FurishingItemPanel_ButtonType.Sell);
+		GameObject denied = null;
+		MarketSystem.OnItemSellingDenied += go => denied = go;
+		MarketSystem._Instance.clickedSellingBtn(MarketSellingItemBtnType.No);
+		Assert.Same(table.gameObject, denied);
+		Assert.Null(MarketSystem.ToBeSoldItem);
 		Click(FurishingItemPanel_ButtonType.Sell);
 		Assert.Same(table.gameObject, MarketSystem.ToBeSoldItem);
 		MarketSystem._Instance.clickedSellingBtn(MarketSellingItemBtnType.Yes);

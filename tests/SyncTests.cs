@@ -114,6 +114,7 @@ public class SyncTests : StoreSceneTest
 			t.GetField(e, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
 		GameData.StoreOwnerType = ShopOwnerType.Player;
+		GenOfflineRewardSystem.DidGenNeighbourRewards = false;
 	}
 
 	protected static string Udid { get { return CrossPlatformManager.GetUDID(); } }
@@ -226,6 +227,20 @@ public class SyncTests : StoreSceneTest
 
 		Assert.Empty(GameData.TimedRewardDatas);
 		Assert.Empty(ServerSyncController.GetInstanceFromVersionedSave<List<TimedReward>>("TimedRewardDatas_versioned.xml"));
+	}
+
+	[Fact]
+	public void TamperedPickableSaveIsRebuiltAfterANeighbourVisitMadeRewards()
+	{
+		GameData.Init(ShopOwnerType.Player);
+		// rewards made in a neighbour's shop, as GenOfflineRewardSystem marks them
+		GenOfflineRewardSystem.UpdateVisitNeigbourTime();
+		Tamper("PickableDatas_versioned.xml");
+
+		GameData.Init(ShopOwnerType.Player);
+
+		Assert.True(GameData.IsInited);
+		Assert.NotNull(ServerSyncController.GetInstanceFromVersionedSave<PickableData>("PickableDatas_versioned.xml"));
 	}
 
 	[Fact]

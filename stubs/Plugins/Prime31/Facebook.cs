@@ -20,11 +20,15 @@ namespace Prime31
 			get { return _instance; }
 		}
 
+		// Only a test sets it: the error that image uploads then answer with.
+		public string postImageError;
+
 		// The callbacks take (error, result): no error, and the post as the result.
 		public void postImage(byte[] image, string message, Action<string, object> completionHandler)
 		{
 			Debug.Log("Facebook: image posted: " + message);
-			ServiceAnswers.NextFrame(() => completionHandler(null, "posted"));
+			string error = postImageError;
+			ServiceAnswers.NextFrame(() => completionHandler(error, error == null ? "posted" : null));
 		}
 
 		public void graphRequest(string path, HTTPVerb verb, Dictionary<string, object> parameters, Action<string, object> completionHandler)
